@@ -1,0 +1,9 @@
+namespace BrainEngine
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class VarianceShadowMap
+    {
+    }
+}
