@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using Microsoft.Xna.Framework;
-using BrainEngine.BrainGraphics.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 namespace BrainEngine
 {
     /// <summary>

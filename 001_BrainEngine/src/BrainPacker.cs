@@ -24,7 +24,7 @@ namespace BrainEngine
 
         public BrainPackerContent(String file)
         {
-            mFile = new BinaryReader(File.Open(file, FileMode.Open, FileAccess.Read));
+            mFile = new BinaryReader(File.Open(file.Replace('\\', Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read));
             int size = mFile.ReadInt32();
             mLookupTable = new Dictionary<string, int>(size);
             // Entries is an array of structs, so the loop below writes fields in place without
@@ -133,6 +133,36 @@ namespace BrainEngine
             mContent = new BrainPackerContent(directory);
         }
 
+
+        /// <summary>
+        /// Writes the files under sDir (see SearchDirectories) into packfile in the layout that
+        /// BrainPackerContent reads, named by their path relative to masterdirectory with '\'
+        /// separators, e.g. "Content\Maps\start.xnb".
+        /// </summary>
+        public void Pack(string masterdirectory, string sDir, string packfile, string[] validextensions)
+        {
+            List<string> files = new List<string>();
+            SearchDirectories(masterdirectory, sDir, files, validextensions);
+            using (BinaryWriter writer = new BinaryWriter(File.Create(packfile)))
+            {
+                writer.Write(files.Count);
+                int index = 0;
+                foreach (string f in files)
+                {
+                    byte[] name = Encoding.ASCII.GetBytes(f.Replace(Path.DirectorySeparatorChar, '\\'));
+                    int length = (int)new FileInfo(masterdirectory + f).Length;
+                    writer.Write(name.Length);
+                    writer.Write(name);
+                    writer.Write(index);
+                    writer.Write(length);
+                    index += length;
+                }
+                foreach (string f in files)
+                {
+                    writer.Write(File.ReadAllBytes(masterdirectory + f));
+                }
+            }
+        }
 
         /// <summary>
         /// Adds every file in sDir, as a path relative to masterdirectory, whose lower-cased name

@@ -31,6 +31,25 @@ namespace BrainEngine
 
         public static object MultithreadLock = new object();
 
+        // Declared before GlobalLayer, which is made through it.
+        private static System.Collections.Generic.Dictionary<string, BrainLayer> m_Layers = new System.Collections.Generic.Dictionary<string, BrainLayer>();
+
+        public static BrainLayer GlobalLayer = GetNewOrCasheLayer("Global");
+
+        /// <summary>
+        /// Returns the layer of that name, making it on first use.
+        /// </summary>
+        public static BrainLayer GetNewOrCasheLayer(string name)
+        {
+            BrainLayer layer;
+            if (!m_Layers.TryGetValue(name, out layer))
+            {
+                layer = new BrainLayer(name);
+                m_Layers.Add(name, layer);
+            }
+            return layer;
+        }
+
         public static Point[] WidescreenModes = new Point[]
         {
             new Point(1920, 1200),

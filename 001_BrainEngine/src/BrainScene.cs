@@ -359,7 +359,7 @@ namespace BrainEngine
 
                 // The shadow frustum is built from the camera values and the scene box; this pass
                 // runs after the camera cull.
-                if (BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine != null && BrainRoot.EngineSettings.Shadows != ShadowFilterQuality.Disabled)
+                if (BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine != null && BrainRoot.EngineSettings.Shadows != ShadowQuality.None)
                 {
                     CullScene(BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine.GetLightFrustum(
                                             BrainGraphics.GraphicDevice.Renderer.CameraPosition,
@@ -378,7 +378,7 @@ namespace BrainEngine
             {
                 CullAllOjbectsOnebyOne(BrainGraphics.GraphicDevice.Renderer.CameraFrustum, CullPass.Scene);
 
-                if (BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine != null && BrainRoot.EngineSettings.Shadows != ShadowFilterQuality.Disabled)
+                if (BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine != null && BrainRoot.EngineSettings.Shadows != ShadowQuality.None)
                 {
                     CullAllOjbectsOnebyOne(BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine.GetLightFrustum(
                                             BrainGraphics.GraphicDevice.Renderer.CameraPosition,

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using BrainEngine.BrainGraphics;
 using BrainEngine.Graphics;
-using BrainEngine.BrainGraphics.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 
 namespace BrainEngine
 {
@@ -134,6 +134,45 @@ namespace BrainEngine
                 m_Geom.DrawCallParams = new DrawCallParams(Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList, m_Billboards.Length * 2, mVertices);
                 // The vertex buffer is refilled after every update that is not culled.
                 m_Geom.RequiresFilling = true;
+            }
+        }
+
+        /// <summary>
+        /// The box around every billboard's world position, grown by its larger side (the quad
+        /// turns with the camera and may hang off its position) and by the bias on every side;
+        /// true when it lies fully outside the frustum. With no billboards nothing is culled.
+        /// </summary>
+        public override bool CullTest(ref BrainFrustum frustum, float bias)
+        {
+            if (m_Billboards.Length == 0)
+                return false;
+            Vector3 tMin = new Vector3(float.MaxValue);
+            Vector3 tMax = new Vector3(float.MinValue);
+            for (int index = 0; index < m_Billboards.Length; index++)
+            {
+                Vector3 position = Vector3.Transform(m_Billboards[index].Position, m_WorldMatrix);
+                float extent = System.Math.Max(m_Billboards[index].Width, m_Billboards[index].Height) + bias;
+                tMin = Vector3.Min(tMin, position - new Vector3(extent));
+                tMax = Vector3.Max(tMax, position + new Vector3(extent));
+            }
+            return frustum.Contains(new BoundingBox(tMin, tMax)) == ContainmentType.Disjoint;
+        }
+
+        public override bool CullTest(ref BrainFrustum frustum)
+        {
+            return CullTest(ref frustum, 0.0f);
+        }
+
+        public override void Cull(ref BrainFrustum frustum, CullPass pass)
+        {
+            switch (pass)
+            {
+                case CullPass.Scene:
+                    Culled = CullTest(ref frustum, 0.0f);
+                    break;
+                case CullPass.Shadow:
+                    mShadowCameraCulled = CullTest(ref frustum, 2.0f);
+                    break;
             }
         }
     }

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using BrainEngine.Physics;
 using BrainEngine.BrainGraphics;
-using BrainEngine.BrainGraphics.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 using BrainEngine.Graphics;
 using BrainEngine.BrainAnimation;
 using System.Collections.Generic;
@@ -526,7 +526,7 @@ namespace BrainEngine
         /// requested, every indexed triangle is transformed by the world matrix and tested against
         /// the ray. Otherwise a transformed bounding sphere is used.
         /// </summary>
-        public override float? Intersects(Ray ray, Boolean trianglebasis)
+        public override float? Intersects(Microsoft.Xna.Framework.Ray ray, Boolean trianglebasis)
         {
             if (m_GeometryBody == null)
                 return null;
@@ -773,7 +773,7 @@ namespace BrainEngine
                 for (Int32 i = 0; i < m_Geoms.Length; i++)
                 {
                     m_Geoms[i].AssignFrameShader();
-                    if (m_Geoms[i].GeomType == GeomType.Geom3D)
+                    if (m_Geoms[i].GeomType == GeomType.Standard)
                         BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add((Geom3D)m_Geoms[i]);
                     else
                         BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add((Geom3DSkinned)m_Geoms[i]);
@@ -796,7 +796,7 @@ namespace BrainEngine
                 {
                     if (BrainGraphics.GraphicDevice.Renderer.DataBuffers.Exists(m_Geoms[i]))
                     {
-                        if (m_Geoms[i].GeomType == GeomType.Geom3D)
+                        if (m_Geoms[i].GeomType == GeomType.Standard)
                             BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove((Geom3D)m_Geoms[i]);
                         else
                             BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove((Geom3DSkinned)m_Geoms[i]);

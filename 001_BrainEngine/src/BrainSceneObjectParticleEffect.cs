@@ -347,6 +347,17 @@ namespace BrainEngine
             return false;
         }
 
+        /// <summary>
+        /// The same cube grown by the bias on every side.
+        /// </summary>
+        public override bool CullTest(ref BrainFrustum frustum, float bias)
+        {
+            BoundingBox aabb = new BoundingBox(new Vector3(-2 - bias), new Vector3(2 + bias));
+            aabb.Min = aabb.Min + WorldMatrix.Translation;
+            aabb.Max = aabb.Max + WorldMatrix.Translation;
+            return frustum.Contains(aabb) == ContainmentType.Disjoint;
+        }
+
         public override void Update(BrainTime time)
         {
             // The effect can be disposed once every emitter has completed. An effect with no

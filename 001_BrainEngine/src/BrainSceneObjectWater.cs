@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using BrainEngine.BrainGraphics;
-using BrainEngine.BrainGraphics.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 using BrainEngine.BrainParticleSpace;
 using BrainEngine.Graphics;
 #endregion
@@ -78,6 +78,42 @@ namespace BrainEngine
         {
             m_GeomWater.Culled = Culled;
             m_GeomWater.Update(time);
+        }
+
+        /// <summary>
+        /// The surface's box, moved by the object's translation and grown by the bias on every
+        /// side; true when it lies fully outside the frustum. A copy has no surface and is never
+        /// culled.
+        /// </summary>
+        public override bool CullTest(ref BrainFrustum frustum, float bias)
+        {
+            if (m_GeomWater == null)
+                return false;
+            Vector3 tOffset = m_Matrix.Translation;
+            Vector3 tBias = new Vector3(bias, bias, bias);
+            BoundingBox tBox = new BoundingBox(m_GeomWater.AABB.Min + tOffset - tBias, m_GeomWater.AABB.Max + tOffset + tBias);
+            return frustum.Contains(tBox) == ContainmentType.Disjoint;
+        }
+
+        public override bool CullTest(ref BrainFrustum frustum)
+        {
+            return CullTest(ref frustum, 0.0f);
+        }
+
+        /// <summary>
+        /// As a model does: the shadow pass uses a box grown by 2.
+        /// </summary>
+        public override void Cull(ref BrainFrustum frustum, CullPass pass)
+        {
+            switch (pass)
+            {
+                case CullPass.Scene:
+                    Culled = CullTest(ref frustum, 0.0f);
+                    break;
+                case CullPass.Shadow:
+                    mShadowCameraCulled = CullTest(ref frustum, 2.0f);
+                    break;
+            }
         }
         #endregion
     }

@@ -17,7 +17,7 @@ namespace BrainEngine
 		/// The layer starts as the global layer; assigning LayerName swaps in the layer that
 		/// BrainRoot returns for that name.
 		/// </summary>
-		public BrainLayer Layer = BrainEngine2.BrainRoot.GlobalLayer;
+		public BrainLayer Layer = BrainRoot.GlobalLayer;
 		public bool Emulate2DMode = false;
 		public string LayerName
 		{
@@ -26,7 +26,7 @@ namespace BrainEngine
 			{
 				// Setting a name replaces the whole Layer reference, so any layer assigned
 				// directly to Layer before this is dropped.
-				Layer = BrainEngine2.BrainRoot.GetNewOrCasheLayer(value);
+				Layer = BrainRoot.GetNewOrCasheLayer(value);
 			}
 		}
 		public bool SetNearFarToLocked = true;

@@ -72,9 +72,12 @@ namespace BrainEngine
             return null;
         }
 
+        /// <summary>
+        /// Relative paths such as "Content\\Maps.bpa" are found from here on.
+        /// </summary>
         public static void SetRootDirectory(string root_directory)
         {
-            
+            Directory.SetCurrentDirectory(root_directory);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BrainEngine.BrainGraphics;
-using BrainEngine.Content;
 using BrainEngine.BrainEngine2;
 
 namespace BrainEngine

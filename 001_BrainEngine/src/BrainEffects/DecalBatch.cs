@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using BrainEngine.BrainGraphics.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 using BrainEngine.Graphics;
 using BrainEngine.Physics;
 

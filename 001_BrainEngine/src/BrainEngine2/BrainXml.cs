@@ -1,5 +1,4 @@
 using System.Xml;
-using BrainEngine.Collections;
 using System.Xml.Serialization;
 
 

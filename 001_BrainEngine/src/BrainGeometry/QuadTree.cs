@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BrainEngine.Physics;
 using Microsoft.Xna.Framework;
-using BrainEngine.AI;
 
 namespace BrainEngine.BrainGeometry
 {

@@ -69,7 +69,7 @@ namespace BrainEngine.BrainGraphics
                         // A grayscale quad needs its own batch: the open batch is flushed first,
                         // so earlier items are not drawn with the effect, and after the quad is
                         // drawn inside the effect pass a new batch is opened.
-                        if (Items[i].FX == ControlEffectID.Grayscale)
+                        if (Items[i].FX == Interface.Controls.ControlEffectID.Grayscale)
                         {
                             SpriteBatch.End();
                             SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, InterfaceDevice.ScaleMatrix);

@@ -59,8 +59,8 @@ namespace BrainEngine.BrainGraphics
         public BrainGaussianBlur(int width,int height,SurfaceFormat format)
         {
             m_BlurRenderTarget = new BrainRenderTarget[2];
-            m_BlurRenderTarget[0] = new BrainRenderTarget(width, height, format);
-            m_BlurRenderTarget[1] = new BrainRenderTarget(width, height, format);
+            m_BlurRenderTarget[0] = new BrainRenderTarget(width, height, format, null);
+            m_BlurRenderTarget[1] = new BrainRenderTarget(width, height, format, null);
             // Shader ziehen
             gaussianBlurEffect = GraphicDevice.ShaderManager.GetShader(ShaderList.GaussianBlur).D3DEffect;
             // Neuen Spritebatch anlegen
@@ -83,8 +83,8 @@ namespace BrainEngine.BrainGraphics
         {
             m_BlurRenderTarget[0].Dispose();
             m_BlurRenderTarget[1].Dispose();
-            m_BlurRenderTarget[0] = new BrainRenderTarget(width, height, format);
-            m_BlurRenderTarget[1] = new BrainRenderTarget(width, height, format);
+            m_BlurRenderTarget[0] = new BrainRenderTarget(width, height, format, null);
+            m_BlurRenderTarget[1] = new BrainRenderTarget(width, height, format, null);
 
         }
         /// <summary>
@@ -115,7 +115,7 @@ namespace BrainEngine.BrainGraphics
             // again.
             mUsedRenderTargetFunction = true;
             // RT 1 setzen und löschen
-            m_BlurRenderTarget[0].Enable();
+            m_BlurRenderTarget[0].Enable(null);
             // GetTexture is called on the source target before it is bound again, so target 0 must
             // be a different surface from the input target.
             Blur(target.GetTexture());
@@ -134,7 +134,7 @@ namespace BrainEngine.BrainGraphics
             gaussianBlurEffect.Begin();
 
             if (!mUsedRenderTargetFunction)  // wenn die eigene InputRT function benutzt wurde, NICHT nochmal BlurRT setzen
-                m_BlurRenderTarget[0].Enable();
+                m_BlurRenderTarget[0].Enable(null);
 
 
             // The flag is reset at once, so the next call through the texture overload enables
@@ -151,7 +151,7 @@ namespace BrainEngine.BrainGraphics
             SetBlurEffectParameters(0, 1.0f / m_BlurRenderTarget[0].RenderTarget.Height);
             // Enabling target 1 switches output away from target 0, so target 0's texture can be
             // sampled as the input of the vertical pass.
-            m_BlurRenderTarget[1].Enable();
+            m_BlurRenderTarget[1].Enable(null);
             DrawFullscreenQuad(m_BlurRenderTarget[0].RenderTarget.GetTexture(), m_BlurRenderTarget[1].RenderTarget.Width, m_BlurRenderTarget[1].RenderTarget.Height, gaussianBlurEffect);
 
             #endregion

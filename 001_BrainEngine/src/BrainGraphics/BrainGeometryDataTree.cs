@@ -155,7 +155,7 @@ namespace BrainEngine.BrainGraphics
             
             // Read once per fill so the whole frame uses one shadow decision, even if the setting
             // changes mid-pass.
-            if (BrainRoot.EngineSettings.Shadows != EnumShadows.None)
+            if (BrainRoot.EngineSettings.Shadows != ShadowQuality.None)
                 useShadows = true;
 
             #endregion

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using BrainEngine.VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 
 namespace BrainEngine.BrainGraphics
 {

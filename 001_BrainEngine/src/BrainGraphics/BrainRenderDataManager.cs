@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrainEngine.BrainGraphics.AssetManaging;
-using BrainEngine.BrainGraphics.GraphicDeviceServices;
 using BrainEngine.BrainGraphics.Rendering;
 
 namespace BrainEngine.BrainGraphics

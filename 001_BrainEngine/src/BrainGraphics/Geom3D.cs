@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using BrainEngine.BrainEngine2;
-using BrainEngine.BrainEngine2.Utils;
-using BrainEngine.BrainEngine2.Collision;
 using BrainEngine.Graphics;
 using BrainEngine.BrainGraphics.Lighting;
 
@@ -68,13 +66,13 @@ namespace BrainEngine.BrainGraphics
 
         public override Matrix GetWorldMatrix()
         {
-            return mWorldMatrix;
+            return m_WorldMatrix;
         }
 
         public override float GetDistanceFromCamera()
         {
             // Uses the View matrix's translation as the camera point.
-            return Vector3.Distance(mWorldMatrix.Translation, GraphicDevice.View.Translation);
+            return Vector3.Distance(m_WorldMatrix.Translation, GraphicDevice.View.Translation);
         }
 
         /// <summary>
@@ -107,7 +105,7 @@ namespace BrainEngine.BrainGraphics
         /// </summary>
         internal override void FillShadowBuffer(BrainRenderGeometryItem c, int buffer_index)
         {
-            c.WorldMatrix = mWorldMatrix;
+            c.WorldMatrix = m_WorldMatrix;
             c.Color = m_GeomColor;
 
             c.DrawCall = m_GeomInfo;
@@ -120,7 +118,7 @@ namespace BrainEngine.BrainGraphics
 
         internal override void FillRenderBuffer(BrainRenderGeometryItem c, int buffer_index)
         {   
-            c.WorldMatrix = mWorldMatrix;
+            c.WorldMatrix = m_WorldMatrix;
             c.Color = m_GeomColor;
             
             c.DrawCall = m_GeomInfo;

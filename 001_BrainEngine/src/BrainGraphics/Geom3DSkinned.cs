@@ -40,7 +40,7 @@ namespace BrainEngine.BrainGraphics
 
         public override float GetDistanceFromCamera()
         {
-            Vector3 transl = aj.Translation;
+            Vector3 transl = m_WorldMatrix.Translation;
             Matrix view = GraphicDevice.View;
             return Vector3.Distance(transl, view.Translation);
         }
@@ -80,7 +80,7 @@ namespace BrainEngine.BrainGraphics
 
         internal override void FillShadowBuffer(BrainRenderGeometryItem brg, int buffer_index)
         {
-            brg.WorldMatrix = aj;
+            brg.WorldMatrix = m_WorldMatrix;
             brg.Color = m_GeomColor;
             brg.DrawCall = m_GeomInfo;
             brg.VertexBuffer = m_VertexBuffer;
@@ -93,7 +93,7 @@ namespace BrainEngine.BrainGraphics
 
         internal override void FillRenderBuffer(BrainRenderGeometryItem brg, int buffer_index)
         {
-            brg.WorldMatrix = aj;
+            brg.WorldMatrix = m_WorldMatrix;
             brg.Color = m_GeomColor;
             brg.DrawCall = m_GeomInfo;
             brg.VertexBuffer = m_VertexBuffer;
@@ -132,7 +132,7 @@ namespace BrainEngine.BrainGraphics
 
         public override Matrix GetWorldMatrix()
         {
-            return aj;
+            return m_WorldMatrix;
         }
 
         public override Matrix[] GetSkinMatrices()

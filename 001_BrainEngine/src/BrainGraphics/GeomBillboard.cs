@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using BrainEngine;
-using VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 using BrainEngine.Common;
 using BrainEngine.Physics;
 using BrainEngine.BrainGraphics.Lighting;

@@ -13,13 +13,15 @@ namespace BrainEngine.BrainGraphics
     {
         public GeomTerrain()
         {
+            // the render item holds this geom's data when it is sent to the render manager.
+            mRenderItem = new BrainRenderGeometryItem(false);
             this.m_LightingMaterial = new BrainEngine.BrainGraphics.Lighting.LightingMaterial();
         }
 
         public GeomTerrain(GeomTerrain clone)
             : base(clone)
         {
-
+            mRenderItem = new BrainRenderGeometryItem(false);
         }
         public override Geom Clone()
         {
@@ -31,7 +33,7 @@ namespace BrainEngine.BrainGraphics
         /// </summary>
         public override float GetDistanceFromCamera()
         {
-            return Vector3.Distance(this.aj.Translation, GraphicDevice.View.Translation);
+            return Vector3.Distance(this.m_WorldMatrix.Translation, GraphicDevice.View.Translation);
         }
 
         public override GeomType GeomType
@@ -82,7 +84,7 @@ namespace BrainEngine.BrainGraphics
         /// </summary>
         internal override void FillShadowBuffer(BrainRenderGeometryItem c, int buffer_index)
         {
-            c.WorldMatrix = this.aj;
+            c.WorldMatrix = this.m_WorldMatrix;
             c.Color = this.m_GeomColor;
             c.DrawCall = this.m_GeomInfo;
             c.VertexBuffer = this.m_VertexBuffer;
@@ -92,9 +94,16 @@ namespace BrainEngine.BrainGraphics
             c.SkinMatricesUsed = 0;
         }
 
+        internal override void FillRenderBuffer()
+        {
+            this.FillRenderBuffer(mRenderItem, 0);
+            // Terrain does not change, so the item stays filled until something sets the flag.
+            this.mRequiresFilling = false;
+        }
+
         internal override void FillRenderBuffer(BrainRenderGeometryItem c, int buffer_index)
         {
-            c.WorldMatrix = this.aj;
+            c.WorldMatrix = this.m_WorldMatrix;
             c.Color = this.m_GeomColor;
             c.DrawCall = this.m_GeomInfo;
             c.VertexBuffer = this.m_VertexBuffer;
@@ -122,7 +131,7 @@ namespace BrainEngine.BrainGraphics
         }
         public override Matrix GetWorldMatrix()
         {
-            return aj;
+            return m_WorldMatrix;
         }
         /// <summary>
         /// Sets only world matrix and geom colour here; every other semantic is left to the base

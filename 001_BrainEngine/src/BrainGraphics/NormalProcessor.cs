@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
-using VertexFormat;
+using static BrainEngine.BrainGraphics.VertexFormat;
 using Microsoft.Xna.Framework;
 namespace BrainEngine.BrainGraphics
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using BrainEngine.BrainEngine2;
-using BrainEngine.BrainEngine2.Collision;
 
 namespace BrainEngine.BrainGraphics
 {

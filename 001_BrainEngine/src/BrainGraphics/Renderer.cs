@@ -5,7 +5,6 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Threading;
-using CollisionFramework;
 namespace BrainEngine.BrainGraphics
 {
     /// <summary>

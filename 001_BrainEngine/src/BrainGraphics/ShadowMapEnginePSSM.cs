@@ -600,7 +600,7 @@ namespace BrainEngine.BrainGraphics
             }
             else
             {
-                mShadowReceiverEffect = GraphicDevice.ShaderManager.GetShader(Rendering.ShaderList.ShadowMapsPSSMScene2Splits);
+                mShadowReceiverEffect = GraphicDevice.ShaderManager.GetShader(ShaderList.ShadowMapsPSSMScene2Splits);
          
             }
 

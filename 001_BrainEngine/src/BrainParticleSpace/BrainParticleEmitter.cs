@@ -935,6 +935,47 @@ namespace BrainEngine.BrainParticleSpace
         {
             FillRenderBuffer(c, buffer_index);
         }
+
+        /// <summary>
+        /// The geometry path. The live particles' vertices are written by the particle fill below
+        /// into the free part of the shared particle buffer, past what this frame's particle lists
+        /// use (only particle buffer 0 exists), and copied from there into this emitter's own
+        /// vertex array, which its draw call draws from memory.
+        /// </summary>
+        internal override void FillRenderBuffer(BrainRenderGeometryItem c, int buffer_index)
+        {
+            BrainParticleRawRenderData data = new BrainParticleRawRenderData();
+            int particle_counter = BrainParticleDataTree.ParticleCountUsed[0];
+            FillRenderBuffer(data, 0, ref particle_counter);
+
+            // Room for one particle at least, so the draw call never holds an empty array.
+            if (m_Vertices == null || m_Vertices.Length < data.VertexCount)
+                m_Vertices = new BrainGraphics.VertexFormat.BrainParticleVertex[Math.Max(6, data.VertexCount)];
+            Array.Copy(BrainParticleDataTree.TemporaryParticleVertexBuffer0, data.VertexBufferIndex, m_Vertices, 0, data.VertexCount);
+
+            m_GeomInfo = new DrawCallParams(PrimitiveType.TriangleList, data.TriangleCount, m_Vertices);
+            m_GeomInfo.VertexType = DrawCallParams.DrawCallVertexType.Particle;
+
+            c.WorldMatrix = data.WorldMatrix;
+            c.Color = m_GeomColor;
+            c.DrawCall = m_GeomInfo;
+            c.VertexBuffer = null;
+            c.IndexBuffer = null;
+            c.ReceiveShadow = m_ReceiveShadow;
+            c.HighlightColorAlpha = HighlightColorAlpha;
+            c.HueColor = HueColor;
+            c.ImprovedAlphaBlending = m_ImprovedAlphaBlending;
+            c.AABB = mAABB;
+            c.SkinMatricesUsed = 0;
+            mRequiresFilling = false;
+        }
+
+        public override void Render()
+        {
+            // As in the particle lists, zero triangles would be an empty draw call.
+            if (m_GeomInfo.PrimCount > 0)
+                m_GeomInfo.Draw();
+        }
         /// <summary>
         /// Writes six vertices per visible particle, making two triangles each, starting at
         /// particle_counter * 6 in the shared buffer, and advances particle_counter by the number

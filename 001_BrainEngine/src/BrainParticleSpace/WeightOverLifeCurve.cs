@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BrainEngine.BrainEngine2;
-using BrainEngine.BrainEngine2.Utils;
 #endregion
 
 namespace BrainEngine.BrainParticleSpace

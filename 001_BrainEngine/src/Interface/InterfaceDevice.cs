@@ -273,7 +273,7 @@ namespace BrainEngine.Interface
                 return;
             Brain2DRawRenderData data = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
-            data.FX = ControlEffectID.None;
+            data.FX = ControlEffectID.NoEffect;
             data.Type = Brain2DType.Quad;
             data.Color = top_left_color;
             data.Texture = texture;
@@ -370,7 +370,7 @@ namespace BrainEngine.Interface
 
             Brain2DRawRenderData rect = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
-            rect.FX = ControlEffectID.None;
+            rect.FX = ControlEffectID.NoEffect;
             rect.Type = Brain2DType.Quad;
             rect.Color = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, (byte)alpha);
             rect.Texture = texture;
@@ -394,7 +394,7 @@ namespace BrainEngine.Interface
 
             Brain2DRawRenderData rect = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
-            rect.FX = ControlEffectID.None;
+            rect.FX = ControlEffectID.NoEffect;
             rect.Type = Brain2DType.Quad;
             rect.Color = top_left_color;
             rect.Texture = GraphicDevice.WhiteTexture;
@@ -432,7 +432,7 @@ namespace BrainEngine.Interface
                 return;
             color = new Microsoft.Xna.Framework.Graphics.Color(color.R, color.G, color.B, (byte)alpha);
             Brain2DRawRenderData rect = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
-            rect.FX = ControlEffectID.None;
+            rect.FX = ControlEffectID.NoEffect;
             rect.Type = Brain2DType.Text;
             rect.Color = color;
             rect.Font = font;

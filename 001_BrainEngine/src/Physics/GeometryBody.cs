@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using BrainEngine.Core;
 
 namespace BrainEngine.Physics
 {

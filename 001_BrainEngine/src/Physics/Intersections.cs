@@ -115,7 +115,7 @@ namespace BrainEngine.Physics
                                                  Vector3 ray_position, Vector3 ray_direction)
         {
             BoundingSphere sphere = new BoundingSphere(sphere_pos, sphere_radius);
-            Ray rayS = new Ray(ray_position, ray_direction);
+            Microsoft.Xna.Framework.Ray rayS = new Microsoft.Xna.Framework.Ray(ray_position, ray_direction);
             if (rayS.Intersects(sphere) != null)
             {
                 return true;
@@ -130,7 +130,7 @@ namespace BrainEngine.Physics
                                                 Vector3 ray_position, Vector3 ray_direction)
         {
             BoundingBox box = new BoundingBox(box_min, box_max);
-            Ray rayS = new Ray(ray_position, ray_direction);
+            Microsoft.Xna.Framework.Ray rayS = new Microsoft.Xna.Framework.Ray(ray_position, ray_direction);
             if (rayS.Intersects(box) != null)
             {
                 return true;

@@ -13,7 +13,8 @@ namespace BrainEngine.Interface.Controls
         TextOverlayMessageSequence,
         Crosshair,
         BarScanner,
-        BarHelth
+        BarHelth,
+        Grayscale
     }
 
     public enum ControlStateVisible

@@ -63,7 +63,7 @@ namespace BrainEngine.Interface.Controls
             InterfaceDevice.DrawRectangle(X, Y, Width, Height, new Vector2(u1, v1), new Vector2(u1 + u2, v1), new Vector2(u1, v1 + v2), new Vector2(u1 + u2, v1 + v2), color, color, color, color, Texture, this.AlphaBlendEnable, this.SourceBlend, this.DestinationBlend);
             // The highlight is drawn on top of the normal image with additive One/One blending, so
             // it brightens and never darkens.
-            if (StateHighlight != ControlStateHighlight.None)
+            if (StateHighlight != ControlStateHighlight.Dehilighted)
             {
                 if (m_TextureHighlighted != null)
                 {

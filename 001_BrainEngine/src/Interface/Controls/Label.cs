@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using BrainEngine.Diagnostics;
 
 namespace BrainEngine.Interface.Controls
 {

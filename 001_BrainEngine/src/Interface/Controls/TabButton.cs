@@ -133,7 +133,7 @@ namespace BrainEngine.Interface.Controls
 
             // The highlight is drawn as a second pass using its own alpha whenever any highlight
             // state is active.
-            if ((StateHighlight != UIEvent.ENONE) && (m_HighlightedTexture != null))
+            if ((StateHighlight != ControlStateHighlight.Dehilighted) && (m_HighlightedTexture != null))
             {
                 cc = new Color(m_Color.R, m_Color.G, m_Color.B, (byte)AlphaHighlight);
 

@@ -86,9 +86,9 @@ namespace BrainEngine.Interface.Controls
             // When highlighted, the normal image is drawn only while fully visible. While hiding
             // or hidden, the highlight is drawn alone at the control's fading Alpha instead of
             // AlphaHighlight.
-            if (StateHighlight != ControlStateHighlight.None)
+            if (StateHighlight != ControlStateHighlight.Dehilighted)
             {
-                if (StateVisible == ControlStateVisible.Visible)
+                if (StateVisible == ControlStateVisible.Shown)
                 {
                     // If visible draw the normal state
                     InterfaceDevice.DrawRectangle(X, Y, Width, Height, new Vector2(u1, v1), new Vector2(u1 + u2, v1), new Vector2(u1, v1 + v2), new Vector2(u1 + u2, v1 + v2), color, color, color, color, m_Normal, this.AlphaBlendEnable, this.SourceBlend, this.DestinationBlend);

@@ -64,7 +64,7 @@ namespace BrainEngine.Interface.Controls
                 new Microsoft.Xna.Framework.Graphics.Color(Color.R, Color.G, Color.B, (byte)(Alpha)), 
                 EffectID, SpriteEffects);
 
-            if (StateHighlight != UIElementStates.None)
+            if (StateHighlight != ControlStateHighlight.Dehilighted)
             {
 
                 InterfaceDevice.DrawSprite(X, Y, Width, Height, mTextures[(int)Textures2D.Highlight], 

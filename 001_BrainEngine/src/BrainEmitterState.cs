@@ -1,0 +1,10 @@
+namespace BrainEngine
+{
+    public enum BrainEmitterState
+    {
+        Stoped,
+        Playing,
+        WaitingForParticlesToFinish,
+        Completed
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrainEngine.BrainGraphics
+{
+    public enum BillboardAlignment
+    {
+        Center,
+        TopLeft,
+        YAxisOriented,
+        XZAxis
+    }
+}

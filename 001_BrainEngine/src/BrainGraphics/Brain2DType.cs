@@ -1,0 +1,8 @@
+namespace BrainEngine.BrainGraphics
+{
+    public enum Brain2DType
+    {
+        Quad,
+        Text
+    }
+}

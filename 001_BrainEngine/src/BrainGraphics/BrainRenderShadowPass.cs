@@ -1,0 +1,8 @@
+namespace BrainEngine.BrainGraphics
+{
+    public enum BrainRenderShadowPass
+    {
+        StandardGeometry,
+        SkinnedGeometry
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrainEngine.BrainGraphics
+{
+    public enum FogAlgorithm
+    {
+        Linear
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrainEngine.BrainGraphics
+{
+    public interface IBrainRenderDataStructure
+    {
+    }
+}

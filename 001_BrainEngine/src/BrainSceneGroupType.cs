@@ -1,0 +1,8 @@
+namespace BrainEngine
+{
+    public enum BrainSceneGroupType
+    {
+        Default,
+        Terrain
+    }
+}

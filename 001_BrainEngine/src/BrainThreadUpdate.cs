@@ -1,0 +1,4 @@
+namespace BrainEngine
+{
+    public delegate void BrainThreadUpdate(BrainTime time);
+}

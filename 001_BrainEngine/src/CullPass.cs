@@ -1,0 +1,8 @@
+namespace BrainEngine
+{
+    public enum CullPass
+    {
+        Scene,
+        Shadow
+    }
+}

@@ -1,0 +1,8 @@
+namespace GameEngine
+{
+    public enum ApplicationThreadArchitecture
+    {
+        Multithreaded,
+        SingleThreaded
+    }
+}

@@ -1,0 +1,9 @@
+namespace BrainEngine.Interface.Controls
+{
+    public enum Textures2D
+    {
+        Normal,
+        Highlight,
+        Down
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrainEngine.Physics
+{
+    public enum GeometryType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrainEngine
+{
+    public enum PointLightAnimationPreset
+    {
+        None,
+        OscillateUpDown
+    }
+}

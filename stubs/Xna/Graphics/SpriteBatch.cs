@@ -1,0 +1,89 @@
+// Stand-in for XNA Game Studio 3.1: graphics (SpriteBatch).
+// Draws nothing, except that DrawString adds its string to its device's frame text, which
+// GraphicsDevice.Present writes to standard output. Begin / Draw / End are checked as in XNA.
+using System;
+using System.Text;
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public class SpriteBatch : GraphicsResource
+    {
+        bool m_InBegin;
+
+        public SpriteBatch(GraphicsDevice graphicsDevice)
+            : base(graphicsDevice)
+        {
+        }
+
+        public void Begin()
+        {
+            Begin(SpriteBlendMode.AlphaBlend);
+        }
+
+        public void Begin(SpriteBlendMode blendMode)
+        {
+            Begin(blendMode, SpriteSortMode.Deferred, SaveStateMode.None, Matrix.Identity);
+        }
+
+        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
+        {
+            Begin(blendMode, sortMode, stateMode, Matrix.Identity);
+        }
+
+        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transformMatrix)
+        {
+            if (m_InBegin)
+                throw new InvalidOperationException("End must be called before Begin can be called again.");
+            m_InBegin = true;
+        }
+
+        public void End()
+        {
+            if (!m_InBegin)
+                throw new InvalidOperationException("Begin must be called before End can be called.");
+            m_InBegin = false;
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
+        {
+            CheckDraw(texture);
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color,
+            float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
+        {
+            CheckDraw(texture);
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
+        {
+            AddText(spriteFont, text);
+        }
+
+        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color,
+            float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+            AddText(spriteFont, text == null ? null : text.ToString());
+        }
+
+        void CheckDraw(Texture2D texture)
+        {
+            if (texture == null)
+                throw new ArgumentNullException("texture");
+            if (!m_InBegin)
+                throw new InvalidOperationException("Begin must be called before Draw can be called.");
+        }
+
+        void AddText(SpriteFont spriteFont, string text)
+        {
+            if (spriteFont == null)
+                throw new ArgumentNullException("spriteFont");
+            if (text == null)
+                throw new ArgumentNullException("text");
+            if (!m_InBegin)
+                throw new InvalidOperationException("Begin must be called before DrawString can be called.");
+            spriteFont.Measure(text);
+            GraphicsDevice.AddFrameText(text);
+        }
+    }
+}
