@@ -24,7 +24,7 @@ namespace BrainEngine
 
         public BrainPackerContent(String file)
         {
-            mFile = new BinaryReader(File.Open(file.Replace('\\', Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read));
+            mFile = new BinaryReader(File.Open(file.Replace('\\', Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read, FileShare.Read));
             int size = mFile.ReadInt32();
             mLookupTable = new Dictionary<string, int>(size);
             // Entries is an array of structs, so the loop below writes fields in place without

@@ -30,7 +30,7 @@ namespace BrainEngine
         /// </summary>
         public static string FindFile(string root, string file)
         {
-            DirectoryInfo directory = new DirectoryInfo(root);
+            DirectoryInfo directory = new DirectoryInfo(root.Replace('\\', Path.DirectorySeparatorChar));
             FileInfo[] files = directory.GetFiles("*.*");
             DirectoryInfo[] directories = directory.GetDirectories("*.*");
             foreach (DirectoryInfo dir in directories)
@@ -58,7 +58,7 @@ namespace BrainEngine
         /// </summary>
         public static string[] GetAllDirectoryFiles(string relative_directory, string extension)
         {
-            DirectoryInfo directory = new DirectoryInfo(relative_directory);
+            DirectoryInfo directory = new DirectoryInfo(relative_directory.Replace('\\', Path.DirectorySeparatorChar));
             FileInfo[] files = directory.GetFiles(extension);
             if (files.Length > 0)
             {

@@ -329,7 +329,7 @@ namespace BrainEngine
         /// </summary>
         public static string FindFile(string root, string file)
         {
-            DirectoryInfo info = new DirectoryInfo(root);
+            DirectoryInfo info = new DirectoryInfo(root.Replace('\\', Path.DirectorySeparatorChar));
 
             FileInfo[] files = info.GetFiles("*.*");
             DirectoryInfo[] dirs = info.GetDirectories("*.*");

@@ -25,6 +25,7 @@ namespace BrainEngine.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, content.GetData("Content\\Maps\\start").ToArray());
             Assert.Equal(new byte[] { 4, 5 }, content.GetData("content\\maps\\sub\\second", new byte[16]).ToArray());
             Assert.Null(content.GetData("content\\maps\\notes"));
+            Directory.Delete(root, true);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace BrainEngine.BrainCode
         /// </summary>
         private static void RecurseTextureDirectory(string root_dir)
         {
-            System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(root_dir);
+            System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(root_dir.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
             System.IO.FileInfo[] files = directory.GetFiles("*.cs");
             System.IO.DirectoryInfo[] sub_directories = directory.GetDirectories("*.*", System.IO.SearchOption.TopDirectoryOnly);

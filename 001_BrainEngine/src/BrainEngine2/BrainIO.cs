@@ -38,7 +38,7 @@ namespace BrainEngine.BrainEngine2
             {
                 // rootdir must end in a backslash, since the returned path is rootdir + name and
                 // subfolders are added as name + "\".
-                DirectoryInfo directory = new DirectoryInfo(base_dir + root_dir);
+                DirectoryInfo directory = new DirectoryInfo((base_dir + root_dir).Replace('\\', Path.DirectorySeparatorChar));
                 FileInfo[] files = directory.GetFiles("*.*");
                 if (files.Length > 0)
                 {

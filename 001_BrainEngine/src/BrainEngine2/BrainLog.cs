@@ -42,6 +42,7 @@ namespace BrainEngine.BrainEngine2
 		#region Write
 		public void Write(Exception e)
 		{
+			BrainDebugger.Log(GetExceptionStack(e));
 		}
 		#endregion
 		#region Email

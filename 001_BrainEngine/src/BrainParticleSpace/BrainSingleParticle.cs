@@ -43,12 +43,11 @@ namespace BrainEngine.BrainParticleSpace
 
         public Vector3 helperPosition;
         /// <summary>
-        /// Calling this twice adds another 7000 particles, because it loops up to Capacity rather
-        /// than Count.
+        /// Adds MaxParticles particles to the pool; each further call adds another MaxParticles.
         /// </summary>
         public static void InitializeParticlePool()
         {
-            for (int i = 0; i < ParticlePool.Capacity; i++)
+            for (int i = 0; i < MaxParticles; i++)
             {
                 ParticlePool.Add(new BrainSingleParticle());
             }

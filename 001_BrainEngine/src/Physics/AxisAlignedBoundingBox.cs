@@ -122,15 +122,15 @@ namespace BrainEngine.Physics
 		/// </summary>
 		public bool ContainsPoint(Vector3 point)
 		{
-			if (point.X >= this.Minimum.X || point.X - AxisAlignedBoundingBox.Epsillon >= this.Minimum.X)
+			if (point.X >= this.Minimum.X || point.X + AxisAlignedBoundingBox.Epsillon >= this.Minimum.X)
 			{
-				if (point.Y >= this.Minimum.Y || point.Y - AxisAlignedBoundingBox.Epsillon >= this.Minimum.Y)
+				if (point.Y >= this.Minimum.Y || point.Y + AxisAlignedBoundingBox.Epsillon >= this.Minimum.Y)
 				{
 					if (point.Z <= this.Minimum.Z || point.Z - AxisAlignedBoundingBox.Epsillon <= this.Minimum.Z)
 					{
-						if (point.X <= this.m_Maximum.X || point.X + AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.X)
+						if (point.X <= this.m_Maximum.X || point.X - AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.X)
 						{
-							if (point.Y <= this.m_Maximum.Y || point.Y + AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.Y)
+							if (point.Y <= this.m_Maximum.Y || point.Y - AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.Y)
 							{
 								if (point.Z >= this.m_Maximum.Z || point.Z + AxisAlignedBoundingBox.Epsillon >= this.m_Maximum.Z)
 								{

@@ -38,8 +38,6 @@ namespace BrainEngine.Physics
             {
                 m_TriangleMesh = new TriangleMesh(clone.TriangleMesh.Triangles);
             }
-            // Arguments go as (Maximum, Minimum) here, while Read passes (min, max); keep the
-            // order the AxisAlignedBoundingBox constructor expects.
             m_AABB = new AxisAlignedBoundingBox(clone.AABB.Maximum, clone.AABB.Minimum);
             m_Sphere = new Sphere(m_AABB);
             m_Cylinder = new Cylinder(m_AABB);
@@ -108,7 +106,7 @@ namespace BrainEngine.Physics
                     aabb_min.X = reader.ReadSingle();
                     aabb_min.Y = reader.ReadSingle();
                     aabb_min.Z = reader.ReadSingle();
-                    m_AABB = new AxisAlignedBoundingBox(aabb_min, aabb_max);
+                    m_AABB = new AxisAlignedBoundingBox(aabb_max, aabb_min);
                     m_Sphere = new Sphere(m_AABB);
                     m_Cylinder = new Cylinder(m_AABB);
                 }

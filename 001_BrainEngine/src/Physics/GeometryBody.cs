@@ -114,17 +114,15 @@ namespace BrainEngine.Physics
         }
 
         /// <summary>
-        /// Tested in local space. The radius check uses 3D distance to the center, so height also
-        /// counts toward it. The valid Y range runs from Center.Y up to Height, not Center.Y plus
-        /// Height.
+        /// Tested in local space: the distance to the axis, then the height above the base.
         /// </summary>
         public bool CylinderContainsPoint(Vector3 point)
         {
             Vector3 transformedPoint = Vector3.Transform(point, Matrix.Invert(m_Matrix));
-            float distance = Vector3.Distance(m_GeometryInfo.Cylinder.Center, transformedPoint);
+            float distance = Vector3.Distance(new Vector3(m_GeometryInfo.Cylinder.Center.X, transformedPoint.Y, m_GeometryInfo.Cylinder.Center.Z), transformedPoint);
             if (distance > m_GeometryInfo.Cylinder.Radius)
                 return false;
-            if (transformedPoint.Y > m_GeometryInfo.Cylinder.Height)
+            if (transformedPoint.Y > m_GeometryInfo.Cylinder.Center.Y + m_GeometryInfo.Cylinder.Height)
                 return false;
             if (transformedPoint.Y < m_GeometryInfo.Cylinder.Center.Y)
                 return false;

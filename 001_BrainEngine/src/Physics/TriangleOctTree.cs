@@ -39,16 +39,16 @@ namespace BrainEngine.Physics
                 Vector3[] minimums = new Vector3[8];
 
                 minimums[0] = minimum;
-                maximums[0] = minimums[0] + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
+                maximums[0] = minimums[0] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
 
                 minimums[1] = minimum + new Vector3(0.0f, 0.0f, -half_dimension.Z);
-                maximums[1] = minimums[1] + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
+                maximums[1] = minimums[1] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
 
                 minimums[2] = minimum + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
-                maximums[2] = minimums[2] + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
+                maximums[2] = minimums[2] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
 
                 minimums[3] = minimum + new Vector3(half_dimension.X, 0.0f, 0.0f);
-                maximums[3] = minimums[3] + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
+                maximums[3] = minimums[3] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
 
                 minimums[4] = minimum + new Vector3(0.0f, half_dimension.Y, 0.0f);
                 maximums[4] = minimums[4] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);

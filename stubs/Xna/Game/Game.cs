@@ -1,6 +1,6 @@
 // Stand-in for XNA Game Studio 3.1: game (Game).
-// Standard input is the window: each frame Run reads one line, the input of player one for that
-// frame (names of Buttons and Keys held, separated by blanks or commas, e.g. "A Back" or "Enter"),
+// Standard input is the window: after the first frame, each frame Run reads one line, the input of
+// player one for that frame (names of Buttons and Keys held, separated by blanks or commas, e.g. "A Back" or "Enter"),
 // and when standard input ends the window closes and Run returns.
 using System;
 using System.Collections.Generic;
@@ -96,6 +96,8 @@ namespace Microsoft.Xna.Framework
                 GraphicsDeviceManager.CreateDevice();
             Initialize();
             TextReader input = FrameInput ?? Console.In;
+            // The window shows its first frame as it opens; each line of input is one more frame.
+            Tick();
             string line;
             while (!mExitRequested && (line = input.ReadLine()) != null)
             {
