@@ -13,10 +13,10 @@ namespace BrainEngine
     /// </summary>
     public abstract class BrainParticleEmitterBase : Geom
     {
-        protected BrainEmitterState m_State;
+        protected BrainEmitterState mState;
         public BrainEmitterState State
         {
-            get { return m_State; }
+            get { return mState; }
         }
 
         public BrainParticleEmitterBase() { }

@@ -93,14 +93,12 @@ namespace BrainEngine
                         if (list[i].ObjectType == BrainSceneObjectType.Model)
                         {
                             BrainSceneObjectModel model_cast = (BrainSceneObjectModel)list[i];
-                            // Both arguments add the same translation, so the running max is also
-                            // shifted by each model. Changing this alters the resulting bounds.
-                            max.X = Math.Max(model_cast.GeometryBody.AABB.Maximum.X + model_cast.WorldMatrix.Translation.X, max.X + model_cast.WorldMatrix.Translation.X);
-                            max.Y = Math.Max(model_cast.GeometryBody.AABB.Maximum.Y + model_cast.WorldMatrix.Translation.Y, max.Y + model_cast.WorldMatrix.Translation.Y);
-                            max.Z = Math.Max(model_cast.GeometryBody.AABB.Maximum.Z + model_cast.WorldMatrix.Translation.Z, max.Z + model_cast.WorldMatrix.Translation.Z);
-                            min.X = Math.Min(model_cast.GeometryBody.AABB.Minimum.X + model_cast.WorldMatrix.Translation.X, min.X + model_cast.WorldMatrix.Translation.X);
-                            min.Y = Math.Min(model_cast.GeometryBody.AABB.Minimum.Y + model_cast.WorldMatrix.Translation.Y, min.Y + model_cast.WorldMatrix.Translation.Y);
-                            min.Z = Math.Min(model_cast.GeometryBody.AABB.Minimum.Z + model_cast.WorldMatrix.Translation.Z, min.Z + model_cast.WorldMatrix.Translation.Z);
+                            max.X = Math.Max(model_cast.GeometryBody.AABB.Maximum.X + model_cast.WorldMatrix.Translation.X, max.X);
+                            max.Y = Math.Max(model_cast.GeometryBody.AABB.Maximum.Y + model_cast.WorldMatrix.Translation.Y, max.Y);
+                            max.Z = Math.Max(model_cast.GeometryBody.AABB.Maximum.Z + model_cast.WorldMatrix.Translation.Z, max.Z);
+                            min.X = Math.Min(model_cast.GeometryBody.AABB.Minimum.X + model_cast.WorldMatrix.Translation.X, min.X);
+                            min.Y = Math.Min(model_cast.GeometryBody.AABB.Minimum.Y + model_cast.WorldMatrix.Translation.Y, min.Y);
+                            min.Z = Math.Min(model_cast.GeometryBody.AABB.Minimum.Z + model_cast.WorldMatrix.Translation.Z, min.Z);
                         }
                     }
                 }
@@ -199,6 +197,10 @@ namespace BrainEngine
                 {
                     m_QuadTree.CullPass1(ref frustum, CullPass.Scene);
                     m_QuadTree.CullPass2(ref frustum, CullPass.Scene);
+
+                    // Objects added after CalculateSceneParams are not in the quad tree: each is culled on its own.
+                    List<BrainSceneObject> dynamic = this.m_Groups[0].GetAllSceneObjects();
+                    for (int i = 0; i < dynamic.Count; i++) if (!dynamic[i].HelperCullTested) dynamic[i].Cull(ref frustum, CullPass.Scene);
                 }
                 else
                 {
@@ -221,7 +223,7 @@ namespace BrainEngine
             //Before removing any group, unload them all
             for (int i= 1; i < this.m_Groups.Count; i++)
             {
-				BrainGraphics.GraphicDevice.ContentPipeline.UnloadObject(this.m_Groups[i]);
+				this.m_Groups[i].Dispose();
             }
 
 			//Once all groups have been unloaded, remove all the scene groups.
@@ -446,6 +448,7 @@ namespace BrainEngine
                 for (int i = 0, c = list.Count; i < c; i++)
                 {
                     if (list[i].ObjectType == BrainSceneObjectType.PointLight) mLights.Add((BrainSceneObjectPointLight)list[i]);
+                    if (list[i].ObjectType == BrainSceneObjectType.ParticleEffect && ((BrainSceneObjectParticleEffect)list[i]).Light != null) mLights.Add(((BrainSceneObjectParticleEffect)list[i]).Light);
                 }
             }
             for (int i = 0; i < mLights.Count; i++)
@@ -540,7 +543,9 @@ namespace BrainEngine
                     {
                         int index = -1;
                         float distance = float.MaxValue;
-                        Vector3 pos = model_cast.WorldMatrix.Translation;
+                        // The model's place is the centre of its box: a map's models keep their
+                        // world matrix at the origin.
+                        Vector3 pos = (bb.Min + bb.Max) * 0.5f;
                         for (int i = 0; i < gl.Length; i++)
                         {
                             if (gl[i] != null)

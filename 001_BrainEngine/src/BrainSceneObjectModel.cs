@@ -562,12 +562,9 @@ namespace BrainEngine
             else
             {
                 Vector3 tCenter = Vector3.Transform(mBoundingSphere.Center, m_WorldMatrix);
-                // The radius is scaled by moving the centre along the (r, r, r) diagonal. With
-                // radius 1 and a uniform scale of 2 the offset becomes (2, 2, 2), so the radius
-                // comes out as about 3.46 rather than 2. The test sphere is therefore larger than
-                // the scaled sphere by a factor of sqrt(3).
+                // The radius is scaled by moving a point of the sphere, the centre plus (r, 0, 0).
                 Vector3 tMaxSize = Vector3.Transform(mBoundingSphere.Center + 
-                                                    new Vector3(mBoundingSphere.Radius, mBoundingSphere.Radius, mBoundingSphere.Radius),
+                                                    new Vector3(mBoundingSphere.Radius, 0, 0),
                                                     m_WorldMatrix);
 
                 float tScaledRadius = Vector3.Distance(tCenter, tMaxSize);
@@ -1019,9 +1016,8 @@ namespace BrainEngine
                                                                                     BufferUsage.WriteOnly, 
                                                                                     IndexElementSize.SixteenBits);
                     m_IndexBuffer.SetData(tVertexArray.Bytes);
-                    // Index data goes straight into the GPU buffer. The index array is cleared, so
-                    // anything that uses m_Indices has no data after a load.
-                    m_Indices = null;
+                    // The indices are kept beside the GPU buffer for picking (Intersects).
+                    m_Indices = tVertexArray.UShorts;
                 }
 
                 if (tTokenName == "TOKEN_VERTICES_GEOMETRY3D_BEGIN")

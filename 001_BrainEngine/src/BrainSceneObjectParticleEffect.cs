@@ -70,7 +70,7 @@ namespace BrainEngine
             BrainXmlReader reader = null;
             // Effects load through the content pipeline when one is set up. Otherwise the path is
             // read as a plain XML file.
-            if (GraphicDevice.ContentPipeline.Effects != null)
+            if (GraphicDevice.ContentPipeline != null && GraphicDevice.ContentPipeline.Effects != null)
             {
                 reader = new BrainXmlReader(GraphicDevice.ContentPipeline.Effects.Content.GetData(path));
             }
@@ -376,6 +376,7 @@ namespace BrainEngine
             {
                 // The light is kept one unit above the effect's origin.
                 m_Light.Position = m_WorldMatrix.Translation + new Vector3(0, 1, 0);
+                m_Light.Update(time);
             }
 
             if (arrived == m_Emitters.Count)

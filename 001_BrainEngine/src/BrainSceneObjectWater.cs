@@ -20,7 +20,7 @@ namespace BrainEngine
     public class BrainSceneObjectWater : BrainSceneObject
     {
         #region Fields
-        protected Matrix m_Matrix;
+        protected Matrix m_Matrix = Matrix.Identity;
 
         /// <summary>
         /// Geom Water
@@ -64,18 +64,34 @@ namespace BrainEngine
         public override void OnInsertToScene()
         {
             base.OnInsertToScene();
+
+            if (!m_IsOnRenderer)
+            {
+                GraphicDevice.Renderer.DataBuffers.Add(m_GeomWater);
+            }
+
+            m_IsOnRenderer = true;
         }
 
         public override void OnRemoveFromScene()
         {
             base.OnRemoveFromScene();
+
+            if (m_IsOnRenderer)
+            {
+                GraphicDevice.Renderer.DataBuffers.Remove(m_GeomWater);
+            }
+
+            m_IsOnRenderer = false;
         }
 
         /// <summary>
-        /// The water geometry takes this object's cull state each frame before it updates.
+        /// The water geometry takes this object's matrix and cull state each frame before it
+        /// updates.
         /// </summary>
         public override void Update(BrainTime time)
         {
+            m_GeomWater.WorldMatrix = m_Matrix;
             m_GeomWater.Culled = Culled;
             m_GeomWater.Update(time);
         }

@@ -35,9 +35,9 @@ namespace BrainEngine
         }
 
         /// <summary>
-        /// Textures, shaders and fonts share this buffer, creatures, models and maps share the
-        /// second, so a stream from GetData may be overwritten by the next load from the same
-        /// group.
+        /// Textures, shaders and fonts share this buffer, creatures and models the second, so a
+        /// stream from GetData may be overwritten by the next load from the same group. A map
+        /// gets its own, as reading it loads the models its groups link.
         /// </summary>
         private byte[] mLoadingBuffer = new byte[3242880];
         private byte[] mLoadingBuffer1 = new byte[3242880];
@@ -97,7 +97,12 @@ namespace BrainEngine
 
             if (assetName.StartsWith("content\\maps"))
             {
-                return mMaps.Content.GetData(assetName, mLoadingBuffer1);
+                return mMaps.Content.GetData(assetName);
+            }
+
+            if (assetName.StartsWith("content\\effects"))
+            {
+                return mEffects.Content.GetData(assetName, mLoadingBuffer1);
             }
 
 

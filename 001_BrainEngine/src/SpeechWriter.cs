@@ -45,6 +45,7 @@ namespace BrainEngine
             m_LastFullSentence = null;
             m_WritingSpeech = true;
             m_Font = font;
+            BrainInput.BrainInputDevice.Singleton.eventCharEntered += Keyboard_eventCharEntered;
         }
         private void Keyboard_eventCharEntered(char character)
         {
@@ -87,6 +88,7 @@ namespace BrainEngine
         {
             ShutBlinkCursor();
             m_LastFullSentence = m_SpeechWritten; m_WritingSpeech = false;
+            BrainInput.BrainInputDevice.Singleton.eventCharEntered -= Keyboard_eventCharEntered;
         }
         #endregion
 

@@ -3,6 +3,7 @@ using System.IO;
 using Masters;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content.Pipeline;
+using Microsoft.Xna.Framework.Input;
 
 namespace BrainEngine.Tests
 {
@@ -52,6 +53,9 @@ namespace BrainEngine.Tests
                 File.Copy(file, Root + "interface" + Path.DirectorySeparatorChar + Path.GetFileName(file));
             }
 
+            // Nothing held from an earlier test's input.
+            GamePad.SetState(PlayerIndex.One, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad()));
+            Keyboard.SetState(new KeyboardState());
             MastersApplication game = MastersApplication.Singleton = new MastersApplication(xbox360);
             GameData.SetRootDirectory(Root);
             Game.FrameInput = new FrameReader(frame);

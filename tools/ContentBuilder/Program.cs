@@ -18,14 +18,23 @@ namespace ContentBuilder
     {
         static readonly string[] Packs = { "Shaders", "Effects", "Textures", "Creatures", "Models", "Fonts", "Maps" };
 
-        // Parameters the engine looks up by name; every BrainEffectSemanticID name is added too.
-        static readonly string[] NamedParameters = {
-            "shadowMapTexture0", "shadowMapTexture1", "shadowMapTexture2", "WorldMin", "WorldMax", "SplitDistances",
-            "ShadowSceneViewProjection", "ShadowMatrixRT0", "ShadowMatrixRT1", "ShadowMatrixRT2", "ShadowMapSize",
-            "ShadowIntensity", "SceneAmbientLighting", "OmniLightRangeShared", "OmniLightPositionShared",
-            "OmniLightColorShared", "LightWorldViewProjection", "HeightFogColor", "FogParameters", "FogOfWarTexture",
-            "FarClipPlane", "CameraPosition", "BlurFactor", "BloomThreshold", "BloomSaturation", "BloomIntensity",
-            "BaseTexture", "BaseSaturation", "BaseIntensity", "BackBufferTexture0", "BackBufferTexture1" };
+        // Parameters of every shader that draws the scene's geometry: the frame constants
+        // (BrainRenderFrameConstants sets them on Default) and each geom's and material's own.
+        static readonly string[] Scene = {
+            "ViewProjectionMatrix", "ViewMatrix", "WorldMatrix", "GeomColor", "DiffuseTexture", "HeightFogColor",
+            "SceneAmbientLighting", "WorldMin", "WorldMax", "CameraPosition", "FogParameters", "FogOfWarTexture",
+            "OmniLightPositionShared", "OmniLightColorShared", "OmniLightRangeShared" };
+        static readonly string[] Lights = { "OmniLightPositionSingle", "OmniLightColorSingle", "OmniLightRangeSingle", "POLightIndexer" };
+        static readonly string[] Terrain = {
+            "TerrainDiffuseTexture0", "TerrainDiffuseTexture1", "TerrainDiffuseTexture2", "TerrainDiffuseTexture3", "TerrainDiffuseAlphaLayer" };
+        static readonly string[] TerrainNormals = { "TerrainNormalTexture0", "TerrainNormalTexture1", "TerrainNormalTexture2", "TerrainNormalTexture3" };
+        static readonly string[] Particles = {
+            "ViewProjectionMatrix", "WorldMatrix", "GeomColor", "DiffuseTexture", "ViewVectorUp", "ViewVectorRight",
+            "ScreenAlignedParticles", "Intensity", "UVScrolling" };
+        static readonly string[] ShadowReceivers = {
+            "WorldMatrix", "skinnedMatricesVS20", "DiffuseTexture", "SplitDistances", "ShadowMatrixRT0", "ShadowMatrixRT1",
+            "ShadowMatrixRT2", "shadowMapTexture0", "shadowMapTexture1", "shadowMapTexture2", "ShadowIntensity",
+            "ShadowMapSize", "ShadowSceneViewProjection", "FarClipPlane" };
 
         static void Main(string[] args)
         {
@@ -65,28 +74,61 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// One stand-in effect per loaded ShaderList name, each with the parameters the engine binds
-        /// (the Gaussian blur's sample arrays hold 15 elements) and its techniques, one pass each.
+        /// One stand-in effect per ShaderList name, with the parameters the engine binds on it (the
+        /// Gaussian blur's sample arrays hold 15 elements) and its techniques, one pass each.
         /// </summary>
         static void WriteShaders(string folder)
         {
-            List<KeyValuePair<string, int>> parameters = new List<KeyValuePair<string, int>>();
-            foreach (string name in Enum.GetNames(typeof(BrainEffectSemanticID)))
-            {
-                if (name != "Unknown" && name != "Count") parameters.Add(new KeyValuePair<string, int>(name, 0));
-            }
-            foreach (string name in NamedParameters) parameters.Add(new KeyValuePair<string, int>(name, 0));
-            parameters.Add(new KeyValuePair<string, int>("SampleWeights", 15));
-            parameters.Add(new KeyValuePair<string, int>("SampleOffsets", 15));
-            KeyValuePair<string, int>[] techniques = {
-                new KeyValuePair<string, int>("Default", 1),
-                new KeyValuePair<string, int>("RenderShadowMap", 1),
-                new KeyValuePair<string, int>("RenderShadowMapSkin", 1) };
             for (int i = 1; i < (int)ShaderList.Count; i++)
             {
+                List<KeyValuePair<string, int>> parameters = new List<KeyValuePair<string, int>>();
+                foreach (string name in Parameters((ShaderList)i))
+                {
+                    parameters.Add(new KeyValuePair<string, int>(name, name.StartsWith("Sample") ? 15 : 0));
+                }
+                List<KeyValuePair<string, int>> techniques = new List<KeyValuePair<string, int>>();
+                foreach (string name in i >= (int)ShaderList.ShadowMapsPSSM && i <= (int)ShaderList.ShadowMapsPSSMScene2SplitsSoft
+                    ? new string[] { "RenderShadowMap", "RenderShadowMapSkin" } : new string[] { "Default" })
+                {
+                    techniques.Add(new KeyValuePair<string, int>(name, 1));
+                }
                 Write(Path.Combine(folder, ((ShaderList)i).ToString() + ".xnb"), EffectWriter.ReaderName,
                     w => EffectWriter.Write(w, parameters, techniques));
             }
+        }
+
+        /// <summary>
+        /// The post-process, shadow and particle shaders' parameters; a geometry shader's name tells
+        /// what it adds to the scene's: a highlight or hue colour, skinning, point lights (_A, _AB and
+        /// Bloom shaders), terrain layers, normal and specular maps.
+        /// </summary>
+        static List<string> Parameters(ShaderList shader)
+        {
+            string name = shader.ToString();
+            switch (shader)
+            {
+                case ShaderList.ParticleEffectBloom: return new List<string>(Particles);
+                case ShaderList.HeatHazeEffect: return new List<string>(Particles) { "ParticleFrameBufferTexture" };
+                case ShaderList.ShadowMapsPSSM: return new List<string> { "LightWorldViewProjection", "WorldMatrix", "skinnedMatricesVS20" };
+                case ShaderList.ShadowMapsPSSMScene2Splits:
+                case ShaderList.ShadowMapsPSSMScene2SplitsSoft: return new List<string>(ShadowReceivers);
+                case ShaderList.GaussianBlur: return new List<string> { "SampleWeights", "SampleOffsets" };
+                case ShaderList.BloomExtract: return new List<string> { "BloomThreshold" };
+                case ShaderList.BloomCombine: return new List<string> { "BloomIntensity", "BaseIntensity", "BloomSaturation", "BaseSaturation", "BaseTexture" };
+                case ShaderList.MotionBlur: return new List<string> { "BlurFactor", "BackBufferTexture0", "BackBufferTexture1" };
+                case ShaderList.PPSkyBox:
+                case ShaderList.TwoD:
+                case ShaderList.Pixel2DFX: return new List<string>();
+            }
+            List<string> parameters = new List<string>(Scene);
+            if (name.Contains("Highlight")) parameters.Add("HighlightColorAlpha");
+            if (name.Contains("Hue")) parameters.Add("HueColor");
+            if (name.Contains("Skinned")) parameters.Add("skinnedMatricesVS20");
+            if (name.Contains("_A") || name.Contains("Bloom")) parameters.AddRange(Lights);
+            if (name.Contains("Terrain")) parameters.AddRange(Terrain);
+            if (name.Contains("Normal")) parameters.AddRange(name.Contains("Terrain") ? TerrainNormals : new string[] { "NormalTexture" });
+            if (name.Contains("Specular")) parameters.Add("SpecularTexture");
+            return parameters;
         }
 
         static void WriteTexture(string file, byte r, byte g, byte b)

@@ -12,7 +12,8 @@ namespace BrainEngine.BrainAnimation
     ///         matrix per frame
     ///   Int32 animation count, then for each animation:
     ///         Int32 SkinAnimationID slot (0 to 17), Int32 Framecount, Int32 Framerate, Single BlendOut,
-    ///         then joints count joints, each as Joint.Read reads it, parents before their children
+    ///         then joints count joints, each as Joint.Read reads it, parents before their children,
+    ///         each joint's Index its place in this list (its palette slot)
     /// Slots that no animation names stay null.
     /// </summary>
     public class Skin

@@ -326,7 +326,7 @@ namespace BrainEngine.BrainAnimation
                 can_transition = true;
                 //if the animation is playing continously already, 
                 //then ignore new calls
-                if (id == m_AnimationPlayingID)
+                if (id == m_AnimationPlayingID && m_Animators[(int)id].Looping && !m_Animators[(int)id].Paused)
                     return null;
             }
 

@@ -69,16 +69,17 @@ namespace BrainEngine.BrainEffects
 		/// </summary>
 		public void Update(BrainTime time)
 		{
-			// The loop works on a copy because Remove inside a loop over m_Decals would shift
-			// later entries and skip some of them.
+			// Decals are structs: they age in a copy of the list, and the list is refilled with
+			// those that live on.
 			Decal[] decals = m_Decals.ToArray();
+			m_Decals.Clear();
 			for (int i = 0; i < decals.Length; i++)
 			{
 				decals[i].Age += (float)time.ElapsedGameTime.TotalSeconds;
 				// The comparison is strict: a decal whose Age equals MaxAge stays for one more
-				// update. Every decal, including ones removed in this pass, has its Age advanced.
-				if (decals[i].Age > decals[i].MaxAge)
-					m_Decals.Remove(decals[i]);
+				// update.
+				if (decals[i].Age <= decals[i].MaxAge)
+					m_Decals.Add(decals[i]);
 			}
 		}
 

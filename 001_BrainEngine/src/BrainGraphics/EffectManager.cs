@@ -86,7 +86,7 @@ namespace BrainEngine.BrainGraphics
                         }
                     }
                 }
-                else if (GameData.FileExists(shadername + ".xnb"))
+                else if (GameData.FileExists((shadername + ".xnb").Replace('\\', System.IO.Path.DirectorySeparatorChar)))
                 {
                     m_Effects[i] = new BrainEffect(GraphicDevice.ContentPipeline.Load<Effect>(shadername), (ShaderList)i, shadername);
                 }
@@ -109,11 +109,14 @@ namespace BrainEngine.BrainGraphics
             return list.ToArray();
         }
 
+        /// <summary>
+        /// The shader GeomBillboard.AssignFrameShader takes, so billboards find their tree.
+        /// </summary>
         public BrainEffect[] GetAllBillboardEffectShaders()
         {
             List<BrainEffect> list = new List<BrainEffect>();
 
-            list.Add(m_Effects[(int)ShaderList.Default]);
+            list.Add(m_Effects[(int)ShaderList.Geometry3D_NoLights]);
 
             return list.ToArray();
         }

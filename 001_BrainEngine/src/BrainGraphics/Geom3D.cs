@@ -298,17 +298,24 @@ namespace BrainEngine.BrainGraphics
 
             corners[0] = new Vector3(0.0f, 0.0f, 0.0f);
             corners[1] = new Vector3(0.0f, 0.0f, -1.0f);
-            corners[1] = new Vector3(1.0f, 0.0f, -1.0f);
-            corners[1] = new Vector3(1.0f, 0.0f, 0.0f);
+            corners[2] = new Vector3(1.0f, 0.0f, -1.0f);
+            corners[3] = new Vector3(1.0f, 0.0f, 0.0f);
+            for (int i = 0; i < 4; i++)
+                corners[i + 4] = corners[i] + Vector3.Up;
 
             float width = 0.25f;
 
-            verts[0].Position = corners[0];
-            verts[1].Position = corners[0] + new Vector3(width, 0, 0);
-            verts[2].Position = corners[0];
-            verts[3].Position = corners[0] + new Vector3(0, width, 0);
-            verts[4].Position = corners[0];
-            verts[5].Position = corners[0] + new Vector3(0, 0, -width);
+            // Three lines from each corner of the unit box, along its edges toward the inside.
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 inward = (new Vector3(0.5f, 0.5f, -0.5f) - corners[i]) * 2 * width;
+                verts[i * 6 + 0].Position = corners[i];
+                verts[i * 6 + 1].Position = corners[i] + new Vector3(inward.X, 0, 0);
+                verts[i * 6 + 2].Position = corners[i];
+                verts[i * 6 + 3].Position = corners[i] + new Vector3(0, inward.Y, 0);
+                verts[i * 6 + 4].Position = corners[i];
+                verts[i * 6 + 5].Position = corners[i] + new Vector3(0, 0, inward.Z);
+            }
 
             c.m_Material = GraphicDevice.WhiteMaterial;
             c.DrawCallParams = new DrawCallParams(PrimitiveType.LineList, 24, verts);

@@ -366,8 +366,8 @@ namespace BrainEngine.BrainGraphics
             float step_x = width / (subdivision + 1);
             float step_z = height / (subdivision + 1);
 
-            float step_tex_x = 1.0f / subdivision_count_x;
-            float step_tex_y = 1.0f / subdivision_count_y;
+            float step_tex_x = 1.0f / (subdivision_count_x - 1);
+            float step_tex_y = 1.0f / (subdivision_count_y - 1);
 
             for (int x = 0; x < subdivision_count_y; x++)
             {
@@ -390,8 +390,27 @@ namespace BrainEngine.BrainGraphics
             else
                 geom.BrainMaterial = material;
 
+            // Two triangles per square, wound counter-clockwise seen from +Y as the rows run toward +Z.
+            int num_squares = subdivision + 1;
+            int[] indices = new int[num_squares * num_squares * 6];
+            int index = 0;
+            for (int x = 0; x < num_squares; x++)
+            {
+                for (int z = 0; z < num_squares; z++)
+                {
+                    int corner = x * subdivision_count_x + z;
+                    indices[index++] = corner;
+                    indices[index++] = corner + subdivision_count_x;
+                    indices[index++] = corner + subdivision_count_x + 1;
+                    indices[index++] = corner;
+                    indices[index++] = corner + subdivision_count_x + 1;
+                    indices[index++] = corner + 1;
+                }
+            }
+            geom.Indices = indices;
+
             geom.DrawCallParams = new DrawCallParams(Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList,
-                geom.Vertices.Length / 2, vertices);
+                0, num_squares * num_squares * 2, indices, vertices);
             geom.AssignFrameShader();
             return geom;
         }

@@ -45,8 +45,7 @@ namespace BrainEngine.BrainGraphics
             BrainEngine.BrainGraphics.VertexFormat.Geometry3D[] verts = (BrainEngine.BrainGraphics.VertexFormat.Geometry3D[])this.m_Vertices;
             int index = 0;
 
-            // Spacing comes from the width only, so the plane is square; height is stored but does
-            // not set vertex positions.
+            // Spacing along X comes from the width, along Z from the height.
             float x_pos = (m_Width / (dim - 1));
             float u_coord = 1.0f / (dim - 1);
             float v_coord = 1.0f / (dim - 1);
@@ -63,7 +62,7 @@ namespace BrainEngine.BrainGraphics
             {
                 for (int h = 0; h < dim; h++)
                 {
-                    verts[index].Position = new Vector3(h * x_pos, 0, v * (-x_pos));
+                    verts[index].Position = new Vector3(h * x_pos, 0, v * (-m_Length / (dim - 1)));
                     verts[index].Color = Color.White;
                     verts[index].Normal = new Vector3(0, 1, 0);
 
@@ -107,23 +106,25 @@ namespace BrainEngine.BrainGraphics
             {
                 for (int h = 0; h < m_Density; h++)
                 {
-                    // Two triangles per cell with a row stride of h_size (9).
+                    // Two triangles per cell with a row stride of h_size (9), counter-clockwise
+                    // seen from +Y as the rows run toward -Z.
                     indices[index2] = h + (v * h_size);
                     index2++;
-                    indices[index2] = h + h_size + (v * h_size);
-                    index2++;
                     indices[index2] = h + h_size + 1 + (v * h_size);
+                    index2++;
+                    indices[index2] = h + h_size + (v * h_size);
                     index2++;
 
                     indices[index2] = h + (v * h_size);
                     index2++;
-                    indices[index2] = h + h_size + 1 + (v * h_size);
-                    index2++;
                     indices[index2] = h + 1 + (v * h_size);
+                    index2++;
+                    indices[index2] = h + h_size + 1 + (v * h_size);
                     index2++;
                 }
             }
 
+            this.m_GeomInfo = new DrawCallParams(PrimitiveType.TriangleList, 0, m_GeomInfo.PrimCount, indices, verts);
             this.m_LightingMaterial.Lit = false;
             this.BrainMaterial = material;
             this.AssignFrameShader();

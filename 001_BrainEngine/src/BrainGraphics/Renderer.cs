@@ -107,7 +107,7 @@ namespace BrainEngine.BrainGraphics
         public Vector3 CameraTarget;
 
         /// <summary>
-        /// The object pools are filled to their capacity up front, so frames can draw from them
+        /// The object pools are filled anew to their capacity up front, so frames can draw from them
         /// without allocating.
         /// </summary>
         public Renderer()
@@ -117,6 +117,7 @@ namespace BrainEngine.BrainGraphics
             for (int i = 0; i < BrainRenderGeometryMaterialGroup.Pool.Length; i++)
             {
                 
+                BrainRenderGeometryMaterialGroup.Pool[i].Clear();
                 for (int j = 0; j < BrainRenderGeometryMaterialGroup.Pool[i].Capacity; j++)
                 {
                     BrainRenderGeometryMaterialGroup.Pool[i].Add(new BrainRenderGeometryMaterialGroup());
@@ -124,6 +125,7 @@ namespace BrainEngine.BrainGraphics
             }
             for (int i = 0; i < Brain2DRenderTree.Pool.Length; i++)
             {
+                Brain2DRenderTree.Pool[i].Clear();
                 for (int j = 0; j < Brain2DRenderTree.Pool[i].Capacity; j++)
                 {
                     // Brain2DRenderTree pools are filled with Brain2DRawRenderData objects;
@@ -133,6 +135,7 @@ namespace BrainEngine.BrainGraphics
             }
             for (int i = 0; i < BrainParticleRawRenderData.Pool.Length; i++)
             {
+                BrainParticleRawRenderData.Pool[i].Clear();
                 for (int j = 0; j < BrainParticleRawRenderData.Pool[i].Capacity; j++)
                 {
                     BrainParticleRawRenderData.Pool[i].Add(new BrainParticleRawRenderData());
@@ -161,6 +164,10 @@ namespace BrainEngine.BrainGraphics
                 EngineLightingType.LowDynamicRange)
             {
                 m_LDRLighting = new LDR.BloomComponent();  
+            }
+            if (BrainRoot.EngineSettings.MotionBlur == true)
+            {
+                m_MotionBlurScreenSpace = new MotionBlurScreenSpace();
             }
             m_FogOfWarTexture = new FogOfWarTexture();
             // GraphicDevice.Direct3DDevice must already exist before the renderer is constructed.

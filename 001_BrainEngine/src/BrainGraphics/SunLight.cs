@@ -70,7 +70,7 @@ namespace BrainEngine.BrainGraphics
             m_Minutes += frame_time * m_Speed;
 
             // The clock resets to zero instead of wrapping, so any overshoot past 1440 is dropped.
-            if (m_Minutes > m_24HourMinutes)
+            if (m_Minutes >= m_24HourMinutes)
             {
                 m_Minutes = 0;
             }

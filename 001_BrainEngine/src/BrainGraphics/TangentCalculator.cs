@@ -81,8 +81,8 @@ namespace BrainEngine.BrainGraphics
             {
                 // Two bytes per 16 bit index; a 600 byte index buffer gives 300 indices.
                 amountOfIndices = IB.SizeInBytes / (16 / 8);
-                short[] IBArray = new short[amountOfIndices];
-                IB.GetData<short>(IBArray);
+                ushort[] IBArray = new ushort[amountOfIndices];
+                IB.GetData<ushort>(IBArray);
                 // The indices are read as a triangle list. 300 indices give 100 faces, and any one
                 // or two trailing indices are ignored.
                 int amountOfFaces = amountOfIndices / 3;

@@ -15,6 +15,12 @@ namespace BrainEngine.BrainInput
         {
             get { return mGamepads; }
         }
+        /// <summary>
+        /// Raised once for each key that goes down: letters (upper case with shift), digits, space
+        /// and backspace, as the character of its code.
+        /// </summary>
+        public event Action<char> eventCharEntered;
+        private KeyboardState mKeyboardState;
 
         /// <summary>
         /// The window handle is not used here; pads are created in PlayerIndex order so that array
@@ -128,6 +134,17 @@ namespace BrainEngine.BrainInput
             for (int i = 0; i < mGamepads.Length; i++)
             {
                 mGamepads[i].BeginUpdate();
+            }
+            KeyboardState old = mKeyboardState;
+            mKeyboardState = Keyboard.GetState();
+            bool shift = mKeyboardState.IsKeyDown(Keys.LeftShift) || mKeyboardState.IsKeyDown(Keys.RightShift);
+            foreach (Keys key in mKeyboardState.GetPressedKeys())
+            {
+                if (old.IsKeyDown(key) || eventCharEntered == null) continue;
+                if (key >= Keys.A && key <= Keys.Z)
+                    eventCharEntered((char)(shift ? (int)key : (int)key + 32));
+                else if (key == Keys.Space || key == Keys.Back || (key >= Keys.D0 && key <= Keys.D9))
+                    eventCharEntered((char)key);
             }
         }
         public void EndUpdate()

@@ -64,7 +64,6 @@ namespace BrainEngine.BrainParticleSpace
         private BrainEmitterParticleProperties mParticleProperties;
         private BrainEmitterProperties mProperties;
         private BrainParticleSpawner mSpawner;
-        private BrainEmitterState mState;
         private Matrix mWorldMatrix;
         private Vector2 mUVScrolling;
 
@@ -111,8 +110,6 @@ namespace BrainEngine.BrainParticleSpace
         public BrainEmitterProperties Properties { get { return mProperties; } set { mProperties = value; } }
 
         public BrainParticleSpawner Spawner { get { return mSpawner; } }
-
-        public BrainEmitterState State { get { return mState; } }
 
         public Vector2[] TexCoords { get { return m_TexCoords; } set { m_TexCoords = value; } }
 
@@ -368,6 +365,7 @@ namespace BrainEngine.BrainParticleSpace
         {
             mAge = 0f;
             mParticlesSpawned = 0;
+            mDelayTimer = mProperties.Delay;
 
             mState = BrainEmitterState.Playing;
             if (mActiveParticles.Count > 0)
@@ -937,34 +935,16 @@ namespace BrainEngine.BrainParticleSpace
         }
 
         /// <summary>
-        /// The geometry path. The live particles' vertices are written by the particle fill below
-        /// into the free part of the shared particle buffer, past what this frame's particle lists
-        /// use (only particle buffer 0 exists), and copied from there into this emitter's own
-        /// vertex array, which its draw call draws from memory.
+        /// The geometry path; emitters are drawn through the particle lists instead.
         /// </summary>
         internal override void FillRenderBuffer(BrainRenderGeometryItem c, int buffer_index)
         {
-            BrainParticleRawRenderData data = new BrainParticleRawRenderData();
-            int particle_counter = BrainParticleDataTree.ParticleCountUsed[0];
-            FillRenderBuffer(data, 0, ref particle_counter);
-
-            // Room for one particle at least, so the draw call never holds an empty array.
-            if (m_Vertices == null || m_Vertices.Length < data.VertexCount)
-                m_Vertices = new BrainGraphics.VertexFormat.BrainParticleVertex[Math.Max(6, data.VertexCount)];
-            Array.Copy(BrainParticleDataTree.TemporaryParticleVertexBuffer0, data.VertexBufferIndex, m_Vertices, 0, data.VertexCount);
-
-            m_GeomInfo = new DrawCallParams(PrimitiveType.TriangleList, data.TriangleCount, m_Vertices);
-            m_GeomInfo.VertexType = DrawCallParams.DrawCallVertexType.Particle;
-
-            c.WorldMatrix = data.WorldMatrix;
+            c.WorldMatrix = mWorldMatrix;
             c.Color = m_GeomColor;
             c.DrawCall = m_GeomInfo;
-            c.VertexBuffer = null;
-            c.IndexBuffer = null;
+            c.VertexBuffer = m_VertexBuffer;
+            c.IndexBuffer = m_IndexBuffer;
             c.ReceiveShadow = m_ReceiveShadow;
-            c.HighlightColorAlpha = HighlightColorAlpha;
-            c.HueColor = HueColor;
-            c.ImprovedAlphaBlending = m_ImprovedAlphaBlending;
             c.AABB = mAABB;
             c.SkinMatricesUsed = 0;
             mRequiresFilling = false;
@@ -972,10 +952,9 @@ namespace BrainEngine.BrainParticleSpace
 
         public override void Render()
         {
-            // As in the particle lists, zero triangles would be an empty draw call.
-            if (m_GeomInfo.PrimCount > 0)
-                m_GeomInfo.Draw();
+            m_GeomInfo.Draw();
         }
+
         /// <summary>
         /// Writes six vertices per visible particle, making two triangles each, starting at
         /// particle_counter * 6 in the shared buffer, and advances particle_counter by the number

@@ -236,12 +236,7 @@ namespace GameEngine
 
                 this.DeviceManager.PreferredBackBufferHeight = BrainRoot.EngineSettings.ResolutionHeight;
                 this.DeviceManager.PreferredBackBufferWidth = BrainRoot.EngineSettings.ResolutionWidth;
-                // Multisampling is turned on but never turned off here when the setting goes back
-                // to None.
-                if (BrainRoot.EngineSettings.MultiSampleType != MultiSampleType.None)
-                {
-                    this.DeviceManager.PreferMultiSampling = true;
-                }
+                this.DeviceManager.PreferMultiSampling = BrainRoot.EngineSettings.MultiSampleType != MultiSampleType.None;
 
                 // Switching to HDR drops the bloom component completely.
                 if (BrainGraphics.GraphicDevice.Renderer.LDRLighting != null && BrainRoot.EngineSettings.EngineLightingType == EngineLightingType.HighDynamicRange)

@@ -37,7 +37,7 @@ namespace BrainEngine.Interface
 			m_FontTexture = InterfaceDevice.LoadTexture( font_bitmap );
 			// The data file must hold 256 little-endian Int16 widths, one per code from 0 to 255;
 			// a shorter file throws at the read.
-			FileStream file = new FileStream( font_data, FileMode.Open, FileAccess.Read );
+			FileStream file = new FileStream( font_data.Replace('\\', Path.DirectorySeparatorChar), FileMode.Open, FileAccess.Read );
 			BinaryReader reader = new BinaryReader( file );
 			for ( int ascii = 0; ascii < 256; ++ascii )
 			{

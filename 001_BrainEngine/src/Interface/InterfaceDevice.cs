@@ -135,9 +135,43 @@ namespace BrainEngine.Interface
             get { return m_FocusedControl; }
             set { m_FocusedControl = value; }
         }
+        /// <summary>
+        /// Reads the mouse once a frame: its position in virtual units and the button edges since
+        /// the last frame go to every input control of the shown forms, and the topmost of them
+        /// under the mouse gets the mouse events; a left click focuses it.
+        /// </summary>
         static void BeginInputUpdate()
         {
+            MouseState mouse = Mouse.GetState();
+            Vector2 position = ConvertScreenToVirtual(mouse.X, mouse.Y);
+            MouseEventArgs e = new MouseEventArgs(position.X, position.Y,
+                mouse.LeftButton == ButtonState.Released && m_LastMouse.LeftButton == ButtonState.Pressed,
+                mouse.RightButton == ButtonState.Released && m_LastMouse.RightButton == ButtonState.Pressed);
+            e.LeftButtonDown = mouse.LeftButton == ButtonState.Pressed && m_LastMouse.LeftButton == ButtonState.Released;
+            e.LeftButtonUp = e.LeftClick;
+            e.ScollWheel = mouse.ScrollWheelValue - m_LastMouse.ScrollWheelValue;
+            bool moved = mouse.X != m_LastMouse.X || mouse.Y != m_LastMouse.Y;
+            m_LastMouse = mouse;
 
+            Control over = null;
+            InputEvent(Forms, e, ref over);
+            if (over != m_MouseOverControl)
+            {
+                if (m_MouseOverControl != null) m_MouseOverControl.Trigger_MouseLeave(null, e);
+                if (over != null) over.Trigger_MouseEnter(null, e);
+                m_MouseOverControl = over;
+            }
+            if (over == null)
+                return;
+            if (moved) over.Trigger_MouseMove(null, e);
+            if (e.LeftButtonDown) over.Trigger_MouseDown(null, e);
+            if (e.LeftButtonUp)
+            {
+                over.Trigger_MouseUp(null, e);
+                over.Trigger_MouseClick(null, e);
+                ControlFocus(over);
+            }
+            if (e.ScollWheel != 0) over.Trigger_MouseWheel(null, e);
         }
         public static bool PreventFocusChange = false;
         public static ComboBox ComboBoxOpen;
@@ -177,7 +211,6 @@ namespace BrainEngine.Interface
             }
         }
 
-        static bool m_WidescreenMode = false;
         static Matrix m_ScaleMatrix;
         static float m_OffsetX = 0;
         static float m_OffsetY = 0;
@@ -188,8 +221,8 @@ namespace BrainEngine.Interface
         }
         public static bool WidescreenMode
         {
-            get { return m_WidescreenMode; }
-            set { m_WidescreenMode = value; }
+            get { return BrainRoot.IsWidescreen; }
+            set { BrainRoot.IsWidescreen = value; }
         }
         /// <summary>
         /// In widescreen mode the width comes from height * 4:3; on a 1920x1080 buffer that gives
@@ -200,7 +233,7 @@ namespace BrainEngine.Interface
             float virtualWidth = GraphicDevice.PresentParameters.BackBufferWidth;
             float virtualHeight = GraphicDevice.PresentParameters.BackBufferHeight;
 
-            if (m_WidescreenMode)
+            if (WidescreenMode)
             {
                 var aspectRatio = 16f / 12f;
                 virtualWidth = virtualHeight * aspectRatio;
@@ -221,6 +254,7 @@ namespace BrainEngine.Interface
 
             if (Forms != null)
             {
+                BeginInputUpdate();
                 for (int i = 0; i < Forms.Count; i++)
                     Forms[i].Update(time);
             }
@@ -274,6 +308,7 @@ namespace BrainEngine.Interface
             Brain2DRawRenderData data = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
             data.FX = ControlEffectID.NoEffect;
+            data.SpriteFX = SpriteEffects.None;
             data.Type = Brain2DType.Quad;
             data.Color = top_left_color;
             data.Texture = texture;
@@ -304,6 +339,7 @@ namespace BrainEngine.Interface
             Brain2DRawRenderData data = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
             data.FX = ControlEffectID.Grayscale;
+            data.SpriteFX = SpriteEffects.None;
             data.Type = Brain2DType.Quad;
             data.Color = top_left_color;
             data.Texture = texture;
@@ -371,6 +407,7 @@ namespace BrainEngine.Interface
             Brain2DRawRenderData rect = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
             rect.FX = ControlEffectID.NoEffect;
+            rect.SpriteFX = SpriteEffects.None;
             rect.Type = Brain2DType.Quad;
             rect.Color = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, (byte)alpha);
             rect.Texture = texture;
@@ -395,6 +432,7 @@ namespace BrainEngine.Interface
             Brain2DRawRenderData rect = Brain2DRenderTree.GetNewPoolItem(mRenderTree);
 
             rect.FX = ControlEffectID.NoEffect;
+            rect.SpriteFX = SpriteEffects.None;
             rect.Type = Brain2DType.Quad;
             rect.Color = top_left_color;
             rect.Texture = GraphicDevice.WhiteTexture;
@@ -467,7 +505,27 @@ namespace BrainEngine.Interface
         }
         #endregion Render functions
         #region InputEvent
-
+        static MouseState m_LastMouse;
+        static Control m_MouseOverControl;
+        /// <summary>
+        /// Hands the frame's mouse to the shown, enabled input controls of these forms and their
+        /// child forms, in drawing order, so the last one hit is the topmost.
+        /// </summary>
+        static void InputEvent(List<Form> forms, MouseEventArgs e, ref Control over)
+        {
+            for (int i = 0; i < forms.Count; i++)
+            {
+                if (!forms[i].CalledShow || !forms[i].Enabled) continue;
+                for (int c = 0; c < forms[i].Controls.Count; c++)
+                {
+                    Control control = forms[i].Controls[c];
+                    if (!control.UsesInput || control.Disabled || control.StateVisible != ControlStateVisible.Shown) continue;
+                    control.UpdateInput(e);
+                    if (control.IsMouseInsideControl(new Vector2(e.X, e.Y))) over = control;
+                }
+                InputEvent(forms[i].Containers, e, ref over);
+            }
+        }
         #endregion
     }
 }

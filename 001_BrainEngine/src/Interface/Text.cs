@@ -260,21 +260,19 @@ namespace BrainEngine.Interface
                     mFormatTextWordHelper.Append(text.Chars[i]);
                     word_size = GetTextLength(null, mFormatTextWordHelper, text.ScaleFactor, font).X;
 
+                    // A word that would overflow the line starts the next one.
+                    if (maxwidth.HasValue && size > 0 && size + word_size >= maxwidth.Value)
+                    {
+                        mFormatTextBuilderHelper.Append("\n");
+                        size = 0;
+                    }
+                    size = text.Chars[i] == '\n' ? 0 : size + word_size;
+
                     for (int j = 0; j < mFormatTextWordHelper.Length; j++)
                     {
                         mFormatTextBuilderHelper.Append(mFormatTextWordHelper[j]);
                     }
                     mFormatTextWordHelper.Remove(0, mFormatTextWordHelper.Length);
-
-                    if (text.Chars[i] == '\n' || (maxwidth.HasValue && size + word_size >= maxwidth.Value))
-                    {
-                        if (text.Chars[i] != '\n')
-                            mFormatTextBuilderHelper.Append("\n");
-
-                        size = word_size;
-                    }
-                    else
-                        size += word_size;
                 }
                 else
                 {
@@ -282,6 +280,8 @@ namespace BrainEngine.Interface
                 }
             }
 
+            if (maxwidth.HasValue && size > 0 && mFormatTextWordHelper.Length > 0 && size + GetTextLength(null, mFormatTextWordHelper, text.ScaleFactor, font).X >= maxwidth.Value)
+                mFormatTextBuilderHelper.Append("\n");
             for (int j = 0; j < mFormatTextWordHelper.Length; j++)
             {
                 mFormatTextBuilderHelper.Append(mFormatTextWordHelper[j]);
@@ -412,7 +412,7 @@ namespace BrainEngine.Interface
                     case TextVerticalAlignment.Center:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Y - sizetext.Y / 2);
+                            y = (int)(r.Y - sizetext.Y / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
                             break;
                         }
                     case TextVerticalAlignment.Bottom:
@@ -484,7 +484,7 @@ namespace BrainEngine.Interface
                     case TextVerticalAlignment.Center:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Y - sizetext.Y / 2);
+                            y = (int)(r.Y - sizetext.Y / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
                             break;
                         }
                     case TextVerticalAlignment.Bottom:

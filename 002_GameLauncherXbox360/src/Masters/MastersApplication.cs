@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using BrainEngine;
+using BrainEngine.BrainAnimation;
 using BrainEngine.BrainGraphics;
 using BrainEngine.BrainInput;
 using BrainEngine.Interface;
@@ -57,6 +58,17 @@ namespace Masters
             m_Scene = GraphicDevice.ContentPipeline.Load<BrainScene>("Content\\Maps\\start");
             m_Scene.CalculateSceneParams();
             m_Scene.Show();
+            // Skinned models loop their first clip; the others have no animator and ignore it.
+            foreach (BrainSceneGroup group in m_Scene.Groups)
+            {
+                foreach (BrainSceneObject sceneObject in group.GetAllSceneObjects())
+                {
+                    if (sceneObject is BrainSceneObjectModel)
+                    {
+                        ((BrainSceneObjectModel)sceneObject).PlayAnimationLoop((SkinAnimationID)0);
+                    }
+                }
+            }
 
             if (ThreadArchitecture == ApplicationThreadArchitecture.Multithreaded)
             {

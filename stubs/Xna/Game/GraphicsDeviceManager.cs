@@ -86,6 +86,8 @@ namespace Microsoft.Xna.Framework
             presentationParameters.BackBufferFormat = mPreferredBackBufferFormat;
             presentationParameters.BackBufferCount = 1;
             presentationParameters.IsFullScreen = mIsFullScreen;
+            // As on the Xbox 360, multisampling when preferred is the best the adapter has: four samples.
+            presentationParameters.MultiSampleType = mPreferMultiSampling ? MultiSampleType.FourSamples : MultiSampleType.None;
             presentationParameters.EnableAutoDepthStencil = true;
             presentationParameters.AutoDepthStencilFormat = DepthFormat.Depth24Stencil8;
             presentationParameters.PresentationInterval = PresentInterval.Default;

@@ -6,7 +6,7 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public enum SpriteBlendMode { None, AlphaBlend }
     public enum SpriteSortMode { Deferred, Immediate }
-    [Flags] public enum SpriteEffects { None = 0 }
+    [Flags] public enum SpriteEffects { None = 0, FlipHorizontally = 1 }
     public enum SaveStateMode { None }
 
     public enum Blend
@@ -24,7 +24,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum SurfaceFormat { Unknown = -1, Color = 1, Single = 22, Vector2 = 23, Vector4 = 24, HalfSingle = 25 }
     public enum DepthFormat { Depth24Stencil8 = 4 }
-    public enum MultiSampleType { None = 0 }
+    public enum MultiSampleType { None = 0, FourSamples = 4 }
     [Flags] public enum TextureUsage { None = 0 }
     [Flags] public enum BufferUsage { None = 0, WriteOnly = 8 }
     public enum IndexElementSize { SixteenBits, ThirtyTwoBits }

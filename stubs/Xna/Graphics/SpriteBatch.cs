@@ -10,6 +10,9 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         bool m_InBegin;
 
+        // Stand-in only: told of each string drawn and where, so a test can see the layout.
+        public static Action<string, Vector2> StringDrawn;
+
         public SpriteBatch(GraphicsDevice graphicsDevice)
             : base(graphicsDevice)
         {
@@ -58,12 +61,14 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
             AddText(spriteFont, text);
+            if (StringDrawn != null) StringDrawn(text, position);
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color,
             float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
             AddText(spriteFont, text == null ? null : text.ToString());
+            if (StringDrawn != null) StringDrawn(text.ToString(), position);
         }
 
         void CheckDraw(Texture2D texture)

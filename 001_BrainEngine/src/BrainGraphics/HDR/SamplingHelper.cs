@@ -55,8 +55,8 @@ namespace BrainEngine.BrainGraphics.HDR
             {
                 for (int y = 0; y < 3; y++)
                 {
-                    sampleOffsets[idx].X = (x - 1.5f) * tu;
-                    sampleOffsets[idx].Y = (y - 1.5f) * tv;
+                    sampleOffsets[idx].X = (x - 1.0f) * tu;
+                    sampleOffsets[idx].Y = (y - 1.0f) * tv;
 
                     idx++;
                 }

@@ -58,7 +58,7 @@ namespace BrainEngine.Interface.Controls
 
             if (e.LeftButtonDown)
             {
-                if (IsMouseInsideControl())
+                if (IsMouseInsideControl(new Vector2(e.X, e.Y)))
                 {
                      // Dragging starts only when the press lands on the knob and lasts until the
                      // button is released, even if the mouse leaves it.
