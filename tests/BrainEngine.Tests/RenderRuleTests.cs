@@ -91,7 +91,7 @@ namespace BrainEngine.Tests
                 "DiffuseTexture", "ParticleFrameBufferTexture", "Light0", "worldmatrix" };
             List<KeyValuePair<string, int>> parameters = new List<KeyValuePair<string, int>>();
             foreach (string name in names) parameters.Add(new KeyValuePair<string, int>(name, 0));
-            using (GameRun run = RenderTests.NewRun())
+            using (GameRun run = new GameRun())
             {
                 run.Add(@"Content\Shaders\SimpleTexturedQuad", EffectWriter.ReaderName,
                     w => EffectWriter.Write(w, parameters, new KeyValuePair<string, int>[] { new KeyValuePair<string, int>("Default", 1) }));

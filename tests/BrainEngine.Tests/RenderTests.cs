@@ -43,18 +43,12 @@ namespace BrainEngine.Tests
         /// <summary>
         /// A GameRun whose first frame starts with no button held, whatever input the last run left.
         /// </summary>
-        internal static GameRun NewRun()
-        {
-            GamePad.SetState(PlayerIndex.One, new GamePadState());
-            return new GameRun();
-        }
-
         /// <summary>
         /// Runs the game over the map for two frames; the engine's state stays for the test to look at.
         /// </summary>
         static GameRun PlayMap(bool xbox360 = true)
         {
-            GameRun run = NewRun();
+            GameRun run = new GameRun();
             run.Add(@"Content\Maps\start", "BrainEngine.ContentReaders.SceneReader", Map);
             run.Play(frame => frame < 2 ? "" : null, xbox360);
             return run;
@@ -66,7 +60,7 @@ namespace BrainEngine.Tests
         /// </summary>
         internal static GameRun Started(bool xbox360 = false)
         {
-            GameRun run = NewRun();
+            GameRun run = new GameRun();
             run.Play(frame => null, xbox360);
             return run;
         }
@@ -178,7 +172,7 @@ namespace BrainEngine.Tests
             uint[] data = new uint[FogOfWarTexture.Size * FogOfWarTexture.Size];
             uint[] uploaded = new uint[data.Length];
             data[5] = 0xFFFFFFFF;
-            using (GameRun run = NewRun())
+            using (GameRun run = new GameRun())
             {
                 run.Play(frame =>
                 {
@@ -211,7 +205,7 @@ namespace BrainEngine.Tests
         [Fact]
         public void DeviceChangesApplyAtEndDraw()
         {
-            using (GameRun run = NewRun())
+            using (GameRun run = new GameRun())
             {
                 run.Play(frame =>
                 {

@@ -25,7 +25,6 @@ namespace Microsoft.Xna.Framework
         bool mIsFixedTimeStep = true;
         TimeSpan mTargetElapsedTime = TimeSpan.FromTicks(166667);
         TimeSpan mInactiveSleepTime = TimeSpan.FromMilliseconds(20);
-        bool mIsMouseVisible;
         volatile bool mExitRequested;
         bool mInitialized;
         bool mContentLoaded;
@@ -44,7 +43,6 @@ namespace Microsoft.Xna.Framework
         public GameComponentCollection Components { get { return mComponents; } }
         public GameServiceContainer Services { get { return mServices; } }
         public GameWindow Window { get { return mWindow; } }
-        public bool IsActive { get { return true; } }
 
         public ContentManager Content
         {
@@ -72,22 +70,10 @@ namespace Microsoft.Xna.Framework
             set { mIsFixedTimeStep = value; }
         }
 
-        public TimeSpan TargetElapsedTime
-        {
-            get { return mTargetElapsedTime; }
-            set { mTargetElapsedTime = value; }
-        }
-
         public TimeSpan InactiveSleepTime
         {
             get { return mInactiveSleepTime; }
             set { mInactiveSleepTime = value; }
-        }
-
-        public bool IsMouseVisible
-        {
-            get { return mIsMouseVisible; }
-            set { mIsMouseVisible = value; }
         }
 
         public void Run()
@@ -108,7 +94,7 @@ namespace Microsoft.Xna.Framework
         }
 
         // One frame: Update, then BeginDraw / Draw / EndDraw. Game time follows real time unless
-        // IsFixedTimeStep, where it advances by TargetElapsedTime each frame.
+        // IsFixedTimeStep, where it advances by the target elapsed time (60 frames a second) each frame.
         public void Tick()
         {
             if (mClock == null)

@@ -17,12 +17,9 @@ namespace Microsoft.Xna.Framework
 
     public class GameComponent : IGameComponent, IUpdateable, IDisposable
     {
-        Game mGame;
         bool mEnabled = true;
 
-        public GameComponent(Game game) { mGame = game; }
-
-        public Game Game { get { return mGame; } }
+        public GameComponent(Game game) { }
 
         public bool Enabled
         {

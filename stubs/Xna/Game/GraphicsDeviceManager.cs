@@ -21,10 +21,8 @@ namespace Microsoft.Xna.Framework
         GraphicsDevice mGraphicsDevice;
         int mPreferredBackBufferWidth = DefaultBackBufferWidth;
         int mPreferredBackBufferHeight = DefaultBackBufferHeight;
-        SurfaceFormat mPreferredBackBufferFormat = SurfaceFormat.Color;
         bool mPreferMultiSampling;
         bool mIsFullScreen;
-        bool mSynchronizeWithVerticalRetrace = true;
 
         public event EventHandler DeviceCreated;
         public event EventHandler DeviceDisposing;
@@ -54,12 +52,6 @@ namespace Microsoft.Xna.Framework
             set { mPreferredBackBufferHeight = value; }
         }
 
-        public SurfaceFormat PreferredBackBufferFormat
-        {
-            get { return mPreferredBackBufferFormat; }
-            set { mPreferredBackBufferFormat = value; }
-        }
-
         public bool PreferMultiSampling
         {
             get { return mPreferMultiSampling; }
@@ -72,18 +64,12 @@ namespace Microsoft.Xna.Framework
             set { mIsFullScreen = value; }
         }
 
-        public bool SynchronizeWithVerticalRetrace
-        {
-            get { return mSynchronizeWithVerticalRetrace; }
-            set { mSynchronizeWithVerticalRetrace = value; }
-        }
-
         PresentationParameters CreatePresentationParameters()
         {
             PresentationParameters presentationParameters = new PresentationParameters();
             presentationParameters.BackBufferWidth = mPreferredBackBufferWidth;
             presentationParameters.BackBufferHeight = mPreferredBackBufferHeight;
-            presentationParameters.BackBufferFormat = mPreferredBackBufferFormat;
+            presentationParameters.BackBufferFormat = SurfaceFormat.Color;
             presentationParameters.BackBufferCount = 1;
             presentationParameters.IsFullScreen = mIsFullScreen;
             // As on the Xbox 360, multisampling when preferred is the best the adapter has: four samples.
@@ -98,7 +84,6 @@ namespace Microsoft.Xna.Framework
         public void CreateDevice()
         {
             mGraphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, DeviceType.Hardware, mGame.Window.Handle, CreatePresentationParameters());
-            mGame.Window.SetClientSize(mPreferredBackBufferWidth, mPreferredBackBufferHeight);
             if (DeviceCreated != null)
                 DeviceCreated(this, EventArgs.Empty);
         }
@@ -113,15 +98,8 @@ namespace Microsoft.Xna.Framework
             if (DeviceResetting != null)
                 DeviceResetting(this, EventArgs.Empty);
             mGraphicsDevice.Reset(CreatePresentationParameters());
-            mGame.Window.SetClientSize(mPreferredBackBufferWidth, mPreferredBackBufferHeight);
             if (DeviceReset != null)
                 DeviceReset(this, EventArgs.Empty);
-        }
-
-        public void ToggleFullScreen()
-        {
-            IsFullScreen = !IsFullScreen;
-            ApplyChanges();
         }
 
         public bool BeginDraw()

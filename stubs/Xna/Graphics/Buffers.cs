@@ -39,19 +39,16 @@ namespace Microsoft.Xna.Framework.Graphics
     public class IndexBuffer : GraphicsResource
     {
         readonly byte[] m_Data;
-        readonly BufferUsage m_BufferUsage;
         readonly IndexElementSize m_IndexElementSize;
 
         public IndexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage, IndexElementSize elementSize)
             : base(graphicsDevice)
         {
             m_Data = new byte[sizeInBytes];
-            m_BufferUsage = usage;
             m_IndexElementSize = elementSize;
         }
 
         public int SizeInBytes { get { return m_Data.Length; } }
-        public BufferUsage BufferUsage { get { return m_BufferUsage; } }
         public IndexElementSize IndexElementSize { get { return m_IndexElementSize; } }
 
         public void SetData<T>(T[] data) where T : struct

@@ -1,5 +1,5 @@
 // Stand-in for XNA Game Studio 3.1: content (the built-in readers of Texture2D, Texture3D, Effect and SpriteFont).
-// Each reads the stand-in layout stated above it; ContentWriters.cs writes the same layouts.
+// Each reads the stand-in layout stated above it; ContentWriters.cs writes the same layouts (but Texture3D's).
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;

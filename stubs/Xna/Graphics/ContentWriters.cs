@@ -1,5 +1,5 @@
-// Stand-in for XNA Game Studio 3.1: content pipeline (writers of the Texture2D, Texture3D, Effect and
-// SpriteFont bodies, in the stand-in layouts their readers state in ContentReaders.cs).
+// Stand-in for XNA Game Studio 3.1: content pipeline (writers of the Texture2D, Effect and SpriteFont
+// bodies, in the stand-in layouts their readers state in ContentReaders.cs).
 // Use with ContentWriter.WriteXnb / WriteObject, naming the reader by the ReaderName constant.
 using System;
 using System.Collections.Generic;
@@ -17,23 +17,6 @@ namespace Microsoft.Xna.Framework.Content.Pipeline
             output.Write((int)format);
             output.Write(width);
             output.Write(height);
-            output.Write(1);
-            output.Write(data.Length);
-            output.Write(data);
-        }
-    }
-
-    public static class Texture3DWriter
-    {
-        public const string ReaderName = "Microsoft.Xna.Framework.Content.Texture3DReader";
-
-        /// <summary>One level: data is width * height * depth texels of the format (4 bytes R, G, B, A for Color).</summary>
-        public static void Write(ContentWriter output, SurfaceFormat format, int width, int height, int depth, byte[] data)
-        {
-            output.Write((int)format);
-            output.Write(width);
-            output.Write(height);
-            output.Write(depth);
             output.Write(1);
             output.Write(data.Length);
             output.Write(data);

@@ -58,31 +58,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void CommitChanges()
         {
         }
-
-        /// <summary>A new effect with the same parameters (and their values) and techniques.</summary>
-        public Effect Clone(GraphicsDevice device)
-        {
-            string[] names = new string[m_Parameters.Count];
-            int[] elements = new int[m_Parameters.Count];
-            for (int i = 0; i < names.Length; i++)
-            {
-                names[i] = m_Parameters[i].Name;
-                elements[i] = m_Parameters[i].Elements.Count;
-            }
-            string[] techniqueNames = new string[m_Techniques.Count];
-            int[] passCounts = new int[m_Techniques.Count];
-            for (int i = 0; i < techniqueNames.Length; i++)
-            {
-                techniqueNames[i] = m_Techniques[i].Name;
-                passCounts[i] = m_Techniques[i].Passes.Count;
-            }
-            Effect clone = new Effect(device, names, elements, techniqueNames, passCounts);
-            for (int i = 0; i < names.Length; i++)
-                m_Parameters[i].CopyValueTo(clone.m_Parameters[i]);
-            if (m_CurrentTechnique != null)
-                clone.m_CurrentTechnique = clone.m_Techniques[m_Techniques.IndexOf(m_CurrentTechnique)];
-            return clone;
-        }
     }
 
     public sealed class EffectPool
@@ -131,18 +106,10 @@ namespace Microsoft.Xna.Framework.Graphics
             m_Techniques = techniques;
         }
 
-        public int Count { get { return m_Techniques.Count; } }
-        public EffectTechnique this[int index] { get { return m_Techniques[index]; } }
-
         /// <summary>Null when the effect has no technique of that name.</summary>
         public EffectTechnique this[string name]
         {
             get { return m_Techniques.Find(t => t.Name == name); }
-        }
-
-        internal int IndexOf(EffectTechnique technique)
-        {
-            return m_Techniques.IndexOf(technique);
         }
     }
 

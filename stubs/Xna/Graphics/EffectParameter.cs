@@ -26,13 +26,6 @@ namespace Microsoft.Xna.Framework.Graphics
         /// <summary>The elements of an array parameter; empty for any other.</summary>
         public EffectParameterCollection Elements { get { return m_Elements; } }
 
-        internal void CopyValueTo(EffectParameter target)
-        {
-            target.m_Value = m_Value is Array ? ((Array)m_Value).Clone() : m_Value;
-            for (int i = 0; i < m_Elements.Count; i++)
-                m_Elements[i].CopyValueTo(target.m_Elements[i]);
-        }
-
         public void SetValue(bool value) { m_Value = value; }
         public void SetValue(int value) { m_Value = value; }
         public void SetValue(int[] value) { m_Value = value.Clone(); }
@@ -47,15 +40,9 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Matrix value) { m_Value = value; }
         public void SetValue(Texture value) { m_Value = value; }
 
-        public bool GetValueBoolean() { return (bool)m_Value; }
-        public int GetValueInt32() { return (int)m_Value; }
-        public int[] GetValueInt32Array(int count) { return GetArray<int>(count); }
         public float GetValueSingle() { return (float)m_Value; }
         public float[] GetValueSingleArray(int count) { return GetArray<float>(count); }
-        public Vector2 GetValueVector2() { return (Vector2)m_Value; }
         public Vector2[] GetValueVector2Array(int count) { return GetArray<Vector2>(count); }
-        public Vector3 GetValueVector3() { return (Vector3)m_Value; }
-        public Vector3[] GetValueVector3Array(int count) { return GetArray<Vector3>(count); }
         public Vector4 GetValueVector4() { return (Vector4)m_Value; }
         public Vector4[] GetValueVector4Array(int count) { return GetArray<Vector4>(count); }
         public Matrix GetValueMatrix() { return (Matrix)m_Value; }

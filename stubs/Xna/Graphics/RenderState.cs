@@ -63,20 +63,14 @@ namespace Microsoft.Xna.Framework.Graphics
     public sealed class VertexStream
     {
         internal VertexBuffer m_VertexBuffer;
-        internal int m_OffsetInBytes;
-        internal int m_VertexStride;
 
         public VertexBuffer VertexBuffer { get { return m_VertexBuffer; } }
-        public int OffsetInBytes { get { return m_OffsetInBytes; } }
-        public int VertexStride { get { return m_VertexStride; } }
 
         public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride)
         {
             if (offsetInBytes < 0 || vertexStride < 0)
                 throw new ArgumentException("offsetInBytes and vertexStride must not be negative.");
             m_VertexBuffer = vb;
-            m_OffsetInBytes = offsetInBytes;
-            m_VertexStride = vertexStride;
         }
     }
 

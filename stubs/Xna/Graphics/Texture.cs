@@ -74,18 +74,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class Texture3D : Texture
     {
-        readonly int m_Width, m_Height, m_Depth;
-
         public Texture3D(GraphicsDevice graphicsDevice, int width, int height, int depth, int numberLevels, TextureUsage usage, SurfaceFormat format)
             : base(graphicsDevice, numberLevels, format, width * height * depth)
         {
-            m_Width = width;
-            m_Height = height;
-            m_Depth = depth;
         }
-
-        public int Width { get { return m_Width; } }
-        public int Height { get { return m_Height; } }
-        public int Depth { get { return m_Depth; } }
     }
 }

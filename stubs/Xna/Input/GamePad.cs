@@ -74,7 +74,6 @@ namespace Microsoft.Xna.Framework.Input
         public ButtonState Y { get { return GamePad.Of(mButtons, Buttons.Y); } }
         public ButtonState Back { get { return GamePad.Of(mButtons, Buttons.Back); } }
         public ButtonState Start { get { return GamePad.Of(mButtons, Buttons.Start); } }
-        public ButtonState BigButton { get { return GamePad.Of(mButtons, Buttons.BigButton); } }
         public ButtonState LeftShoulder { get { return GamePad.Of(mButtons, Buttons.LeftShoulder); } }
         public ButtonState RightShoulder { get { return GamePad.Of(mButtons, Buttons.RightShoulder); } }
         public ButtonState LeftStick { get { return GamePad.Of(mButtons, Buttons.LeftStick); } }
@@ -169,11 +168,6 @@ namespace Microsoft.Xna.Framework.Input
             if (mThumbSticks.Right.Y < -0.5f) down |= Input.Buttons.RightThumbstickDown;
             if (mThumbSticks.Right.Y > 0.5f) down |= Input.Buttons.RightThumbstickUp;
             return button != 0 && (down & button) == button;
-        }
-
-        public bool IsButtonUp(Buttons button)
-        {
-            return !IsButtonDown(button);
         }
     }
 }

@@ -34,11 +34,6 @@ namespace Microsoft.Xna.Framework.Input
             return mPressedKeys != null && Array.IndexOf(mPressedKeys, key) >= 0;
         }
 
-        public bool IsKeyUp(Keys key)
-        {
-            return !IsKeyDown(key);
-        }
-
         public Keys[] GetPressedKeys()
         {
             return mPressedKeys == null ? new Keys[0] : (Keys[])mPressedKeys.Clone();

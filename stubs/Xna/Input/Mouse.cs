@@ -21,7 +21,7 @@ namespace Microsoft.Xna.Framework.Input
     public struct MouseState
     {
         int mX, mY, mScrollWheelValue;
-        ButtonState mLeftButton, mMiddleButton, mRightButton, mXButton1, mXButton2;
+        ButtonState mLeftButton, mRightButton;
 
         public MouseState(int x, int y, int scrollWheel, ButtonState leftButton, ButtonState middleButton, ButtonState rightButton, ButtonState xButton1, ButtonState xButton2)
         {
@@ -29,19 +29,13 @@ namespace Microsoft.Xna.Framework.Input
             mY = y;
             mScrollWheelValue = scrollWheel;
             mLeftButton = leftButton;
-            mMiddleButton = middleButton;
             mRightButton = rightButton;
-            mXButton1 = xButton1;
-            mXButton2 = xButton2;
         }
 
         public int X { get { return mX; } }
         public int Y { get { return mY; } }
         public int ScrollWheelValue { get { return mScrollWheelValue; } }
         public ButtonState LeftButton { get { return mLeftButton; } }
-        public ButtonState MiddleButton { get { return mMiddleButton; } }
         public ButtonState RightButton { get { return mRightButton; } }
-        public ButtonState XButton1 { get { return mXButton1; } }
-        public ButtonState XButton2 { get { return mXButton2; } }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for XNA Game Studio 3.1: math (BoundingBox).
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework
 {
@@ -11,23 +10,6 @@ namespace Microsoft.Xna.Framework
         public Vector3 Max;
 
         public BoundingBox(Vector3 min, Vector3 max) { Min = min; Max = max; }
-
-        public static BoundingBox CreateFromPoints(IEnumerable<Vector3> points)
-        {
-            if (points == null)
-                throw new ArgumentNullException("points");
-            bool any = false;
-            Vector3 min = new Vector3(float.MaxValue), max = new Vector3(float.MinValue);
-            foreach (Vector3 p in points)
-            {
-                min = Vector3.Min(min, p);
-                max = Vector3.Max(max, p);
-                any = true;
-            }
-            if (!any)
-                throw new ArgumentException("points");
-            return new BoundingBox(min, max);
-        }
 
         public bool Intersects(BoundingBox box)
         {

@@ -42,30 +42,5 @@ namespace Microsoft.Xna.Framework
             }
             return intersects ? ContainmentType.Intersects : ContainmentType.Contains;
         }
-
-        // Distance along the ray to where it enters the frustum (0 when it starts inside), or null.
-        public float? Intersects(Ray ray)
-        {
-            float enter = 0f, exit = float.MaxValue;
-            foreach (Plane plane in mPlanes)
-            {
-                float den = Vector3.Dot(plane.Normal, ray.Direction);
-                float distance = plane.DotCoordinate(ray.Position);
-                if (Math.Abs(den) < 1e-06f)
-                {
-                    if (distance > 0f)
-                        return null;
-                    continue;
-                }
-                float t = -distance / den;
-                if (den < 0f)
-                    enter = Math.Max(enter, t);
-                else
-                    exit = Math.Min(exit, t);
-                if (enter > exit)
-                    return null;
-            }
-            return enter;
-        }
     }
 }

@@ -12,15 +12,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Color(byte r, byte g, byte b) : this(r, g, b, (byte)255) { }
         public Color(byte r, byte g, byte b, byte a) { packedValue = ((uint)a << 24) | ((uint)r << 16) | ((uint)g << 8) | b; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-        public Color(float r, float g, float b, float a) : this(ToByte(r), ToByte(g), ToByte(b), ToByte(a)) { }
-        public Color(Vector3 vector) : this(vector.X, vector.Y, vector.Z, 1f) { }
-        public Color(Vector4 vector) : this(vector.X, vector.Y, vector.Z, vector.W) { }
-
-        private static byte ToByte(float value)
-        {
-            return (byte)Math.Round(MathHelper.Clamp(value, 0f, 1f) * 255f);
-        }
 
         public byte R { get { return (byte)(packedValue >> 16); } set { packedValue = (packedValue & 0xff00ffff) | ((uint)value << 16); } }
         public byte G { get { return (byte)(packedValue >> 8); } set { packedValue = (packedValue & 0xffff00ff) | ((uint)value << 8); } }
@@ -29,7 +20,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public uint PackedValue { get { return packedValue; } set { packedValue = value; } }
 
         public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
-        public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
 
         public static Color Black { get { return new Color(0, 0, 0, 255); } }
         public static Color White { get { return new Color(255, 255, 255, 255); } }
@@ -38,8 +28,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public static Color DarkRed { get { return new Color(139, 0, 0, 255); } }
         public static Color DarkCyan { get { return new Color(0, 139, 139, 255); } }
 
-        public static bool operator ==(Color a, Color b) { return a.packedValue == b.packedValue; }
-        public static bool operator !=(Color a, Color b) { return a.packedValue != b.packedValue; }
         public bool Equals(Color other) { return packedValue == other.packedValue; }
         public override bool Equals(object obj) { return obj is Color && Equals((Color)obj); }
         public override int GetHashCode() { return packedValue.GetHashCode(); }

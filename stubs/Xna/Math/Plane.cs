@@ -14,7 +14,6 @@ namespace Microsoft.Xna.Framework
         public Plane(Vector3 point1, Vector3 point2, Vector3 point3) { this = Num.X(NP.CreateFromVertices(Num.N(point1), Num.N(point2), Num.N(point3))); }
 
         public void Normalize() { this = Num.X(NP.Normalize(Num.N(this))); }
-        public float DotCoordinate(Vector3 value) { return NP.DotCoordinate(Num.N(this), Num.N(value)); }
 
         public static bool operator ==(Plane a, Plane b) { return a.Normal == b.Normal && a.D == b.D; }
         public static bool operator !=(Plane a, Plane b) { return !(a == b); }

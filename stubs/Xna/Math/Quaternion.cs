@@ -13,11 +13,8 @@ namespace Microsoft.Xna.Framework
         public float Z;
         public float W;
 
-        public Quaternion(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
-
         public static Quaternion CreateFromAxisAngle(Vector3 axis, float angle) { return Num.X(NQ.CreateFromAxisAngle(Num.N(axis), angle)); }
         public static Quaternion CreateFromYawPitchRoll(float yaw, float pitch, float roll) { return Num.X(NQ.CreateFromYawPitchRoll(yaw, pitch, roll)); }
-        public static Quaternion Slerp(Quaternion quaternion1, Quaternion quaternion2, float amount) { return Num.X(NQ.Slerp(Num.N(quaternion1), Num.N(quaternion2), amount)); }
 
         public static Quaternion operator *(Quaternion quaternion1, Quaternion quaternion2) { return Num.X(Num.N(quaternion1) * Num.N(quaternion2)); }
         public static bool operator ==(Quaternion a, Quaternion b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z && a.W == b.W; }
