@@ -523,13 +523,15 @@ namespace BrainEngine
         #region Intersects
         /// <summary>
         /// Returns the distance to the nearest hit, or null on a miss. When the triangle basis is
-        /// requested, every indexed triangle is transformed by the world matrix and tested against
-        /// the ray. Otherwise a transformed bounding sphere is used.
+        /// requested, every indexed triangle is transformed by the matrix the geoms are drawn with
+        /// and tested against the ray. Otherwise a transformed bounding sphere is used. A model
+        /// without indices of its own (a map's model) gives no hit.
         /// </summary>
         public override float? Intersects(Microsoft.Xna.Framework.Ray ray, Boolean trianglebasis)
         {
-            if (m_GeometryBody == null)
+            if (m_GeometryBody == null || (trianglebasis && m_Indices == null))
                 return null;
+            Matrix tWorldMatrix = m_HelperTransformMatrix * m_WorldMatrix * m_ClonedMatrix;
             if (trianglebasis)
             {
                 float tCurrentDistance = float.MaxValue;
@@ -539,9 +541,9 @@ namespace BrainEngine
                     int t1 = m_Indices[i + 1];
                     int t2 = m_Indices[i + 2];
 
-                    Vector3 tT0 = Vector3.Transform(mVertexPositions[t0], m_WorldMatrix); 
-                    Vector3 tT1 = Vector3.Transform(mVertexPositions[t1], m_WorldMatrix);
-                    Vector3 tT2 = Vector3.Transform(mVertexPositions[t2], m_WorldMatrix);
+                    Vector3 tT0 = Vector3.Transform(mVertexPositions[t0], tWorldMatrix); 
+                    Vector3 tT1 = Vector3.Transform(mVertexPositions[t1], tWorldMatrix);
+                    Vector3 tT2 = Vector3.Transform(mVertexPositions[t2], tWorldMatrix);
 
                     float tDistance = 0.0f;
 
@@ -561,11 +563,11 @@ namespace BrainEngine
             }
             else
             {
-                Vector3 tCenter = Vector3.Transform(mBoundingSphere.Center, m_WorldMatrix);
+                Vector3 tCenter = Vector3.Transform(mBoundingSphere.Center, tWorldMatrix);
                 // The radius is scaled by moving a point of the sphere, the centre plus (r, 0, 0).
                 Vector3 tMaxSize = Vector3.Transform(mBoundingSphere.Center + 
                                                     new Vector3(mBoundingSphere.Radius, 0, 0),
-                                                    m_WorldMatrix);
+                                                    tWorldMatrix);
 
                 float tScaledRadius = Vector3.Distance(tCenter, tMaxSize);
                 BoundingSphere tCalculationSphere = new BoundingSphere(tCenter, tScaledRadius);

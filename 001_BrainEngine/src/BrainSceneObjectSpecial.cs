@@ -12,7 +12,7 @@ namespace BrainEngine
     /// Base for everything placed in a scene. Subclasses must supply culling and per-frame update,
     /// and must override Clone, because the base version always throws.
     /// </summary>
-    public abstract class BrainSceneObject
+    public abstract class BrainSceneObject : IDisposable
     {
         protected bool m_Visible = true;
         protected float m_Alpha = 1f;

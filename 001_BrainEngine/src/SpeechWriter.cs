@@ -67,14 +67,14 @@ namespace BrainEngine
 
             if (m_SpeechWritten != null)
             {
-                // The check runs before appending, so the text can reach MaxChars + 1 characters
-                // and go slightly past MaxWidth.
-                if (m_SpeechWritten.Length > MaxChars)
+                // The caps are tested on the text with the new character, so it never passes
+                // MaxChars or MaxWidth.
+                if (m_SpeechWritten.Length >= MaxChars)
                     return;
 
                 //are we reaching our cap for our width?
                 if (m_Font != null)
-                    if (m_Font.MeasureString(m_SpeechWritten).X > MaxWidth)
+                    if (m_Font.MeasureString(m_SpeechWritten + (char)keyvalue).X > MaxWidth)
                         return;
             }
 

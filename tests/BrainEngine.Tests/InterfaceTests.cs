@@ -116,8 +116,15 @@ namespace BrainEngine.Tests
             Assert.True(button.Focused);
         }
 
-        [Fact]
-        public void TypedKeysReachAFocusedTextbox()
+        /// <summary>
+        /// The default font is 8 wide a character: "Hi 2" is 32 wide, so a cap of 3 characters or of width 30
+        /// keeps "Hi ".
+        /// </summary>
+        [Theory]
+        [InlineData(int.MaxValue, int.MaxValue, "Hi 2")]
+        [InlineData(3, int.MaxValue, "Hi ")]
+        [InlineData(int.MaxValue, 30, "Hi ")]
+        public void TypedKeysReachAFocusedTextboxUpToItsCaps(int maxChars, int maxWidth, string typed)
         {
             Textbox textbox = null;
             Play(frame =>
@@ -129,6 +136,8 @@ namespace BrainEngine.Tests
                         textbox = new Textbox(100, 100, 0, 300, 40, null);
                         textbox.UsesBlinkCursor = false;
                         textbox.Font = DefaultFont();
+                        textbox.MaxChars = maxChars;
+                        textbox.MaxWidth = maxWidth;
                         form.Controls.Add(textbox);
                         form.Show(ControlShowOptions.Immediate);
                         MouseAt(150, 120, true); break;
@@ -141,7 +150,7 @@ namespace BrainEngine.Tests
                 return frame < 8 ? "" : null;
             });
             Assert.True(textbox.Focused);
-            Assert.Equal("Hi 2", textbox.Text.Chars);
+            Assert.Equal(typed, textbox.Text.Chars);
         }
 
         [Fact]

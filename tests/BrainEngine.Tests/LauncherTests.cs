@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using BrainEngine.BrainParticleSpace;
+using BrainEngine.Interface.Controls;
 using Masters;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -28,6 +30,37 @@ namespace BrainEngine.Tests
             }
             // Back ends the game within a frame of being read, long before input runs out.
             Assert.True(input.ReadToEnd().Length > 5);
+        }
+
+        /// <summary>
+        /// The textures every particle emitter and every ComboBox load by a fixed name are shipped: none prints a
+        /// load failure on the screen.
+        /// </summary>
+        [Fact]
+        public void ShippedContentHoldsTheTexturesOfEmittersAndComboBoxes()
+        {
+            StringWriter screen = new StringWriter();
+            BrainParticleEmitter emitter = null;
+            using (GameRun run = new GameRun())
+            {
+                run.Play(frame =>
+                {
+                    TextWriter console = Console.Out;
+                    Console.SetOut(screen);
+                    try
+                    {
+                        emitter = new BrainSceneObjectParticleEffect().AddSimpleEmitter("e");
+                        new ComboBoxDrop();
+                    }
+                    finally
+                    {
+                        Console.SetOut(console);
+                    }
+                    return null;
+                });
+            }
+            Assert.NotNull(emitter.BrainMaterial.DiffuseTexture);
+            Assert.Equal("", screen.ToString());
         }
 
         [Fact]

@@ -86,12 +86,12 @@ namespace BrainEngine.Tests
 
         /// <summary>
         /// Six models over 40 x 40 split the tree once into quarters; "e" lies across the middle, so in every
-        /// quarter. The models of a quarter partly in sight all count as seen, the others stay culled.
+        /// quarter. The models of a quarter partly in sight are tested one by one; those out of sight stay culled.
         /// </summary>
         [Theory]
-        [InlineData(-10, -10, "a e f")]
-        [InlineData(10, 10, "c e")]
-        [InlineData(-10, 10, "b e")]
+        [InlineData(-10, -10, "a f")]
+        [InlineData(15, 15, "c")]
+        [InlineData(-15, 15, "b")]
         [InlineData(100, 100, "")]
         public void QuadTreeFindsTheModelsOfTheQuartersInSight(float x, float z, string seen)
         {

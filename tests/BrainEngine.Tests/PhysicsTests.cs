@@ -121,6 +121,12 @@ namespace BrainEngine.Tests
             Assert.False(body.CylinderContainsPoint(new Vector3(11.5f, 2, 0)));
             Assert.False(body.CylinderContainsPoint(new Vector3(10, 5.5f, 0)));
             Assert.False(body.CylinderContainsPoint(new Vector3(10, 0.5f, 0)));
+
+            GeometryBody both = BrainGeometryInfo.Combine(new BrainGeometryInfo[] {
+                new BrainGeometryInfo(null, new Vector3(3, 4, 2), new Vector3(1, 0, -2)),
+                new BrainGeometryInfo(null, new Vector3(8, 1, 1), new Vector3(5, -1, -1)) });
+            Assert.Equal(new Vector3(1, -1, -2), both.GeometryInfo.AABB.Minimum);
+            Assert.Equal(new Vector3(8, 4, 2), both.GeometryInfo.AABB.Maximum);
         }
 
         [Fact]
@@ -187,6 +193,7 @@ namespace BrainEngine.Tests
             Triangle aside = new Triangle(new Vector3(5, 0, 4), new Vector3(6, 0, 4), new Vector3(5, 1, 4));
 
             Near(new Vector3(0.25f, 0.25f, -3), ray.IntersectsWithPlane(new Plane(0, 0, 1, 3)).IntersectionPoint);
+            Assert.False(ray.IntersectsWithPlane(new Plane(0, 1, 0, -2)).Intersects);
             IntersectionInfo hit = ray.IntersectsWithTriangle(front);
             Assert.True(hit.Intersects);
             Assert.Equal(10f, hit.Distance, 4);

@@ -50,6 +50,14 @@ namespace ContentBuilder
             WriteTexture(Path.Combine(content, "Textures", "black.xnb"), 0, 0, 0);
             Directory.CreateDirectory(Path.Combine(content, "Textures", "interface"));
             WriteTexture(Path.Combine(content, "Textures", "interface", "text_bg.xnb"), 0, 0, 0);
+            // Every particle emitter's material, and the pieces of every ComboBox's drop list.
+            Directory.CreateDirectory(Path.Combine(content, "Textures", "effects"));
+            WriteTexture(Path.Combine(content, "Textures", "effects", "point.xnb"), 255, 255, 255);
+            Directory.CreateDirectory(Path.Combine(content, "Textures", "interface", "combo_drop"));
+            foreach (string name in new string[] { "top_left", "top_right", "bottom_left", "bottom_right", "top", "bottom", "left", "right" })
+            {
+                WriteTexture(Path.Combine(content, "Textures", "interface", "combo_drop", name + ".xnb"), 0, 0, 0);
+            }
             WriteFont(Path.Combine(content, "Fonts", "Default.xnb"));
             // The start map: a scene with no groups (SceneReader: Int32 group count).
             Write(Path.Combine(content, "Maps", "start.xnb"), "BrainEngine.ContentReaders.SceneReader", w => w.Write(0));

@@ -222,10 +222,10 @@ namespace BrainEngine.BrainGeometry
                 }
                 else
                 {
-                    // A fully contained leaf returns without flagging, so its objects stay
-                    // untested and CullPass2 culls each one. An intersecting leaf marks all of
+                    // An intersecting leaf returns without flagging, so its objects stay
+                    // untested and CullPass2 culls each one. A fully contained leaf marks all of
                     // them visible and tested, so they skip per-object culling.
-                    if (type == ContainmentType.Contains)
+                    if (type == ContainmentType.Intersects)
                         return;
 
                     FlagAllSubOjects(false, cullpass);

@@ -60,7 +60,7 @@ namespace BrainEngine.Physics
                 aabb_minimum.Z = Math.Min(bodies[n].AABB.Minimum.Z, aabb_minimum.Z);
             }
 
-            return null;
+            return new GeometryBody(new BrainGeometryInfo(null, aabb_maximum, aabb_minimum));
         }
 
         /// <summary>

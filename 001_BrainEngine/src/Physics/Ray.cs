@@ -158,7 +158,7 @@ namespace BrainEngine.Physics
             return Vector3.Dot(p.Normal, vec);
         }
         /// <summary>
-        /// Always reports a hit. A parallel ray leaves distance 0 and returns the origin.
+        /// A ray parallel to the plane gives no hit; any other meets it, behind its origin too.
         /// </summary>
         public IntersectionInfo IntersectsWithPlane(Plane plane)
         {
@@ -174,7 +174,7 @@ namespace BrainEngine.Physics
 
             Vector3 pos = this.m_Origin + distance * this.m_Direction;
 
-            return new IntersectionInfo(true, pos);
+            return new IntersectionInfo(denom != 0.0f, pos);
         }
 
         public IntersectionInfo IntersectsWithTriangle(Triangle triangle)
