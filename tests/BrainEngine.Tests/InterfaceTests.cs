@@ -118,13 +118,14 @@ namespace BrainEngine.Tests
 
         /// <summary>
         /// The default font is 8 wide a character: "Hi 2" is 32 wide, so a cap of 3 characters or of width 30
-        /// keeps "Hi ".
+        /// keeps "Hi "; a read-only box takes focus and no text.
         /// </summary>
         [Theory]
-        [InlineData(int.MaxValue, int.MaxValue, "Hi 2")]
-        [InlineData(3, int.MaxValue, "Hi ")]
-        [InlineData(int.MaxValue, 30, "Hi ")]
-        public void TypedKeysReachAFocusedTextboxUpToItsCaps(int maxChars, int maxWidth, string typed)
+        [InlineData(int.MaxValue, int.MaxValue, false, "Hi 2")]
+        [InlineData(3, int.MaxValue, false, "Hi ")]
+        [InlineData(int.MaxValue, 30, false, "Hi ")]
+        [InlineData(int.MaxValue, int.MaxValue, true, null)]
+        public void TypedKeysReachAFocusedTextboxUpToItsCaps(int maxChars, int maxWidth, bool readOnly, string typed)
         {
             Textbox textbox = null;
             Play(frame =>
@@ -138,6 +139,7 @@ namespace BrainEngine.Tests
                         textbox.Font = DefaultFont();
                         textbox.MaxChars = maxChars;
                         textbox.MaxWidth = maxWidth;
+                        textbox.ReadOnly = readOnly;
                         form.Controls.Add(textbox);
                         form.Show(ControlShowOptions.Immediate);
                         MouseAt(150, 120, true); break;
@@ -220,6 +222,43 @@ namespace BrainEngine.Tests
             Assert.Equal("aaa bbb \nccc ddd", wrapped);
             Assert.Contains(new KeyValuePair<string, Vector2>("aaa bbb ", new Vector2(800 - 32, 450 - 16)), drawn);
             Assert.Contains(new KeyValuePair<string, Vector2>("ccc ddd", new Vector2(800 - 28, 450)), drawn);
+        }
+
+        /// <summary>
+        /// At scale 2 a line of the 16 px font is 32 high: two bottom-aligned lines end at the
+        /// position's 1200-high rectangle's bottom, two centred ones stand around the position.
+        /// </summary>
+        [Fact]
+        public void ScaledLinesAlignByTheirScaledHeight()
+        {
+            List<KeyValuePair<string, Vector2>> drawn = new List<KeyValuePair<string, Vector2>>();
+            SpriteBatch.StringDrawn = (s, p) => drawn.Add(new KeyValuePair<string, Vector2>(s, p));
+            try
+            {
+                Play(frame =>
+                {
+                    if (frame == 2)
+                    {
+                        Form form = new Form();
+                        foreach (TextVerticalAlignment align in new TextVerticalAlignment[] { TextVerticalAlignment.Bottom, TextVerticalAlignment.Center })
+                        {
+                            Label label = new Label(100, 400, 0, align + "1\n" + align + "2");
+                            label.Font = DefaultFont();
+                            label.Scale = 2;
+                            label.Text.VAlignment = align;
+                            form.Controls.Add(label);
+                        }
+                        form.Show(ControlShowOptions.Immediate);
+                        drawn.Clear();
+                    }
+                    return frame < 3 ? "" : null;
+                });
+            }
+            finally { SpriteBatch.StringDrawn = null; }
+            Assert.Contains(new KeyValuePair<string, Vector2>("Bottom1", new Vector2(100, 1600 - 64)), drawn);
+            Assert.Contains(new KeyValuePair<string, Vector2>("Bottom2", new Vector2(100, 1600 - 32)), drawn);
+            Assert.Contains(new KeyValuePair<string, Vector2>("Center1", new Vector2(100, 400 - 32)), drawn);
+            Assert.Contains(new KeyValuePair<string, Vector2>("Center2", new Vector2(100, 400)), drawn);
         }
 
         [Theory]
@@ -313,7 +352,7 @@ namespace BrainEngine.Tests
                 Assert.True(second.Focused);
                 InterfaceDevice.ControlFocus(null);
                 Assert.False(second.Focused);
-                Assert.Same(second, InterfaceDevice.FocusedControl);
+                Assert.Null(InterfaceDevice.FocusedControl);
             }
             finally
             {
@@ -378,6 +417,57 @@ namespace BrainEngine.Tests
             Assert.Equal(scaleX, scale.M11, 4);
             Assert.Equal(scaleY, scale.M22, 4);
             Assert.Equal(new Vector2(vx, vy), point);
+        }
+
+        /// <summary>
+        /// 720p widescreen centres the layout 320 units to the right, sprites as rectangles; the
+        /// standard mode has no offset.
+        /// </summary>
+        [Fact]
+        public void WidescreenOffsetMovesSpritesAndGoesInStandardMode()
+        {
+            Rectangle wideQuad = new Rectangle(), wideSprite = new Rectangle(), quad = new Rectangle(), sprite = new Rectangle();
+            Play(frame =>
+            {
+                if (frame == 1)
+                {
+                    Form form = new Form();
+                    form.Controls.Add(new UIButton(100, 200, 0, 60, 30, White, null));
+                    form.Controls.Add(new Picture(100, 300, 0, 60, 30, (Texture2D)null));
+                    form.Show(ControlShowOptions.Immediate);
+                }
+                if (frame == 3)
+                {
+                    wideQuad = Items2D().Find(i => i.Rectangle.Y == 200).Rectangle;
+                    wideSprite = Items2D().Find(i => i.Rectangle.Y == 300).Rectangle;
+                    InterfaceDevice.WidescreenMode = false;
+                }
+                if (frame == 5)
+                {
+                    quad = Items2D().Find(i => i.Rectangle.Y == 200).Rectangle;
+                    sprite = Items2D().Find(i => i.Rectangle.Y == 300).Rectangle;
+                }
+                return frame < 5 ? "" : null;
+            });
+            Assert.Equal(100 + 320, wideQuad.X);
+            Assert.Equal(100 + 320, wideSprite.X);
+            Assert.Equal(100, quad.X);
+            Assert.Equal(100, sprite.X);
+        }
+
+        [Fact]
+        public void ContainerSkinLoadsTheButtonBorder()
+        {
+            Texture2D border = null, white = null, container = null;
+            Play(frame =>
+            {
+                border = Skins.ButtonSkin.Normal;
+                white = GraphicDevice.WhiteTexture;
+                container = new ContainerSkin().Normal;
+                return null;
+            });
+            Assert.NotSame(white, container);
+            Assert.Same(border, container);
         }
 
         [Fact]

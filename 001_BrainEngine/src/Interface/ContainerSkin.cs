@@ -12,7 +12,7 @@ namespace BrainEngine.Interface
 
 		public ContainerSkin()
 		{
-			Normal = InterfaceDevice.LoadTexture("D:\\IxroDor\\Data\\Interface\\button_border.tga");
+			Normal = InterfaceDevice.LoadTexture("Interface\\button_border.tga");
 			Gradient = new GradientColor(
 				new Color(242,242,247),
 				new Color(242,242,247),

@@ -177,8 +177,8 @@ namespace BrainEngine.Interface
         public static ComboBox ComboBoxOpen;
         /// <summary>
         /// The old control is told it lost focus before the new one gains it, so handlers never see
-        /// two focused controls; passing null clears the flag and fires LostFocus but leaves the
-        /// old reference in m_FocusedControl.
+        /// two focused controls; passing null clears the flag, fires LostFocus and leaves no
+        /// focused control.
         /// </summary>
         public static void ControlFocus(Control control)
         {
@@ -190,6 +190,7 @@ namespace BrainEngine.Interface
                     {
                         m_FocusedControl.Trigger_LostFocus(null, new EventArgs());
                         m_FocusedControl.Focused = false;
+                        m_FocusedControl = null;
                     }
                 }
                 else
@@ -233,6 +234,7 @@ namespace BrainEngine.Interface
             float virtualWidth = GraphicDevice.PresentParameters.BackBufferWidth;
             float virtualHeight = GraphicDevice.PresentParameters.BackBufferHeight;
 
+            m_OffsetX = 0;
             if (WidescreenMode)
             {
                 var aspectRatio = 16f / 12f;
@@ -312,7 +314,7 @@ namespace BrainEngine.Interface
             data.Type = Brain2DType.Quad;
             data.Color = top_left_color;
             data.Texture = texture;
-            // The widescreen horizontal offset is applied here, but DrawSprite does not apply it.
+            // The widescreen horizontal offset is applied here, as in DrawSprite.
             data.Rectangle = new Rectangle((int)(x + m_OffsetX), (int)y, (int)width, (int)height);
             GraphicDevice.Renderer.RenderBuffers.Geometry2D[mRenderTree].Items.Add(data);
         }
@@ -368,7 +370,7 @@ namespace BrainEngine.Interface
             data.Type = Brain2DType.Quad;
             data.Color = color;
             data.Texture = texture;
-            data.Rectangle = new Rectangle((int)(x + -offsetx), (int)(y + -offsety), (int)scalewidth, (int)scaleheight);
+            data.Rectangle = new Rectangle((int)(x + -offsetx + m_OffsetX), (int)(y + -offsety), (int)scalewidth, (int)scaleheight);
             data.SpriteFX = spritefx;
             GraphicDevice.Renderer.RenderBuffers.Geometry2D[mRenderTree].Items.Add(data);
         }
@@ -388,7 +390,7 @@ namespace BrainEngine.Interface
             data.Type = Brain2DType.Quad;
             data.Color = color;
             data.Texture = texture;
-            data.Rectangle = new Rectangle((int)x, (int)y, (int)width, (int)height);
+            data.Rectangle = new Rectangle((int)(x + m_OffsetX), (int)y, (int)width, (int)height);
             data.SpriteFX = spritefx;
             GraphicDevice.Renderer.RenderBuffers.Geometry2D[mRenderTree].Items.Add(data);
         }

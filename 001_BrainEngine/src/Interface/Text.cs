@@ -46,7 +46,7 @@ namespace BrainEngine.Interface
         #region Debugging Functions
 
         [ConditionalAttribute("DEBUG")]
-        public void CheckStringIntergiry(string value)
+        public void CheckStringIntergiry(ref string value)
         {
             if (value != null)
             {
@@ -77,7 +77,7 @@ namespace BrainEngine.Interface
             {
                 m_Chars = value;
 #if DEBUG
-                CheckStringIntergiry(m_Chars);
+                CheckStringIntergiry(ref m_Chars);
 #endif
             }
         }
@@ -196,7 +196,7 @@ namespace BrainEngine.Interface
             m_Chars = chars;
 
 #if DEBUG
-            CheckStringIntergiry(m_Chars);
+            CheckStringIntergiry(ref m_Chars);
 #endif
         }
 
@@ -412,13 +412,13 @@ namespace BrainEngine.Interface
                     case TextVerticalAlignment.Center:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Y - sizetext.Y / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
+                            y = (int)(r.Y - sizetext.Y * scalefactor / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
                             break;
                         }
                     case TextVerticalAlignment.Bottom:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Bottom - (lines - i) * font.LineSpacing);
+                            y = (int)(r.Bottom - (lines - i) * font.LineSpacing * scalefactor);
                             break;
                         }
                 }
@@ -484,13 +484,13 @@ namespace BrainEngine.Interface
                     case TextVerticalAlignment.Center:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Y - sizetext.Y / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
+                            y = (int)(r.Y - sizetext.Y * scalefactor / 2 + (i - (lines - 1) / 2f) * font.LineSpacing * scalefactor);
                             break;
                         }
                     case TextVerticalAlignment.Bottom:
                         {
                             Vector2 sizetext = font.MeasureString(mTextBuilderHelper);
-                            y = (int)(r.Bottom - (lines - i) * font.LineSpacing);
+                            y = (int)(r.Bottom - (lines - i) * font.LineSpacing * scalefactor);
                             break;
                         }
                 }

@@ -163,6 +163,9 @@ namespace BrainEngine.Interface.Controls
             {
                 m_SpeechWriter.EndWriting();
             }
+            // A read-only box takes focus but starts no writing.
+            if (m_ReadOnly)
+                return;
             m_SpeechWriter.BeginWriting(m_Font);
             // ClearText starts each focus with an empty buffer; otherwise editing resumes from the
             // current text.
