@@ -307,9 +307,7 @@ namespace BrainEngine
                     {
                         foreach (BrainParticleEmitter emitter in m_Emitters)
                         {
-                            // In the shadow pass, emitters are given the scene Culled flag, not
-                            // the result of this shadow test.
-                            emitter.ShadowCameraCulled = Culled;
+                            emitter.ShadowCameraCulled = ShadowCameraCulled;
                         }
                     }
 

@@ -97,6 +97,9 @@ namespace BrainEngine
             m_Multiplier = c.m_Multiplier;
             m_AnimatedValueDifference = c.m_AnimatedValueDifference;
             m_AnimatedValue = c.m_AnimatedValue;
+            m_LastAnimatedValue = c.m_LastAnimatedValue;
+            m_Angle = c.m_Angle;
+            m_LastAngle = c.m_LastAngle;
             m_Limits = c.m_Limits;
             m_RandomStartingAngle = c.m_RandomStartingAngle;
             m_AngleLimit = c.m_AngleLimit;
@@ -150,7 +153,6 @@ namespace BrainEngine
                 float a = (float)Math.Sin(Helper.ToRadian(m_Angle));
                 float b = (float)Math.Sin(Helper.ToRadian(m_LastAngle));
 
-                m_AnimatedValueDifference = a - b;
                 m_AnimatedValue = a;
 
 
@@ -159,10 +161,11 @@ namespace BrainEngine
                 a = (a + 1.0f) / 2.0f;
                 b = (b + 1.0f) / 2.0f;
 
-                // This overwrites the raw sine stored just above, while AnimatedValueDifference
-                // stays in raw sine units and is not scaled to Limits.
+                // This overwrites the raw sine stored just above; the difference is taken between
+                // the two values mapped into Limits.
                 m_AnimatedValue = MathHelper.Lerp(m_Limits.Value.Min , m_Limits.Value.Max , a );
                 m_LastAnimatedValue = MathHelper.Lerp(m_Limits.Value.Min, m_Limits.Value.Max, b);
+                m_AnimatedValueDifference = m_AnimatedValue - m_LastAnimatedValue;
 
             } else
             {

@@ -195,6 +195,16 @@ namespace BrainEngine.Tests
         }
 
         [Fact]
+        public void SinusAnimatorWithLimitsGivesItsDifferenceInTheirUnits()
+        {
+            SinusAnimator animator = new SinusAnimator(90) { Limits = new MinMaxVar<float>(0, 10) };
+            animator.Play();
+            animator.Update(Seconds(1));
+            // From sin 0 (the middle, 5) to sin 90 (the top, 10).
+            Assert.Equal(new float[] { 5, 10, 5 }, new[] { animator.LastAnimatedValue, animator.AnimatedValue, animator.AnimatedValueDifference }, new Near());
+        }
+
+        [Fact]
         public void LinearAnimatorBouncesBetweenItsLimits()
         {
             LinearAnimator animator = new LinearAnimator(0, 1, 2);
@@ -257,6 +267,18 @@ namespace BrainEngine.Tests
             animator.UpdateSkin(Seconds(0));
             Assert.Equal(7, (int)animator.AnimationPlayingID);
             AssertNear(new Vector3(0, 2.5f, 0), animator.FinalMatrices[0].Translation);
+        }
+
+        [Fact]
+        public void ClonedAnimatorGoesOnWithTheClipPlaying()
+        {
+            SkinAnimator animator = ReadWalker().Animator;
+            animator.Play((SkinAnimationID)1, false);
+            SkinAnimator clone = new SkinAnimator(animator);
+            clone.UpdateAnimation(Seconds(0.15));
+            clone.UpdateSkin(Seconds(0));
+            Assert.Equal(1, (int)clone.AnimationPlayingID);
+            AssertNear(new Vector3(0, 2.5f, 0), clone.FinalMatrices[0].Translation);
         }
 
         [Fact]

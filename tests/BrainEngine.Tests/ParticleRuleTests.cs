@@ -67,6 +67,17 @@ namespace BrainEngine.Tests
             }
         }
 
+        [Fact]
+        public void SpinStartAloneGivesTheParticleItsSpin()
+        {
+            BrainParticleEmitter emitter = new BrainParticleEmitter(new BrainSceneObjectParticleEffect());
+            emitter.ParticleProperties.SpinStart = 90;
+            emitter.ParticleProperties.SpinVariation = 0;
+            BrainSingleParticle particle = new BrainSingleParticle();
+            emitter.Spawner.SetParticleSpawnParameters(particle);
+            Assert.Equal(new[] { 90f, 90f }, new[] { particle.StartSpinInDegrees, particle.SpinInDegrees });
+        }
+
         // The default alpha curve fades in over the first fifth of a life and out over the last.
         [Theory]
         [InlineData(0f, 0f)]
@@ -92,6 +103,10 @@ namespace BrainEngine.Tests
             ColorOverLifeCurve color = new ColorOverLifeCurve();
             color.SetValues(new float[] { 0, 1 }, new Color[] { new Color(0, 100, 200, 0), new Color(200, 100, 0, 0) });
             Assert.Equal(new Color(100, 100, 100, 255), color.GetValueAt(1f, 2f));
+
+            // A time that is no key leaves the keys as they are.
+            speed.Remove(0.5f);
+            Assert.Equal(new[] { 0f, 0.25f, 0.75f, 1f }, speed.Times);
 
             Assert.ThrowsAny<Exception>(() => new AlphaOverLifeCurve().GetValueAt(3f, 2f));
             Assert.ThrowsAny<Exception>(() => speed.Add(-0.5f, 1f));

@@ -133,12 +133,22 @@ namespace BrainEngine.Tests
             string file = Path.GetTempFileName();
 
             BrainSceneObjectParticleEffect read = new BrainSceneObjectParticleEffect();
-            WithoutContentPipeline(() =>
+            // Saved and read back on a machine whose numbers use a decimal comma.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
             {
-                effect.WriteToXmlEdFile(file);
-                read.ReadFromXmlEdFile(file);
-            });
-            File.Delete(file);
+                WithoutContentPipeline(() =>
+                {
+                    effect.WriteToXmlEdFile(file);
+                    read.ReadFromXmlEdFile(file);
+                });
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                File.Delete(file);
+            }
 
             Assert.Equal("an Effect", read.Name);
             Assert.Equal(new[] { "Emitter2", "Emitter1" }, read.Emitters.ConvertAll(e => e.Name));
@@ -222,7 +232,9 @@ namespace BrainEngine.Tests
         {
             BrainSceneObjectParticleEffect effect = Spark(EmitterType.SingleParticle, 1);
             effect.SetWorldMatrix(Matrix.CreateTranslation(1, 2, 3));
+            effect.Emitters[0].Properties.ScreenAligned = ScreenAlignmentType.YPlane;
             BrainParticleVertex[] vertices = null;
+            object[] axes = null;
             int written = 0;
             using (GameRun run = new GameRun())
             {
@@ -236,11 +248,16 @@ namespace BrainEngine.Tests
                     }
                     written = BrainParticleDataTree.ParticleCountUsed[0];
                     vertices = (BrainParticleVertex[])BrainParticleDataTree.TemporaryParticleVertexBuffer0.Clone();
+                    FieldInfo value = typeof(EffectParameter).GetField("m_Value", BindingFlags.NonPublic | BindingFlags.Instance);
+                    EffectParameterCollection parameters = effect.Emitters[0].FrameShader.Parameters;
+                    axes = new[] { value.GetValue(parameters["ViewVectorUp"]), value.GetValue(parameters["ViewVectorRight"]) };
                     return null;
                 });
             }
 
             Assert.Equal(1, written);
+            // Aligned to the Y plane, the quad lies in XZ.
+            Assert.Equal(new object[] { Vector3.Forward, Vector3.Right }, axes);
             Vector2[] corners = { new Vector2(-2, -3), new Vector2(2, 3), new Vector2(-2, 3), new Vector2(2, 3), new Vector2(-2, -3), new Vector2(2, -3) };
             Vector2[] texture = { new Vector2(0, 1), new Vector2(1, 0), new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
             for (int i = 0; i < 6; i++)
@@ -318,6 +335,8 @@ namespace BrainEngine.Tests
             effect.Light = new BrainSceneObjectPointLight(Color.Red);
             effect.Light.Position = new Vector3(4, 5, 6);
             effect.Emitters[0].Properties.SpawnRate = 33;
+            effect.Emitters[0].Properties.SingleParticle = true;
+            effect.Emitters[0].Properties.SpawnRateMultiplier = 2;
 
             BrainSceneObjectParticleEffect copy = new BrainSceneObjectParticleEffect(effect);
             copy.Emitters[0].Properties.SpawnRate = 44;
@@ -326,6 +345,7 @@ namespace BrainEngine.Tests
             Assert.Equal(new[] { "Emitter2", "Emitter1" }, copy.Emitters.ConvertAll(e => e.Name));
             Assert.Same(copy, copy.Emitters[1].ParticleEffectRef);
             Assert.Equal(33, effect.Emitters[0].Properties.SpawnRate);
+            Assert.Equal(new object[] { true, 2 }, new object[] { copy.Emitters[0].Properties.SingleParticle, copy.Emitters[0].Properties.SpawnRateMultiplier });
             Assert.Equal(BrainEmitterState.Stoped, effect.Emitters[0].State);
             Assert.NotSame(effect.Light, copy.Light);
             Assert.Equal(new Vector3(4, 5, 6), copy.Light.Position);

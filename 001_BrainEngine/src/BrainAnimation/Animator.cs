@@ -77,6 +77,7 @@ namespace BrainEngine.BrainAnimation
         public Animator(Animator clone)
         {
             this.m_Looping = clone.m_Looping;
+            this.m_Speed = clone.m_Speed;
             this.m_Paused = clone.m_Paused;
             this.m_AnimationRef = clone.m_AnimationRef;
             this.m_FrameWeight = clone.m_FrameWeight;

@@ -104,6 +104,7 @@ namespace BrainEngine.BrainAnimation
         public SkinAnimator(SkinAnimator clone)
         {
             m_SkinRef = clone.m_SkinRef;
+            m_AnimationPlayingID = clone.m_AnimationPlayingID;
             m_Blending = new float[18];
             m_BlendingIn = new bool[18];
             m_Animators = new Animator[18];

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -73,7 +74,7 @@ namespace BrainEngine.BrainEngine2
         public void WriteAttribute(String id , MinMaxVar<float> value)
         {
             // Stored as "min max". For example, Min 1 and Max 5 give "1 5".
-            WriteAttribute(id, (value.Min + " " + value.Max));
+            WriteAttribute(id, (value.Min.ToString(CultureInfo.InvariantCulture) + " " + value.Max.ToString(CultureInfo.InvariantCulture)));
         }
 
         public void WriteAttribute(string id, bool value)
@@ -88,7 +89,7 @@ namespace BrainEngine.BrainEngine2
 
         public void WriteAttribute(String id , float value)
         {
-            WriteAttribute(id, value.ToString());
+            WriteAttribute(id, value.ToString(CultureInfo.InvariantCulture));
         }
 
         public void WriteAttribute(String id , int value)
@@ -107,14 +108,14 @@ namespace BrainEngine.BrainEngine2
 
         public void WriteAttribute(String id , Vector2 vector)
         {
-            String attribValue = vector.X + " " + vector.Y;
+            String attribValue = vector.X.ToString(CultureInfo.InvariantCulture) + " " + vector.Y.ToString(CultureInfo.InvariantCulture);
 
             WriteAttribute(id, attribValue);
         }
 
         public void WriteAttribute(String id, Vector3 vector)
         {
-            String attribValue = vector.X + " " + vector.Y + " " + vector.Z;
+            String attribValue = vector.X.ToString(CultureInfo.InvariantCulture) + " " + vector.Y.ToString(CultureInfo.InvariantCulture) + " " + vector.Z.ToString(CultureInfo.InvariantCulture);
 
             WriteAttribute(id, attribValue);
         }
@@ -146,7 +147,7 @@ namespace BrainEngine.BrainEngine2
             {
                 // Three numbers per vector in one flat list. GetVector3Array groups them back by
                 // threes.
-                attribValue += (array[i].X + " " + array[i].Y + " " + array[i].Z );
+                attribValue += (array[i].X.ToString(CultureInfo.InvariantCulture) + " " + array[i].Y.ToString(CultureInfo.InvariantCulture) + " " + array[i].Z.ToString(CultureInfo.InvariantCulture));
 
                 if (i < array.Length - 1)
                 {
@@ -161,7 +162,7 @@ namespace BrainEngine.BrainEngine2
         {
             // Written with labels, such as "Start: 1 End: 10". GetAttenuation depends on this
             // exact layout.
-            WriteAttribute(id, "Start: " + attenuation.Start + " End: " + attenuation.End);
+            WriteAttribute(id, "Start: " + attenuation.Start.ToString(CultureInfo.InvariantCulture) + " End: " + attenuation.End.ToString(CultureInfo.InvariantCulture));
         }
 
         public void WriteAttribute(string id, float[] array)
@@ -170,7 +171,7 @@ namespace BrainEngine.BrainEngine2
 
             for (int i = 0; i < array.Length; ++i)
             {
-                attribValue += (array[i]);
+                attribValue += (array[i].ToString(CultureInfo.InvariantCulture));
 
                 if (i < array.Length - 1)
                 {
@@ -191,7 +192,7 @@ namespace BrainEngine.BrainEngine2
             {
                 for (int row = 0; row <= array.GetUpperBound(0); ++row)
                 {
-                    attribValue += (array[row, column]);
+                    attribValue += (array[row, column].ToString(CultureInfo.InvariantCulture));
                     attribValue += " ";
                 }
             }

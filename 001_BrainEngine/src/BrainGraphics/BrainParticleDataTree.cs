@@ -169,7 +169,8 @@ namespace BrainEngine.BrainGraphics
                         continue;
 
                     // Plane alignments use fixed axes. For example, XPlane uses up (0,1,0) and
-                    // right (0,0,1), so quads lie in the YZ plane. XZPlane keeps the world up axis
+                    // right (0,0,1), so quads lie in the YZ plane; YPlane quads lie in the XZ
+                    // plane and ZPlane quads in the XY plane. XZPlane keeps the world up axis
                     // but takes the camera's right vector.
                     case BrainEffectSemanticID.ViewVectorUp:
                         switch (ScreenAlignmentType)
@@ -181,10 +182,10 @@ namespace BrainEngine.BrainGraphics
                                 effect.Parameters[semantics[i].Index].SetValue(Vector3.Up);
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.YPlane:
-                                effect.Parameters[semantics[i].Index].SetValue(Vector3.Right);
+                                effect.Parameters[semantics[i].Index].SetValue(Vector3.Forward);
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.ZPlane:
-                                effect.Parameters[semantics[i].Index].SetValue(Vector3.Forward);
+                                effect.Parameters[semantics[i].Index].SetValue(Vector3.Right);
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.XZPlane:
                                 effect.Parameters[semantics[i].Index].SetValue(Vector3.Up);
@@ -201,10 +202,10 @@ namespace BrainEngine.BrainGraphics
                                 effect.Parameters[semantics[i].Index].SetValue(new Vector3(0,0,1));
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.YPlane:
-                                effect.Parameters[semantics[i].Index].SetValue(new Vector3(0,1,0));
+                                effect.Parameters[semantics[i].Index].SetValue(new Vector3(1,0,0));
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.ZPlane:
-                                effect.Parameters[semantics[i].Index].SetValue(new Vector3(1,0,0));
+                                effect.Parameters[semantics[i].Index].SetValue(new Vector3(0,1,0));
                                 break;
                             case BrainParticleSpace.ScreenAlignmentType.XZPlane:
                                 effect.Parameters[semantics[i].Index].SetValue(CameraRightVector);

@@ -27,9 +27,8 @@ namespace BrainEngine.BrainParticleSpace
         }
 
         /// <summary>
-        /// Copies the settings field by field. SingleParticle and SpawnRateMultiplier are not
-        /// assigned here, so they keep their field defaults. The curve fields receive the same
-        /// references that the source holds.
+        /// Copies the settings field by field. The curve fields receive the same references that
+        /// the source holds.
         /// </summary>
         public BrainEmitterProperties(BrainEmitterProperties clone)
         {
@@ -38,6 +37,8 @@ namespace BrainEngine.BrainParticleSpace
             m_RollCurve = clone.m_RollCurve;
             m_PitchCurve = clone.m_PitchCurve;
             m_SpawnRate = clone.m_SpawnRate;
+            m_SingleParticle = clone.m_SingleParticle;
+            m_SpawnRateMultiplier = clone.m_SpawnRateMultiplier;
             m_EmitterType = clone.m_EmitterType;
             m_SpawnType = clone.m_SpawnType;
 
@@ -282,15 +283,13 @@ namespace BrainEngine.BrainParticleSpace
         public void WriteToXmlEdFile(BrainXmlWriter xmlfile)
         {
             xmlfile.StartNode("Properties");
-            // Floats are written with the current culture, while the reader parses them with the
-            // invariant culture. A round trip on a machine that uses a comma decimal separator
-            // will fail.
-            xmlfile.WriteAttribute("Delay", m_Delay.ToString());
+            // Floats are written with the invariant culture, which the reader parses them with.
+            xmlfile.WriteAttribute("Delay", m_Delay.ToString(CultureInfo.InvariantCulture));
             xmlfile.WriteAttribute("ForceType", m_ForceType.ToString());
             xmlfile.WriteAttribute("EmitterType", m_EmitterType.ToString());
             
-            xmlfile.WriteAttribute("ForceSpeed", m_ForceSpeed.ToString());
-            xmlfile.WriteAttribute("MaxAge", m_MaxAge.ToString());
+            xmlfile.WriteAttribute("ForceSpeed", m_ForceSpeed.ToString(CultureInfo.InvariantCulture));
+            xmlfile.WriteAttribute("MaxAge", m_MaxAge.ToString(CultureInfo.InvariantCulture));
             xmlfile.WriteAttribute("Loop", m_Loop.ToString());
             xmlfile.WriteAttribute("SingleParticle", m_SingleParticle.ToString());
             xmlfile.WriteAttribute("SpawnRate", m_SpawnRate.ToString());
@@ -299,12 +298,12 @@ namespace BrainEngine.BrainParticleSpace
 
             xmlfile.WriteAttribute("ScreenAligned", m_ScreenAligned.ToString());
             xmlfile.WriteAttribute("SpawnType", m_SpawnType.ToString());
-            xmlfile.WriteAttribute("OuterLength", m_OuterLength.ToString());
-            xmlfile.WriteAttribute("InnerWidth", m_InnerWidth.ToString());
-            xmlfile.WriteAttribute("OuterWidth", m_OuterWidth.ToString());
-            xmlfile.WriteAttribute("InnerLength", m_InnerLength.ToString());
+            xmlfile.WriteAttribute("OuterLength", m_OuterLength.ToString(CultureInfo.InvariantCulture));
+            xmlfile.WriteAttribute("InnerWidth", m_InnerWidth.ToString(CultureInfo.InvariantCulture));
+            xmlfile.WriteAttribute("OuterWidth", m_OuterWidth.ToString(CultureInfo.InvariantCulture));
+            xmlfile.WriteAttribute("InnerLength", m_InnerLength.ToString(CultureInfo.InvariantCulture));
 
-            xmlfile.WriteAttribute("Intensity", m_Intensity.ToString());
+            xmlfile.WriteAttribute("Intensity", m_Intensity.ToString(CultureInfo.InvariantCulture));
             // Colours, angle ranges and UV speed go through the writer's own overloads rather than
             // ToString. Their format has to match what the BrainXmlReader helpers parse.
             xmlfile.WriteAttribute("EmitterColor", m_EmitterColor);

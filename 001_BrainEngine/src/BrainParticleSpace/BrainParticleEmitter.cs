@@ -812,13 +812,13 @@ namespace BrainEngine.BrainParticleSpace
 
                                 case ScreenAlignmentType.YPlane:
                                     {
-                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(1f, 0f, 0f));
+                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(0f, 0f, -1f));
                                     }
                                     break;
 
                                 case ScreenAlignmentType.ZPlane:
                                     {
-                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(0f, 0f, -1f));
+                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(1f, 0f, 0f));
                                     }
                                     break;
 
@@ -849,13 +849,13 @@ namespace BrainEngine.BrainParticleSpace
 
                                 case ScreenAlignmentType.YPlane:
                                     {
-                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(0f, 1f, 0f));
+                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(1f, 0f, 0f));
                                     }
                                     break;
 
                                 case ScreenAlignmentType.ZPlane:
                                     {
-                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(1f, 0f, 0f));
+                                        shader.Parameters[shader_semantics[i].Index].SetValue(new Vector3(0f, 1f, 0f));
                                     }
                                     break;
 

@@ -111,9 +111,9 @@ namespace BrainEngine.BrainParticleSpace
             float lifevar = (float)random_number.NextDouble() * par.MaximumLifeVariation;
             particle.MaxAge = par.MaximumLife + lifevar;
 
-            // Both values must be non-zero to get spin; otherwise spin is zero. For example, start
-            // 90 and variation 30 give 60 to 120 degrees.
-            if ((par.SpinStart != 0) && (par.SpinVariation != 0)) 
+            // Either value non-zero gives spin; otherwise spin is zero. For example, start 90 and
+            // variation 30 give 60 to 120 degrees.
+            if ((par.SpinStart != 0) || (par.SpinVariation != 0)) 
             {
                 float ranW = (float)random_number.NextDouble() * 2 - 1;
                 particle.StartSpinInDegrees = par.SpinStart + ranW * par.SpinVariation;

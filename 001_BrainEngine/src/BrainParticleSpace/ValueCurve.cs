@@ -119,8 +119,7 @@ namespace BrainEngine.BrainParticleSpace
         }
 
         /// <summary>
-        /// Uses exact time equality. When nothing matches, index stays -1 and the arrays are still
-        /// shrunk, dropping the first key.
+        /// Uses exact time equality; an unknown time is silently ignored.
         /// </summary>
         public void Remove(float time)
         {
@@ -133,6 +132,8 @@ namespace BrainEngine.BrainParticleSpace
                     break;
                 }
             }
+            if (index == -1)
+                return;
             float[] m_Times = this.m_Times;
             T[] values = this.m_Values;
             this.m_Times = new float[this.m_Times.Length - 1];
