@@ -91,10 +91,12 @@ namespace BrainEngine
                 mFile.BaseStream.Seek(mBytesStartIndex + mEntries[index].DataIndex, SeekOrigin.Begin);
                 int len = 0;
                 // Read may return fewer bytes than asked, so it loops until the whole entry is in
-                // the buffer.
+                // the buffer, or the file ends short of it.
                 while (len < mEntries[index].DataLength)
                 {
                     int read = mFile.Read(bytebuffer, len, mEntries[index].DataLength-len);
+                    if (read == 0)
+                        break;
                     len += read;
                 }
 

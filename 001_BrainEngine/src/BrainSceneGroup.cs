@@ -82,9 +82,9 @@ namespace BrainEngine
                 throw new Exception("cant add again scene object");
             }
             m_SceneObjects.Add(scene_object);
-            // Objects added before the scene reaches the renderer are inserted later by Show
-            // instead.
-            if (this.mSceneRef.SceneAddedToRenderer)
+            // Objects added before the scene reaches the renderer, or to a group of no scene, are
+            // inserted later by Show instead.
+            if (this.mSceneRef != null && this.mSceneRef.SceneAddedToRenderer)
             {
                 scene_object.OnInsertToScene();
             }
@@ -189,9 +189,9 @@ namespace BrainEngine
                             }
                             if (o1 == null || o2 == null)
                             {
-                                // With fewer than two quotes, execution still reaches the
-                                // Substring below, which then throws on the null values.
+                                // With fewer than two quotes no model is named, so none is linked.
                                 BrainRoot.Breakpoint();
+                                break;
                             }
                             string name_to_link = aao.Name.Substring(o1.Value + 1, o2.Value - o1.Value - 1);
                             BrainSceneObjectModel bbb = BrainGraphics.GraphicDevice.ContentPipeline.Load<BrainSceneObjectModel>("content\\models\\" + name_to_link);

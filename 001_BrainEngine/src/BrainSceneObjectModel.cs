@@ -1118,11 +1118,16 @@ namespace BrainEngine
                     }
 
                     // For skinned vertices the sphere centre is the mean of the vertices, not the
-                    // box centre. The radius is left at 0, and no corners are computed.
+                    // box centre, and the radius reaches the farthest vertex. No corners are
+                    // computed.
                     tCenter /= tVerticesCount;
 
+                    float tRadius = 0.0f;
+                    for (Int32 i = 0; i < tVerticesCount; i++)
+                        tRadius = Math.Max(Vector3.Distance(mVertexPositions[i], tCenter), tRadius);
+
                     mBoundingBox = new BoundingBox(tMinValues, tMaxValues);
-                    mBoundingSphere = new BoundingSphere(tCenter, 0.0f);
+                    mBoundingSphere = new BoundingSphere(tCenter, tRadius);
 
                     m_VertexBuffer = new VertexBuffer(BrainGraphics.GraphicDevice.Direct3DDevice, tVertexArray.Bytes.Length, BufferUsage.WriteOnly);
                     m_VertexBuffer.SetData(tVertexArray.Bytes);

@@ -325,6 +325,8 @@ namespace BrainEngine
         public BrainSceneObjectSpecial(BrainSceneObjectSpecial clone)
             : base(clone)
         {
+            m_SpecialType = clone.m_SpecialType;
+            m_Matrix = clone.m_Matrix;
         }
 
         public override void Cull(ref BrainFrustum frustum, CullPass pass)

@@ -46,12 +46,15 @@ namespace BrainEngine
         }
 
         /// <summary>
-        /// The copy constructor does not create m_GeomWater, so calling Update on a copy finds no
-        /// geometry.
+        /// A copy builds its own geometry as a new water object does, at the source's matrix.
         /// </summary>
         public BrainSceneObjectWater(BrainSceneObjectWater clone)
             : base(clone)
         {
+            m_Matrix = clone.m_Matrix;
+            m_GeomWater = new GeomWater();
+            m_GeomWater.SetDefault(1);
+            m_GeomWater.AssignFrameShader();
         }
         #endregion
 
@@ -98,13 +101,10 @@ namespace BrainEngine
 
         /// <summary>
         /// The surface's box, moved by the object's translation and grown by the bias on every
-        /// side; true when it lies fully outside the frustum. A copy has no surface and is never
-        /// culled.
+        /// side; true when it lies fully outside the frustum.
         /// </summary>
         public override bool CullTest(ref BrainFrustum frustum, float bias)
         {
-            if (m_GeomWater == null)
-                return false;
             Vector3 tOffset = m_Matrix.Translation;
             Vector3 tBias = new Vector3(bias, bias, bias);
             BoundingBox tBox = new BoundingBox(m_GeomWater.AABB.Min + tOffset - tBias, m_GeomWater.AABB.Max + tOffset + tBias);

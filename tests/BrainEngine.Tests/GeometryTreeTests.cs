@@ -55,8 +55,8 @@ namespace BrainEngine.Tests
             ground.CreateOctree();
             Leaves(ground.Octree, found);
 
-            Assert.Equal(new Vector3(0, 0, 0), ground.MinimumPoint);
-            Assert.Equal(new Vector3(16, 8, -16), ground.MaximumPoint);
+            Assert.Equal(new Vector3(0, 0, -16), ground.MinimumPoint);
+            Assert.Equal(new Vector3(16, 8, 0), ground.MaximumPoint);
             foreach (Triangle triangle in ground.Triangles)
                 Assert.Contains(triangle, found);
         }

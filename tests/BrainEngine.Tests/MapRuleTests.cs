@@ -85,6 +85,34 @@ namespace BrainEngine.Tests
         }
 
         /// <summary>
+        /// A group made in code, of no scene, from a copy of a marker linking "rock": the copy keeps the marker's
+        /// type and place, and the group takes more objects.
+        /// </summary>
+        [Fact]
+        public void GroupMadeOfACopiedMarkerLinksItsModelAndTakesMore()
+        {
+            using (GameRun run = new GameRun())
+            {
+                MapTests.AddModel(run, "rock", new Vector3(0, 0, -1), new Vector3(1, 1, 0));
+                List<BrainSceneObject> objects = null;
+                run.Play(frame =>
+                {
+                    BrainSceneObjectSpecial marker = new BrainSceneObjectSpecial();
+                    marker.Name = "inst 'rock' 1";
+                    marker.SpecialType = BrainSceneObjectSpecialType.GenericInstance;
+                    marker.Matrix = Matrix.CreateTranslation(5, 0, 5);
+                    BrainSceneGroup group = new BrainSceneGroup(null, new BrainSceneObject[] { new BrainSceneObjectSpecial(marker) }, null);
+                    group.OnAfterRead();
+                    group.AddSceneObject(Box("box", Vector3.Zero, new Vector3(1)));
+                    objects = group.GetAllSceneObjects();
+                    return null;
+                });
+                Assert.Equal(new string[] { "inst 'rock' 1", "rock", "box" }, objects.ConvertAll(o => o.Name).ToArray());
+                Assert.Equal(Matrix.CreateTranslation(5, 0, 5), ((BrainSceneObjectModel)objects[1]).ClonedMatrix);
+            }
+        }
+
+        /// <summary>
         /// Six models over 40 x 40 split the tree once into quarters; "e" lies across the middle, so in every
         /// quarter. The models of a quarter partly in sight are tested one by one; those out of sight stay culled.
         /// </summary>

@@ -42,28 +42,28 @@ namespace BrainEngine.Tests
             Assert.Equal(new Vector3(1, 0, 4.5f), aabb.GetPointAtPercentage(0.25f, 0.75f));
         }
 
-        // The physics boxes (Ground, octree, quad tree) run from Minimum toward -Z: here X 0..4, Y 0..2, Z 0..-6.
+        // X 0..4, Y 0..2, Z 0..6, as the content and the ground give them.
         [Theory]
-        [InlineData(2f, 1f, -3f, true)]
+        [InlineData(2f, 1f, 3f, true)]
         [InlineData(0f, 0f, 0f, true)]
-        [InlineData(4f, 2f, -6f, true)]
-        [InlineData(-0.000005f, 1f, -3f, true)]
-        [InlineData(4.000005f, 1f, -3f, true)]
-        [InlineData(2f, -0.000005f, -3f, true)]
-        [InlineData(2f, 2.000005f, -3f, true)]
-        [InlineData(2f, 1f, 0.000005f, true)]
-        [InlineData(2f, 1f, -6.000005f, true)]
-        [InlineData(-0.001f, 1f, -3f, false)]
-        [InlineData(2f, 2.001f, -3f, false)]
-        [InlineData(2f, 1f, 0.001f, false)]
+        [InlineData(4f, 2f, 6f, true)]
+        [InlineData(-0.000005f, 1f, 3f, true)]
+        [InlineData(4.000005f, 1f, 3f, true)]
+        [InlineData(2f, -0.000005f, 3f, true)]
+        [InlineData(2f, 2.000005f, 3f, true)]
+        [InlineData(2f, 1f, -0.000005f, true)]
+        [InlineData(2f, 1f, 6.000005f, true)]
+        [InlineData(-0.001f, 1f, 3f, false)]
+        [InlineData(2f, 2.001f, 3f, false)]
+        [InlineData(2f, 1f, -0.001f, false)]
         public void BoxContainsPointsWithinItsTolerance(float x, float y, float z, bool contained)
         {
-            AxisAlignedBoundingBox aabb = new AxisAlignedBoundingBox(new Vector3(4, 2, -6), Vector3.Zero);
+            AxisAlignedBoundingBox aabb = new AxisAlignedBoundingBox(new Vector3(4, 2, 6), Vector3.Zero);
             Vector3 point = new Vector3(x, y, z);
 
             Assert.Equal(contained, aabb.ContainsPoint(point));
             Assert.Equal(contained, aabb.ContainsAtLeastOnePointInTriangle(new Triangle(new Vector3(9, 9, 9), new Vector3(-9, 9, 9), point)));
-            Assert.Equal(contained, aabb.ContainsTriangle(new Triangle(point, new Vector3(1, 1, -1), new Vector3(3, 1, -5))));
+            Assert.Equal(contained, aabb.ContainsTriangle(new Triangle(point, new Vector3(1, 1, 1), new Vector3(3, 1, 5))));
         }
 
         [Fact]
@@ -174,6 +174,7 @@ namespace BrainEngine.Tests
         [InlineData(-5f, -5f, -5f, 1f, 1f, 1f, true)]      // along the diagonal
         [InlineData(-5f, -5f, 5f, 1f, 1f, 0f, false)]      // misses in Z only
         [InlineData(0.2f, 0.2f, 0.2f, 0f, 0f, -1f, true)]  // starts inside
+        [InlineData(5f, 0.5f, 0.5f, 1f, 0f, 0f, false)]    // the box lies behind it
         public void RayFromTwoPointsMeetsBoxes(float x, float y, float z, float dx, float dy, float dz, bool hit)
         {
             Vector3 origin = new Vector3(x, y, z);
@@ -191,6 +192,7 @@ namespace BrainEngine.Tests
             Triangle front = new Triangle(new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
             Triangle back = new Triangle(new Vector3(0, 0, 2), new Vector3(0, 1, 2), new Vector3(1, 0, 2));
             Triangle aside = new Triangle(new Vector3(5, 0, 4), new Vector3(6, 0, 4), new Vector3(5, 1, 4));
+            Triangle behind = new Triangle(new Vector3(0, 0, 12), new Vector3(1, 0, 12), new Vector3(0, 1, 12));
 
             Near(new Vector3(0.25f, 0.25f, -3), ray.IntersectsWithPlane(new Plane(0, 0, 1, 3)).IntersectionPoint);
             Assert.False(ray.IntersectsWithPlane(new Plane(0, 1, 0, -2)).Intersects);
@@ -199,8 +201,8 @@ namespace BrainEngine.Tests
             Assert.Equal(10f, hit.Distance, 4);
             Assert.True(ray.IntersectsWithTriangle(back).Intersects);
             Assert.False(ray.IntersectsWithTriangle(aside).Intersects);
-            Near(new Vector3(0.25f, 0.25f, 2), ray.IntersectsWithTriangleMesh(new TriangleMesh(new[] { aside, front, back })).IntersectionPoint);
-            Assert.False(ray.IntersectsWithTriangleMesh(new TriangleMesh(new[] { aside })).Intersects);
+            Near(new Vector3(0.25f, 0.25f, 2), ray.IntersectsWithTriangleMesh(new TriangleMesh(new[] { aside, behind, front, back })).IntersectionPoint);
+            Assert.False(ray.IntersectsWithTriangleMesh(new TriangleMesh(new[] { aside, behind })).Intersects);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using BrainEngine.BrainEngine2;
 using BrainEngine.BrainMemory;
 using BrainEngine.BrainParticleSpace;
 using BrainEngine.Interface;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
@@ -96,6 +97,17 @@ namespace BrainEngine.Tests
             StringBuilder builder = new StringBuilder("x");
             BrainHelper.StringBuilderAppend(builder, number);
             Assert.Equal("x" + number, builder.ToString());
+        }
+
+        [Theory]
+        [InlineData(0f, 1f, 0f)]
+        [InlineData(0f, 0.6f, -0.8f)]
+        [InlineData(0f, -1f, 0f)]
+        public void MatrixFromANormalTurnsUpOntoIt(float x, float y, float z)
+        {
+            Vector3 normal = new Vector3(x, y, z);
+            Vector3 up = Vector3.Transform(Vector3.Up, BrainHelper.CreateMatrixRotationNormal(normal));
+            Assert.True(Vector3.Distance(normal, up) < 1e-4f, "got " + up);
         }
 
         [Fact]

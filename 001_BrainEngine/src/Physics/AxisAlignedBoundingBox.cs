@@ -126,13 +126,13 @@ namespace BrainEngine.Physics
 			{
 				if (point.Y >= this.Minimum.Y || point.Y + AxisAlignedBoundingBox.Epsillon >= this.Minimum.Y)
 				{
-					if (point.Z <= this.Minimum.Z || point.Z - AxisAlignedBoundingBox.Epsillon <= this.Minimum.Z)
+					if (point.Z >= this.Minimum.Z || point.Z + AxisAlignedBoundingBox.Epsillon >= this.Minimum.Z)
 					{
 						if (point.X <= this.m_Maximum.X || point.X - AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.X)
 						{
 							if (point.Y <= this.m_Maximum.Y || point.Y - AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.Y)
 							{
-								if (point.Z >= this.m_Maximum.Z || point.Z + AxisAlignedBoundingBox.Epsillon >= this.m_Maximum.Z)
+								if (point.Z <= this.m_Maximum.Z || point.Z - AxisAlignedBoundingBox.Epsillon <= this.m_Maximum.Z)
 								{
 									return true;
 								}

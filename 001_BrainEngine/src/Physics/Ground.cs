@@ -56,11 +56,11 @@ namespace BrainEngine.Physics
                 {
                     m_MinimumPoint.X = Math.Min(tri.Points[i].X, m_MinimumPoint.X);
                     m_MinimumPoint.Y = Math.Min(tri.Points[i].Y, m_MinimumPoint.Y);
-                    m_MinimumPoint.Z = Math.Max(tri.Points[i].Z, m_MinimumPoint.Z);
+                    m_MinimumPoint.Z = Math.Min(tri.Points[i].Z, m_MinimumPoint.Z);
 
                     m_MaximumPoint.X = Math.Max(tri.Points[i].X, m_MaximumPoint.X);
                     m_MaximumPoint.Y = Math.Max(tri.Points[i].Y, m_MaximumPoint.Y);
-                    m_MaximumPoint.Z = Math.Min(tri.Points[i].Z, m_MaximumPoint.Z);
+                    m_MaximumPoint.Z = Math.Max(tri.Points[i].Z, m_MaximumPoint.Z);
                 }
             }
         }

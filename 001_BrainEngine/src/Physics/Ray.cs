@@ -144,9 +144,8 @@ namespace BrainEngine.Physics
             if (bounds_max < RT)
                 RT = bounds_max;
 
-            // Wide bounds make the final check pass for any overlapping interval, including one
-            // behind the origin.
-            float lastX = -100000000000000.0f;
+            // The box must be left ahead of the origin: one wholly behind it is no hit.
+            float lastX = 0.0f;
             float lastY = 100000000000000.0f;
 
             return new IntersectionInfo(LB < lastY && RT > lastX);
@@ -216,7 +215,8 @@ namespace BrainEngine.Physics
                 int res = RayTriangle(this.Origin, this.Direction, trimesh.Triangles[i].Points[0], trimesh.Triangles[i].Points[1], trimesh.Triangles[i].Points[2],
                   ref u , ref v , ref t);
                 
-                if (res == 1)
+                // Triangles behind the origin are not seen.
+                if (res == 1 && t >= 0.0f)
                     HelperIntersectionsBuffer.Add(t);
                 
                 
@@ -227,8 +227,7 @@ namespace BrainEngine.Physics
                 return new IntersectionInfo(false);
             
             
-            // The closest hit is the smallest t, which may be negative for triangles behind the
-            // origin.
+            // The closest hit is the smallest t.
             float newT = (float)HelperIntersectionsBuffer[0];
             
             for (int i = 0; i < HelperIntersectionsBuffer.Count; i++)

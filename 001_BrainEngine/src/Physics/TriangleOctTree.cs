@@ -29,8 +29,8 @@ namespace BrainEngine.Physics
                 dimension.X = Math.Abs(maximum.X - minimum.X);
                 dimension.Y = Math.Abs(maximum.Y - minimum.Y);
                 dimension.Z = Math.Abs(maximum.Z - minimum.Z);
-                // The sizes are absolute values, but the child offsets step along minus Z. This
-                // assumes the box runs toward negative Z from the minimum corner.
+                // The sizes are absolute values; each child steps from the minimum corner toward
+                // the maximum on every axis.
                 half_dimension = dimension / 2;
 
                 OctTrees = new TriangleOctTree[8];
@@ -39,28 +39,28 @@ namespace BrainEngine.Physics
                 Vector3[] minimums = new Vector3[8];
 
                 minimums[0] = minimum;
-                maximums[0] = minimums[0] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                maximums[0] = minimums[0] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
-                minimums[1] = minimum + new Vector3(0.0f, 0.0f, -half_dimension.Z);
-                maximums[1] = minimums[1] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                minimums[1] = minimum + new Vector3(0.0f, 0.0f, half_dimension.Z);
+                maximums[1] = minimums[1] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
-                minimums[2] = minimum + new Vector3(half_dimension.X, 0.0f, -half_dimension.Z);
-                maximums[2] = minimums[2] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                minimums[2] = minimum + new Vector3(half_dimension.X, 0.0f, half_dimension.Z);
+                maximums[2] = minimums[2] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
                 minimums[3] = minimum + new Vector3(half_dimension.X, 0.0f, 0.0f);
-                maximums[3] = minimums[3] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                maximums[3] = minimums[3] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
                 minimums[4] = minimum + new Vector3(0.0f, half_dimension.Y, 0.0f);
-                maximums[4] = minimums[4] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                maximums[4] = minimums[4] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
-                minimums[5] = minimum + new Vector3(0.0f, half_dimension.Y, -half_dimension.Z);
-                maximums[5] = minimums[5] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                minimums[5] = minimum + new Vector3(0.0f, half_dimension.Y, half_dimension.Z);
+                maximums[5] = minimums[5] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
-                minimums[6] = minimum + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
-                maximums[6] = minimums[6] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                minimums[6] = minimum + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
+                maximums[6] = minimums[6] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
                 minimums[7] = minimum + new Vector3(half_dimension.X, half_dimension.Y, 0.0f);
-                maximums[7] = minimums[7] + new Vector3(half_dimension.X, half_dimension.Y, -half_dimension.Z);
+                maximums[7] = minimums[7] + new Vector3(half_dimension.X, half_dimension.Y, half_dimension.Z);
 
                 for (int index = 0; index < 8; index++)
                 {

@@ -30,7 +30,7 @@ namespace BrainEngine.Physics
             Vector3 dimentions = Vector3.Zero;
             dimentions.X = (float)Math.Abs(maximum.X - minimum.X);
             dimentions.Y = (float)Math.Abs(maximum.Y - minimum.Y);
-            dimentions.Z = maximum.Z - minimum.Z; // runs toward -Z from the minimum, as in the octree
+            dimentions.Z = (float)Math.Abs(maximum.Z - minimum.Z);
             //find the halves
             Vector3 half = dimentions / 2;
             //calculate the quadtree corners
@@ -64,13 +64,13 @@ namespace BrainEngine.Physics
                 qt2_max.X = qt2_max.X + half.X;
             }
             // The same applies to Z: cells 1 and 4 take the full Z span.
-            if (-half.Z <= TriangleQuadTree.MinimumSubdivision)
+            if (half.Z <= TriangleQuadTree.MinimumSubdivision)
             {
                 qt1_max.Z = qt1_max.Z + half.Z;
                 qt4_max.Z = qt4_max.Z + half.Z;
             }
             //check subdivision stop
-            if (half.X <= TriangleQuadTree.MinimumSubdivision && -half.Z <= TriangleQuadTree.MinimumSubdivision)
+            if (half.X <= TriangleQuadTree.MinimumSubdivision && half.Z <= TriangleQuadTree.MinimumSubdivision)
             {
 				// The leaf keeps the caller's array as it is, without copying it.
 				Triangles = triangles;
@@ -109,7 +109,7 @@ namespace BrainEngine.Physics
                         throw new Exception("This should have not happened!!!");
                     }
                 }
-                else if (-half.Z <= MinimumSubdivision)
+                else if (half.Z <= MinimumSubdivision)
                 {
                     if (qt1_aabb.ContainsTriangle(tri))
                     {

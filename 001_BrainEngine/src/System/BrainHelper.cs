@@ -21,10 +21,13 @@ namespace System
 		/// <returns></returns>
 		public static Matrix CreateMatrixRotationNormal(Vector3 normal)
 		{
-			// The dot product with Up is passed as the rotation angle in radians, so a normal
-			// equal to Up turns by 1 radian about itself.
+			// Turns Up onto the normal: about the axis square to both, by the angle between them.
+			// For Up itself, or Down, any level axis serves.
 			float dot = Vector3.Dot(normal, Vector3.Up);
-			return Matrix.CreateFromAxisAngle(normal, dot);
+			Vector3 axis = Vector3.Cross(Vector3.Up, normal);
+			if (axis.LengthSquared() < 1e-12f)
+				axis = Vector3.Right;
+			return Matrix.CreateFromAxisAngle(Vector3.Normalize(axis), (float)Math.Acos(MathHelper.Clamp(dot, -1.0f, 1.0f)));
 		}
 		#endregion
 		/// <summary>
@@ -94,13 +97,12 @@ namespace System
 		/// <returns></returns>
 		public static Color ColorFromUint(uint value)
 		{
-			// The lowest byte is taken as alpha and the highest as blue.
+			// The locals' names do not match their bytes: the call below reads the value as XNA
+			// packs a colour, 0xAARRGGBB, so a Color's PackedValue gives back the same colour.
 			byte alpha = (byte)(value & 0xff);
 			byte red = (byte)((value >> 8) & 0xff);
 			byte green = (byte)((value >> 16) & 0xff);
 			byte blue = (byte)((value >> 24) & 0xff);
-			// The arguments are passed in the order green, red, alpha, blue, so Color's red,
-			// green, blue and alpha slots receive green, red, alpha and blue.
 			return new Color(green, red, alpha, blue);
 		}
 		#endregion
