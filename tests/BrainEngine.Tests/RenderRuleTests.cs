@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrainEngine.BrainGraphics;
+using BrainEngine.BrainParticleSpace;
 using BrainEngine.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content.Pipeline;
@@ -173,6 +174,105 @@ namespace BrainEngine.Tests
 
                 Assert.Equal(drawn, TreesDrawing(geom, false).Count == 1);
                 Assert.Equal(cast, TreesDrawing(geom, true).Count == 1);
+            }
+        }
+
+        [Fact]
+        public void GeomsAndEmittersMeasureTheirDistanceFromTheCameraPosition()
+        {
+            using (RenderTests.Started())
+            {
+                // The camera at (3, 4, 0) looks at the origin; everything stands at (3, 4, 5).
+                GraphicDevice.UpdateMatrices(Matrix.CreateLookAt(new Vector3(3, 4, 0), Vector3.Zero, Vector3.Up), Matrix.Identity);
+                Geom geom = new Geom3D(), skinned = new Geom3DSkinned();
+                geom.WorldMatrix = skinned.WorldMatrix = Matrix.CreateTranslation(3, 4, 5);
+                BrainParticleEmitter emitter = new BrainParticleEmitter(new BrainSceneObjectParticleEffect());
+                emitter.Position = new Vector3(3, 4, 5);
+                emitter.Play();
+
+                foreach (Geom placed in new Geom[] { geom, skinned, emitter })
+                    Assert.Equal(5, placed.GetDistanceFromCamera(), 4);
+            }
+        }
+
+        [Fact]
+        public void CameraLooksForwardAtItsTargetAndItsFaceViewKeepsUpUp()
+        {
+            using (RenderTests.Started())
+            {
+                BrainGraphics.Camera camera = new BrainGraphics.Camera();
+                camera.Position = new Vector3(0, 0, 10);
+                camera.TargetPoint = Vector3.Zero;
+                camera.BuildCamera();
+                Assert.Equal(Vector3.Forward, camera.GetForwardVector());
+
+                camera.BuildFaceView();
+                Assert.Equal(Vector3.Forward, camera.GetForwardVector());
+                Assert.Equal(Vector3.Up, camera.GetUpVector());
+            }
+        }
+
+        [Fact]
+        public void BillboardCloneIsDrawnWhereItsSourceIs()
+        {
+            GeomBillboard billboard = new GeomBillboard();
+            billboard.WorldMatrix = Matrix.CreateTranslation(1, 2, 3);
+            Geom clone = billboard.Clone();
+            clone.FillRenderBuffer();
+            Assert.Equal(billboard.WorldMatrix, clone.RenderItem.WorldMatrix);
+        }
+
+        [Fact]
+        public void FacesWithoutAreaOrTextureSpanAndUnusedVerticesGiveNoNaN()
+        {
+            using (RenderTests.Started())
+            {
+                // A ground triangle textured along +X, then a face from vertex 1 to vertex 3 twice;
+                // vertex 4 is in no face.
+                VertexFormat.Geometry3D[] vertices = new VertexFormat.Geometry3D[5];
+                for (int i = 0; i < 4; i++)
+                {
+                    vertices[i].Position = new Vector3(i % 2, 0, -(i / 2));
+                    vertices[i].TexCoord1 = new Vector2(i % 2, i / 2);
+                }
+                NormalProcessor.Calculate(ref vertices, new int[] { 0, 1, 2, 1, 3, 3 });
+                Assert.Equal(new Vector3[] { Vector3.Up, Vector3.Up, Vector3.Up, Vector3.Zero, Vector3.Zero }, Array.ConvertAll(vertices, v => v.Normal));
+
+                VertexBuffer buffer = GraphicDevice.CreateVertexBuffer(null, vertices.Length * VertexFormat.Geometry3D.Size, BufferUsage.None, vertices);
+                VertexDeclaration declaration = VertexFormat.Geometry3D.VertexDeclaration;
+                TangentCalculator.CalculateTangents(GraphicDevice.CreateIndexBuffer(null, new ushort[] { 0, 1, 2, 1, 3, 3 }), ref buffer, ref declaration, true, true, 0);
+                buffer.GetData(vertices);
+                Assert.Equal(new Vector3[] { Vector3.Right, Vector3.Right, Vector3.Right, Vector3.Zero, Vector3.Zero }, Array.ConvertAll(vertices, v => v.Tangent));
+                Assert.Equal(new Vector3[] { Vector3.Forward, Vector3.Forward, Vector3.Forward, Vector3.Zero, Vector3.Zero }, Array.ConvertAll(vertices, v => v.BiNormal));
+            }
+        }
+
+        [Fact]
+        public void TangentsJoinTheDeclarationOfTheirStreamOnlyWhereMissing()
+        {
+            using (RenderTests.Started())
+            {
+                // Stream 1 holds position, normal, texture coordinate and tangent: a ground triangle
+                // textured along +X.
+                VertexElement[] elements = {
+                    new VertexElement(1, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
+                    new VertexElement(1, 12, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
+                    new VertexElement(1, 24, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
+                    new VertexElement(1, 32, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Tangent, 0) };
+                VertexDeclaration declaration = new VertexDeclaration(GraphicDevice.Direct3DDevice, elements);
+                float[] data = { 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0,
+                                 1, 0, 0, 0, 1, 0, 1, 0, 0, 0, 0,
+                                 0, 0, -1, 0, 1, 0, 0, 1, 0, 0, 0 };
+                VertexBuffer buffer = GraphicDevice.CreateVertexBuffer(null, data.Length * 4, BufferUsage.None);
+                buffer.SetData(data);
+
+                TangentCalculator.CalculateTangents(GraphicDevice.CreateIndexBuffer(null, new ushort[] { 0, 1, 2 }), ref buffer, ref declaration, true, true, 1);
+
+                Assert.Equal(new VertexElementUsage[] { VertexElementUsage.Position, VertexElementUsage.Normal, VertexElementUsage.TextureCoordinate, VertexElementUsage.Tangent, VertexElementUsage.Binormal },
+                    Array.ConvertAll(declaration.GetVertexElements(), e => e.VertexElementUsage));
+                float[] result = new float[3 * 14];
+                buffer.GetData(result);
+                Assert.Equal(new float[] { 1, 0, 0, 0, 0, -1 }, new ArraySegment<float>(result, 2 * 14 + 8, 6).ToArray());
             }
         }
     }

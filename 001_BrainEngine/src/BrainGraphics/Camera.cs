@@ -90,7 +90,8 @@ namespace BrainEngine.BrainGraphics
 
         /// <summary>
         /// Reads the camera basis from the columns of the view matrix. This works because the
-        /// rotation part is orthonormal.
+        /// rotation part is orthonormal. The third column is the backward axis, so forward is its
+        /// negation.
         /// </summary>
         public Vector3 GetRightVector()
         {
@@ -98,7 +99,7 @@ namespace BrainEngine.BrainGraphics
         }
         public Vector3 GetForwardVector()
         {
-            return new Vector3(m_ViewMatrix.M13, m_ViewMatrix.M23, m_ViewMatrix.M33);
+            return new Vector3(-m_ViewMatrix.M13, -m_ViewMatrix.M23, -m_ViewMatrix.M33);
         }
         public Vector3 GetUpVector()
         {
@@ -135,12 +136,12 @@ namespace BrainEngine.BrainGraphics
         public virtual void BuildFaceView()
         {
             // Orthographic projection with one unit per back-buffer pixel, looking down -Z with
-            // Forward as up.
+            // Up as up.
             m_ProjectionMatrix = Matrix.CreateOrthographic(GraphicDevice.PresentParameters.BackBufferWidth, GraphicDevice.PresentParameters.BackBufferHeight, 0, 1000);
 
             Vector3 pos = new Vector3(0.5f, -0.5f, 0.5f);
             Vector3 losk = new Vector3(0.5f, -0.5f, -0.51f);
-            m_ViewMatrix = Matrix.CreateLookAt(pos, losk, Vector3.Forward);
+            m_ViewMatrix = Matrix.CreateLookAt(pos, losk, Vector3.Up);
             Matrix temp;
             Matrix.Multiply(ref m_ViewMatrix, ref m_ProjectionMatrix, out temp);
             m_Frustum.SetMatrix(ref temp);

@@ -71,8 +71,8 @@ namespace BrainEngine.BrainGraphics
 
         public override float GetDistanceFromCamera()
         {
-            // Uses the View matrix's translation as the camera point.
-            return Vector3.Distance(m_WorldMatrix.Translation, GraphicDevice.View.Translation);
+            // The camera point is the translation of the inverse view matrix.
+            return Vector3.Distance(m_WorldMatrix.Translation, GraphicDevice.ViewInverse.Translation);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace BrainEngine.BrainGraphics
         public override float GetDistanceFromCamera()
         {
             Vector3 transl = m_WorldMatrix.Translation;
-            Matrix view = GraphicDevice.View;
+            Matrix view = GraphicDevice.ViewInverse;
             return Vector3.Distance(transl, view.Translation);
         }
 

@@ -46,6 +46,7 @@ namespace BrainEngine.BrainGraphics
             // The copy gets its own render item, so filling the copy never writes into the
             // original's item.
             mRenderItem = new BrainRenderGeometryItem(false);
+            m_WorldMatrix = clone.m_WorldMatrix;
         }
 
         public override Geom Clone()
@@ -72,7 +73,7 @@ namespace BrainEngine.BrainGraphics
         {
             // Measured from the translation of the world matrix only, so rotation and scale do not
             // change the distance.
-            return Vector3.Distance(m_WorldMatrix.Translation, GraphicDevice.View.Translation);
+            return Vector3.Distance(m_WorldMatrix.Translation, GraphicDevice.ViewInverse.Translation);
         }
 
         /// <summary>

@@ -11,14 +11,16 @@ namespace BrainEngine.BrainGraphics
     {
         /// <summary>
         /// The winding order of the three points sets the normal's direction. Points that lie on
-        /// one line give a zero cross product, and normalising that gives NaN.
+        /// one line give a zero cross product, which is returned as it is, since normalising it
+        /// gives NaN.
         /// </summary>
         public static Vector3 GenerateFromPoints(Vector3 first_point, Vector3 second_point, Vector3 third_point)
         {
             Vector3 side_a = second_point - first_point;
             Vector3 side_b = third_point - first_point;
             Vector3 first_normal = Vector3.Cross(side_a, side_b);
-            first_normal.Normalize();
+            if (first_normal != Vector3.Zero)
+                first_normal.Normalize();
             return first_normal;
 
         }
@@ -69,9 +71,11 @@ namespace BrainEngine.BrainGraphics
             }
             for (int i = 0; i < point_array.Length; i++)
             {
-                // A vertex used by no face divides 0 by 0 and ends up with a NaN normal. The sums
-                // are normalised afterward, so the averaging step does not change the final
-                // direction.
+                // A vertex used by no face, or only by faces with no area, keeps a zero normal,
+                // since dividing and normalising a zero sum gives NaN. The sums are normalised
+                // afterward, so the averaging step does not change the final direction.
+                if (point_array[i].Normal == Vector3.Zero)
+                    continue;
                 point_array[i].Normal /= num_normals_added[i];
                 point_array[i].Normal.Normalize();
             }

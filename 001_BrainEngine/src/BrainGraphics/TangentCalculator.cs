@@ -32,22 +32,23 @@ namespace BrainEngine.BrainGraphics
         {
             // The layout is only rebuilt when a requested element is missing from this stream; if
             // both exist, the existing slots are overwritten in place below.
-            if (GetVertexElementByteOffset(fromDecl, VertexElementUsage.Tangent, 0, iStream) == -1 && calcTangent == true ||
-                GetVertexElementByteOffset(fromDecl, VertexElementUsage.Binormal, 0, iStream) == -1 && calcBinormal == true)
+            bool addTangent = GetVertexElementByteOffset(fromDecl, VertexElementUsage.Tangent, 0, iStream) == -1 && calcTangent == true;
+            bool addBinormal = GetVertexElementByteOffset(fromDecl, VertexElementUsage.Binormal, 0, iStream) == -1 && calcBinormal == true;
+            if (addTangent || addBinormal)
             {
                 VertexElement[] elements = fromDecl.GetVertexElements();
-                // Both new elements are appended even if only one was missing, so an existing
-                // tangent or binormal would gain a second element with the same usage index.
-                VertexElement[] newElements = new VertexElement[elements.Length + (calcTangent ? 1 : 0) + (calcBinormal ? 1 : 0)];
+                // Only the missing elements are appended, so an existing tangent or binormal keeps
+                // its slot and gains no second element with the same usage index.
+                VertexElement[] newElements = new VertexElement[elements.Length + (addTangent ? 1 : 0) + (addBinormal ? 1 : 0)];
                 elements.CopyTo(newElements, 0);
                 //add elements accordingly
-                if (calcTangent)
+                if (addTangent)
                     newElements[elements.Length] = new VertexElement((short)iStream, (short)fromDecl.GetVertexStrideSize(iStream), VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Tangent, 0);
                 // New elements are placed after the old stride. With a 32 byte stride and both
-                // requested, the tangent sits at 32 and the binormal at 44 (32 plus 12 bytes of a
+                // missing, the tangent sits at 32 and the binormal at 44 (32 plus 12 bytes of a
                 // Vector3); with only the binormal, it sits at 32.
-                if (calcBinormal)
-                    newElements[elements.Length + (calcTangent ? 1 : 0)] = new VertexElement((short)iStream, (short)(fromDecl.GetVertexStrideSize(iStream) + (calcTangent ? (4 * 3) : 0)), VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Binormal, 0);
+                if (addBinormal)
+                    newElements[elements.Length + (addTangent ? 1 : 0)] = new VertexElement((short)iStream, (short)(fromDecl.GetVertexStrideSize(iStream) + (addTangent ? (4 * 3) : 0)), VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Binormal, 0);
 
 
                 VertexDeclaration newDecl = new VertexDeclaration(fromDecl.GraphicsDevice, newElements);
@@ -125,8 +126,10 @@ namespace BrainEngine.BrainGraphics
 
                     // Inverse of the UV determinant. For a triangle with edges (1,0) and (0,1) in
                     // texture space it is 1; if the three texture coordinates are collinear the
-                    // determinant is zero and this becomes infinite.
+                    // determinant is zero and this would be infinite, so the face adds nothing.
                     float div = 1 / (dU1 * dV2 - dU2 * dV1);
+                    if (float.IsInfinity(div))
+                        div = 0;
 
                     // Solves the edge equations so the tangent follows increasing U and the
                     // binormal increasing V across the face.
@@ -163,7 +166,8 @@ namespace BrainEngine.BrainGraphics
                         Vector3 tanVector = tanArray[i];
                         // Removes the part along the normal before normalising, so the stored
                         // tangent is perpendicular to the stored normal.
-                        tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
+                        if (tanVector != Vector3.Zero)
+                            tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
                         // Each float is written as its 4 bytes at offsets 0, 4 and 8 of the slot,
                         // matching the Vector3 layout declared for it.
                         byte[] Tangent = BitConverter.GetBytes(tanVector.X);
@@ -185,7 +189,8 @@ namespace BrainEngine.BrainGraphics
                     if (binormOffset != -1)
                     {
                         Vector3 binormVector = binormArray[i];
-                        binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
+                        if (binormVector != Vector3.Zero)
+                            binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
                         byte[] Binormal = BitConverter.GetBytes(binormVector.X);
                         for (int j = 0; j < Binormal.Length; j++)
                         {
@@ -255,6 +260,8 @@ namespace BrainEngine.BrainGraphics
                     float dV2 = tex2.Y - tex0.Y;
 
                     float div = 1 / (dU1 * dV2 - dU2 * dV1);
+                    if (float.IsInfinity(div))
+                        div = 0;
 
                     Vector3 tangent = new Vector3(div * (dV2 * dX1 - dV1 * dX2),
                                                   div * (dV2 * dY1 - dV1 * dY2),
@@ -285,7 +292,8 @@ namespace BrainEngine.BrainGraphics
                     if (tanOffset != -1)
                     {
                         Vector3 tanVector = tanArray[i];
-                        tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
+                        if (tanVector != Vector3.Zero)
+                            tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
                         byte[] Tangent = BitConverter.GetBytes(tanVector.X);
                         for (int j = 0; j < Tangent.Length; j++)
                         {
@@ -305,7 +313,8 @@ namespace BrainEngine.BrainGraphics
                     if (binormOffset != -1)
                     {
                         Vector3 binormVector = binormArray[i];
-                        binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
+                        if (binormVector != Vector3.Zero)
+                            binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
                         byte[] Binormal = BitConverter.GetBytes(binormVector.X);
                         for (int j = 0; j < Binormal.Length; j++)
                         {
@@ -376,9 +385,11 @@ namespace BrainEngine.BrainGraphics
                 float dV1 = tex1.Y - tex0.Y;
                 float dV2 = tex2.Y - tex0.Y;
 
-                // Same solve as the buffer version; it is infinite when the face's texture
-                // coordinates are collinear.
+                // Same solve as the buffer version; a face whose texture coordinates are
+                // collinear adds nothing.
                 float div = 1 / (dU1 * dV2 - dU2 * dV1);
+                if (float.IsInfinity(div))
+                    div = 0;
 
                 Vector3 tangent = new Vector3(div * (dV2 * dX1 - dV1 * dX2),
                                               div * (dV2 * dY1 - dV1 * dY2),
@@ -398,17 +409,19 @@ namespace BrainEngine.BrainGraphics
 
 
             // Every vertex gets new Tangent and BiNormal values, overwriting whatever it held;
-            // vertices no face uses get a normalised zero sum.
+            // vertices no face gives a direction keep a zero sum, since normalising it gives NaN.
             for (int i = 0; i < vertices.Length; i++)
             {
                 Vector3 normal = vertices[i].Normal;
                 Vector3 tanVector = tanArray[i];
                 // Keeps the tangent perpendicular to the vertex normal before it is stored.
-                tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
+                if (tanVector != Vector3.Zero)
+                    tanVector = Vector3.Normalize(tanVector - normal * Vector3.Dot(normal, tanVector));
                 vertices[i].Tangent = tanVector;
 
                 Vector3 binormVector = binormArray[i];
-                binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
+                if (binormVector != Vector3.Zero)
+                    binormVector = Vector3.Normalize(binormVector - normal * Vector3.Dot(normal, binormVector));
                 vertices[i].BiNormal = binormVector;
             }
         }
@@ -485,8 +498,8 @@ namespace BrainEngine.BrainGraphics
         {
             byte[] buffer = new byte[vb.SizeInBytes];
             vb.GetData<byte>(buffer);
-            // Vertex count comes from the stride of stream 0, whatever fromStreamIndex is.
-            int numVerts = vb.SizeInBytes / fromDecl.GetVertexStrideSize(0);
+            // Vertex count comes from the stride of the source stream.
+            int numVerts = vb.SizeInBytes / fromDecl.GetVertexStrideSize(fromStreamIndex);
             System.Collections.Generic.List<int> indexMap = new System.Collections.Generic.List<int>();
             for (int j = 0; j < fromDecl.GetVertexElements().Length; j++)
             {

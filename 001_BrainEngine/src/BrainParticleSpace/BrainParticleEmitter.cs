@@ -168,7 +168,7 @@ namespace BrainEngine.BrainParticleSpace
 
         public override float GetDistanceFromCamera()
         {
-            return Vector3.Distance(mWorldMatrix.Translation, GraphicDevice.View.Translation);
+            return Vector3.Distance(mWorldMatrix.Translation, GraphicDevice.ViewInverse.Translation);
         }
 
         /// <summary>
