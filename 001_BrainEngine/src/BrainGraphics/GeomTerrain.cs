@@ -33,7 +33,7 @@ namespace BrainEngine.BrainGraphics
         /// </summary>
         public override float GetDistanceFromCamera()
         {
-            return Vector3.Distance(this.m_WorldMatrix.Translation, GraphicDevice.View.Translation);
+            return Vector3.Distance(this.m_WorldMatrix.Translation, GraphicDevice.ViewInverse.Translation);
         }
 
         public override GeomType GeomType
