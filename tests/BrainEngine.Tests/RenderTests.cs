@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BrainEngine.BrainGraphics;
 using BrainEngine.BrainGraphics.HDR;
 using BrainEngine.BrainGraphics.Shadows;
@@ -257,7 +258,14 @@ namespace BrainEngine.Tests
             {
                 Assert.Null(GraphicDevice.Renderer.MotionBlurScreenSpace);
                 BrainRoot.EngineSettings.MotionBlur = true;
-                new Renderer().MotionBlurScreenSpace.Render();
+                MotionBlurScreenSpace motionBlur = new Renderer().MotionBlurScreenSpace;
+                List<PixelShader> shaders = new List<PixelShader>();
+                SpriteBatch.SpriteDrawn = texture => shaders.Add(GraphicDevice.Direct3DDevice.PixelShader);
+                try { motionBlur.Render(); }
+                finally { SpriteBatch.SpriteDrawn = null; }
+                // the frames are blended under the motion blur's pass, then copied back as they are
+                Assert.NotNull(shaders[0]);
+                Assert.Null(shaders[1]);
 
                 Effect blur = GraphicDevice.ShaderManager.GetShader(ShaderList.MotionBlur).D3DEffect;
                 Texture2D last = blur.Parameters["BackBufferTexture0"].GetValueTexture2D();
@@ -267,6 +275,77 @@ namespace BrainEngine.Tests
                 Assert.Equal(GraphicDevice.PresentParameters.BackBufferWidth, current.Width);
                 Assert.Null(GraphicDevice.Direct3DDevice.GetRenderTarget(0));
                 Assert.True(GraphicDevice.Direct3DDevice.RenderState.DepthBufferEnable);
+            }
+        }
+
+        [Fact]
+        public void SpritesDrawUnderTheirEffectPassAndScreenSpaceShadowsMultiplyFromWhite()
+        {
+            using (Started(true))
+            {
+                GraphicsDevice device = GraphicDevice.Direct3DDevice;
+                List<object> drawn = new List<object>();
+                SpriteBatch.SpriteDrawn = texture => drawn.Add(device.PixelShader);
+                try
+                {
+                    // a grayscale interface quad, then both passes of a blur
+                    Brain2DRenderTree tree = new Brain2DRenderTree(0);
+                    tree.Items.Add(new Brain2DRawRenderData { Type = Brain2DType.Quad, FX = Interface.Controls.ControlEffectID.Grayscale, Texture = GraphicDevice.WhiteTexture, Color = Color.White });
+                    tree.Render();
+                    new BrainGaussianBlur(64, 64, SurfaceFormat.Color).Blur(GraphicDevice.WhiteTexture);
+                    Assert.Equal(3, drawn.Count);
+                    Assert.All(drawn, Assert.NotNull);
+
+                    // the screen-space shadows start white, which multiplying the scene by leaves it as it is
+                    ShadowMapEnginePSSM shadows = GraphicDevice.Renderer.ShadowMapEngine;
+                    GraphicsDevice.Cleared = (target, color) => { if (target == shadows.m_ScreenSpaceShadowsRT) drawn.Add(color); };
+                    SpriteBatch.SpriteDrawn = null;
+                    drawn.Clear();
+                    shadows.CreateShadowMaps();
+                    Assert.Equal(Color.White, Assert.Single(drawn));
+                    drawn.Clear();
+                    SpriteBatch.SpriteDrawn = texture => drawn.Add(new Blend[] { device.RenderState.SourceBlend, device.RenderState.DestinationBlend });
+                    shadows.DrawShadows();
+                    Assert.Equal(new Blend[] { Blend.Zero, Blend.SourceColor }, Assert.Single(drawn));
+                }
+                finally
+                {
+                    SpriteBatch.SpriteDrawn = null;
+                    GraphicsDevice.Cleared = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void RenderTargetWithItsOwnDepthBufferGivesTheDevicesBackOnRestore()
+        {
+            using (Started())
+            {
+                DepthStencilBuffer original = GraphicDevice.Direct3DDevice.DepthStencilBuffer;
+                BrainRenderTarget target = new BrainRenderTarget(64, 64, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
+                target.Enable(Color.Black);
+                Assert.NotSame(original, GraphicDevice.Direct3DDevice.DepthStencilBuffer);
+                target.Restore();
+                Assert.Same(original, GraphicDevice.Direct3DDevice.DepthStencilBuffer);
+            }
+        }
+
+        [Fact]
+        public void LightingCacheKeepsEachLightInOneSlot()
+        {
+            using (Started())
+            {
+                BrainGraphics.Lighting.LightingMaterial material = new BrainGraphics.Lighting.LightingMaterial();
+                material.UsesSingleLighting = true;
+                for (int i = 0; i < 3; i++)
+                    material.Lights[i] = new BrainSceneObjectPointLight(Color.White) { Intensity = i + 1 };
+                material.BuildLightingCache();
+                material.Lights[0] = null;
+                material.BuildLightingCache();
+
+                BrainRenderGeometryItem item = new BrainRenderGeometryItem(false);
+                material.PopulateRenderlistItem(item);
+                Assert.Equal(new float[] { 2, 3, 0, 0 }, Array.ConvertAll(item.constLightColorArray, color => color.W));
             }
         }
 

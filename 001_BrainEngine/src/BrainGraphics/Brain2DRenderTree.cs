@@ -67,12 +67,13 @@ namespace BrainEngine.BrainGraphics
                 {
                     case Brain2DType.Quad:
                         // A grayscale quad needs its own batch: the open batch is flushed first,
-                        // so earlier items are not drawn with the effect, and after the quad is
-                        // drawn inside the effect pass a new batch is opened.
+                        // so earlier items are not drawn with the effect, and the quad's batch is
+                        // immediate, so the quad is drawn at once inside the effect pass; after it
+                        // a new batch is opened.
                         if (Items[i].FX == Interface.Controls.ControlEffectID.Grayscale)
                         {
                             SpriteBatch.End();
-                            SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, InterfaceDevice.ScaleMatrix);
+                            SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, InterfaceDevice.ScaleMatrix);
                             fx.Begin();
                             fx.CurrentTechnique.Passes[0].Begin();
                             ApplyEffect = true;

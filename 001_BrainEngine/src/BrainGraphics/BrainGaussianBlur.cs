@@ -174,9 +174,9 @@ namespace BrainEngine.BrainGraphics
         private void DrawFullscreenQuad(Texture2D texture, int width, int height, Effect effect)
         {
             // SpriteBlendMode.None writes the blurred result over the target without blending. The
-            // effect pass wraps the sprite draw so that the blur pixel shader replaces the
-            // SpriteBatch one.
-            mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            // batch is immediate, so the sprite is drawn at once inside the effect pass and the
+            // blur pixel shader replaces the SpriteBatch one.
+            mSpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             effect.CurrentTechnique.Passes[0].Begin();
             mSpriteBatch.Draw(texture, new Rectangle(0, 0, width, height), Color.White);
             effect.CurrentTechnique.Passes[0].End();

@@ -55,6 +55,8 @@ namespace BrainEngine.BrainGraphics
 
             if (m_DepthStencilSurface != null)
             {
+                // Kept for Restore to put back.
+                m_OriginalDepthStencilRef = GraphicDevice.Direct3DDevice.DepthStencilBuffer;
                 GraphicDevice.Direct3DDevice.DepthStencilBuffer = m_DepthStencilSurface;
                 options |= ClearOptions.DepthBuffer;
             }

@@ -214,7 +214,7 @@ namespace BrainEngine.BrainGraphics
                             return m_Effects[(int)ShaderList.DefaultSkinned_AB];
 
                         case ShaderQuality.High:
-                            if (geom.BrainMaterial.SpecularTexture == null)
+                            if (geom.BrainMaterial == null || geom.BrainMaterial.SpecularTexture == null)
                                 return m_Effects[(int)ShaderList.Skinned_Bloom];
                             else
                                 return m_Effects[(int)ShaderList.Skinned_Bloom_Specular];

@@ -165,7 +165,7 @@ namespace BrainEngine.BrainGraphics
 				m_ContentPipeline = new ContentManager(game_ref);
 			
 			//in case of users tabbing out it can reset the device
-			m_Direct3DDevice.DeviceLost += new EventHandler(m_Direct3DDevice_DeviceLost);
+			m_Direct3DDevice.DeviceReset += new EventHandler(m_Direct3DDevice_DeviceReset);
 			
 			//get params for output
 			PresentationParameters present_params = Direct3DDevice.PresentationParameters;
@@ -223,8 +223,10 @@ namespace BrainEngine.BrainGraphics
 			m_Direct3DDevice.Viewport = mDefaultViewport;
 		}
 
-		static void m_Direct3DDevice_DeviceLost(object sender, EventArgs e)
+		static void m_Direct3DDevice_DeviceReset(object sender, EventArgs e)
 		{
+			// The reset made the device's depth buffer anew; that is the one to restore from now on.
+			mDepthStencilBuffer = m_Direct3DDevice.DepthStencilBuffer;
 			ResetRenderingParams();
 		}
 

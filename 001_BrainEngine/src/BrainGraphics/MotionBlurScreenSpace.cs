@@ -103,12 +103,12 @@ namespace BrainEngine.BrainGraphics
 
             m_SumBufferRT.Enable(Color.Black);
 
-            m_SpriteBatch.Begin(SpriteBlendMode.None);
+            m_SpriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             
             m_MotionBlur.Begin();
             
-            // The batch has to end inside each pass, so the quad is drawn under that pass's
-            // shader. Later passes draw without a matching Begin.
+            // The batch is immediate, so the quad is drawn at once under the pass's shader; it
+            // ends inside each pass. Later passes draw without a matching Begin.
             for (int i = 0; i < m_MotionBlur.CurrentTechnique.Passes.Count; i++)
             {
                 m_MotionBlur.CurrentTechnique.Passes[i].Begin();
@@ -145,6 +145,11 @@ namespace BrainEngine.BrainGraphics
 
         public void Dispose()
         {
+            GraphicDevice.DeviceManager.DeviceCreated -= new EventHandler(DeviceManager_DeviceCreated);
+            m_SpriteBatch.Dispose();
+            m_SumBufferRT.Dispose();
+            for (int i = 0; i < m_ResolvedBackBuffer.Length; i++)
+                m_ResolvedBackBuffer[i].Dispose();
         }
     }
 }

@@ -230,6 +230,13 @@ namespace BrainEngine.BrainGraphics
                 m_ShadowTextureRT = null;
             }
 
+            //Get rid of the screenspace sprite batch
+            if (m_ScreenSpaceBatch != null)
+            {
+                m_ScreenSpaceBatch.Dispose();
+                m_ScreenSpaceBatch = null;
+            }
+
             
 
 
@@ -454,9 +461,9 @@ namespace BrainEngine.BrainGraphics
             {
                 //Set the screenspace shadow RT
                 GraphicDevice.Direct3DDevice.SetRenderTarget(0, m_ScreenSpaceShadowsRT);
-                // The screen-space layer starts black, and then the receivers are drawn into it
-                // and blurred.
-                GraphicDevice.Direct3DDevice.Clear(ClearOptions.Target | ClearOptions.Stencil | ClearOptions.DepthBuffer, Color.Black, 1.0f, 1);
+                // The screen-space layer starts white, which the multiplicative blend leaves
+                // unchanged, and then the receivers are drawn into it and blurred.
+                GraphicDevice.Direct3DDevice.Clear(ClearOptions.Target | ClearOptions.Stencil | ClearOptions.DepthBuffer, Color.White, 1.0f, 1);
 
                 GraphicDevice.Direct3DDevice.RenderState.AlphaBlendEnable = false;
 
@@ -499,11 +506,11 @@ namespace BrainEngine.BrainGraphics
             if (UseScreenSpaceShadows)
             {
                 //Do a quick sprite batch on the screen space shadow map
-                m_ScreenSpaceBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                m_ScreenSpaceBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                 // These are set after Begin because Begin applies its own alpha-blend states. In
-                // Deferred mode the sprite is only drawn at End, so these values are in effect
-                // when it is flushed. Zero and SourceColor give dest = dest * src: white leaves
-                // the scene unchanged and darker texels darken it.
+                // Immediate mode the sprite is drawn at once, so these values are in effect when
+                // it is drawn. Zero and SourceColor give dest = dest * src: white leaves the
+                // scene unchanged and darker texels darken it.
                 GraphicDevice.Direct3DDevice.RenderState.SourceBlend = Blend.Zero;
                 GraphicDevice.Direct3DDevice.RenderState.DestinationBlend = Blend.SourceColor;
 

@@ -231,7 +231,6 @@ namespace BrainEngine.Graphics
         /// <summary>
         /// compare function for alpha test
         /// </summary>
-        [XmlIgnore]
         public CompareFunction AlphaTestCompare
         {
             get { return m_AlphaTestCompare; }

@@ -26,7 +26,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
             List<EffectTechnique> techniques = new List<EffectTechnique>();
             for (int i = 0; i < techniqueNames.Length; i++)
-                techniques.Add(new EffectTechnique(techniqueNames[i], techniquePassCounts[i]));
+                techniques.Add(new EffectTechnique(graphicsDevice, techniqueNames[i], techniquePassCounts[i]));
             m_Techniques = new EffectTechniqueCollection(techniques);
             m_CurrentTechnique = techniques.Count > 0 ? techniques[0] : null;
         }
@@ -69,12 +69,12 @@ namespace Microsoft.Xna.Framework.Graphics
         readonly string m_Name;
         readonly EffectPassCollection m_Passes;
 
-        internal EffectTechnique(string name, int passCount)
+        internal EffectTechnique(GraphicsDevice graphicsDevice, string name, int passCount)
         {
             m_Name = name;
             List<EffectPass> passes = new List<EffectPass>();
             for (int i = 0; i < passCount; i++)
-                passes.Add(new EffectPass());
+                passes.Add(new EffectPass(graphicsDevice));
             m_Passes = new EffectPassCollection(passes);
         }
 
@@ -84,12 +84,18 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public sealed class EffectPass
     {
-        internal EffectPass()
+        readonly GraphicsDevice m_GraphicsDevice;
+        readonly PixelShader m_PixelShader = new PixelShader();
+
+        internal EffectPass(GraphicsDevice graphicsDevice)
         {
+            m_GraphicsDevice = graphicsDevice;
         }
 
+        /// <summary>As in XNA, sets the pass's shader on the device, where it stays until another is set.</summary>
         public void Begin()
         {
+            m_GraphicsDevice.PixelShader = m_PixelShader;
         }
 
         public void End()

@@ -100,8 +100,13 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
+        // Stand-in only: told of each such clear and the target it clears (null for the back buffer),
+        // so a test can see what a target starts as.
+        public static Action<RenderTarget2D, Color> Cleared;
+
         public void Clear(ClearOptions options, Color color, float depth, int stencil)
         {
+            if (Cleared != null) Cleared(m_RenderTargets[0], color);
         }
 
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount)

@@ -87,6 +87,10 @@ namespace BrainEngine.BrainGraphics.Lighting
                         m_LightCache[i]= m_Lights[i];
                     }
                 }
+                // Slots past the packed lights are zeroed too, so a light packed into a lower
+                // slot is not also left in its old one.
+                for (; k < pixel_color_list.Length; k++)
+                    pixel_color_list[k] = new Vector4(0, 0, 0, 0);
             }
 
 
