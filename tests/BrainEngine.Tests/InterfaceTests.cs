@@ -212,6 +212,16 @@ namespace BrainEngine.Tests
                         label.Text.HAlignment = TextHorizontalAlignment.Center;
                         label.Text.VAlignment = TextVerticalAlignment.Center;
                         form.Controls.Add(label);
+                        // At scale 2 a line is 32 high: two bottom-aligned lines end at the bottom of the
+                        // position's 1200-high rectangle, two centred ones stand around the position.
+                        foreach (TextVerticalAlignment align in new TextVerticalAlignment[] { TextVerticalAlignment.Bottom, TextVerticalAlignment.Center })
+                        {
+                            Label scaled = new Label(100, 400, 0, align + "1\n" + align + "2");
+                            scaled.Font = DefaultFont();
+                            scaled.Scale = 2;
+                            scaled.Text.VAlignment = align;
+                            form.Controls.Add(scaled);
+                        }
                         form.Show(ControlShowOptions.Immediate);
                         drawn.Clear();
                     }
@@ -222,39 +232,6 @@ namespace BrainEngine.Tests
             Assert.Equal("aaa bbb \nccc ddd", wrapped);
             Assert.Contains(new KeyValuePair<string, Vector2>("aaa bbb ", new Vector2(800 - 32, 450 - 16)), drawn);
             Assert.Contains(new KeyValuePair<string, Vector2>("ccc ddd", new Vector2(800 - 28, 450)), drawn);
-        }
-
-        /// <summary>
-        /// At scale 2 a line of the 16 px font is 32 high: two bottom-aligned lines end at the
-        /// position's 1200-high rectangle's bottom, two centred ones stand around the position.
-        /// </summary>
-        [Fact]
-        public void ScaledLinesAlignByTheirScaledHeight()
-        {
-            List<KeyValuePair<string, Vector2>> drawn = new List<KeyValuePair<string, Vector2>>();
-            SpriteBatch.StringDrawn = (s, p) => drawn.Add(new KeyValuePair<string, Vector2>(s, p));
-            try
-            {
-                Play(frame =>
-                {
-                    if (frame == 2)
-                    {
-                        Form form = new Form();
-                        foreach (TextVerticalAlignment align in new TextVerticalAlignment[] { TextVerticalAlignment.Bottom, TextVerticalAlignment.Center })
-                        {
-                            Label label = new Label(100, 400, 0, align + "1\n" + align + "2");
-                            label.Font = DefaultFont();
-                            label.Scale = 2;
-                            label.Text.VAlignment = align;
-                            form.Controls.Add(label);
-                        }
-                        form.Show(ControlShowOptions.Immediate);
-                        drawn.Clear();
-                    }
-                    return frame < 3 ? "" : null;
-                });
-            }
-            finally { SpriteBatch.StringDrawn = null; }
             Assert.Contains(new KeyValuePair<string, Vector2>("Bottom1", new Vector2(100, 1600 - 64)), drawn);
             Assert.Contains(new KeyValuePair<string, Vector2>("Bottom2", new Vector2(100, 1600 - 32)), drawn);
             Assert.Contains(new KeyValuePair<string, Vector2>("Center1", new Vector2(100, 400 - 32)), drawn);
