@@ -255,30 +255,24 @@ namespace BrainEngine.Tests
             Assert.True(animator.IsAnimationReadyToFadeOut((SkinAnimationID)0));
         }
 
+        /// <summary>
+        /// The added clip plays from its slot, and a copy made while it plays goes on with it.
+        /// </summary>
         [Fact]
-        public void AddedAnimationPlaysFromItsSlot()
+        public void AddedAnimationPlaysFromItsSlotAndACopyGoesOnWithIt()
         {
             BrainSceneObjectModel walker = ReadWalker();
             SkinAnimator animator = walker.Animator;
             animator.AddAnimation(new Animator(walker.Skin, walker.Skin.Animations[1]), (SkinAnimationID)7);
             Assert.Equal(0.3f, animator.GetAnimationLengthInSeconds((SkinAnimationID)7));
             animator.Play((SkinAnimationID)7, false);
-            animator.UpdateAnimation(Seconds(0.15));
-            animator.UpdateSkin(Seconds(0));
-            Assert.Equal(7, (int)animator.AnimationPlayingID);
-            AssertNear(new Vector3(0, 2.5f, 0), animator.FinalMatrices[0].Translation);
-        }
-
-        [Fact]
-        public void ClonedAnimatorGoesOnWithTheClipPlaying()
-        {
-            SkinAnimator animator = ReadWalker().Animator;
-            animator.Play((SkinAnimationID)1, false);
-            SkinAnimator clone = new SkinAnimator(animator);
-            clone.UpdateAnimation(Seconds(0.15));
-            clone.UpdateSkin(Seconds(0));
-            Assert.Equal(1, (int)clone.AnimationPlayingID);
-            AssertNear(new Vector3(0, 2.5f, 0), clone.FinalMatrices[0].Translation);
+            foreach (SkinAnimator playing in new SkinAnimator[] { animator, new SkinAnimator(animator) })
+            {
+                playing.UpdateAnimation(Seconds(0.15));
+                playing.UpdateSkin(Seconds(0));
+                Assert.Equal(7, (int)playing.AnimationPlayingID);
+                AssertNear(new Vector3(0, 2.5f, 0), playing.FinalMatrices[0].Translation);
+            }
         }
 
         [Fact]
