@@ -130,19 +130,19 @@ namespace BrainEngine.BrainGraphics
 
             BrainRenderGeometryShaderGroup shaderGroup;
             MaterialGroup materialGroup;
-            Geom observatory;
+            Geom geom;
             BrainRenderGeometryMaterialGroup renderMaterialGroup = null;
-            BrainRenderGeometryItem renderObservatory;
+            BrainRenderGeometryItem renderItem;
 
             //Shader count should match.
             int shader_count = c.Shaders.Length;
             int material_count;
-            int observatory_count;
+            int geom_count;
 
             bool useShadows = false;
 
             List<MaterialGroup> materialGroups;
-            List<Geom> observatories;
+            List<Geom> geoms;
 
             int bufferID = c.BufferID;
 
@@ -150,7 +150,7 @@ namespace BrainEngine.BrainGraphics
 
             //init
             List<BrainRenderGeometryItem> renderShadows = null;
-            List<BrainRenderGeometryItem> renderObservatories = null;
+            List<BrainRenderGeometryItem> renderItems = null;
             
             
             // Read once per fill so the whole frame uses one shadow decision, even if the setting
@@ -186,25 +186,25 @@ namespace BrainEngine.BrainGraphics
                         // once this group yields its first visible item or shadow caster; groups
                         // with nothing to draw add no entry to shaderGroup.Materials.
                         renderMaterialGroup = null;
-                        observatory_count = materialGroup.Objects.Count;
-                        observatories = materialGroup.Objects;
+                        geom_count = materialGroup.Objects.Count;
+                        geoms = materialGroup.Objects;
 
                         //loop all geoms looking for those within the viewport
-                        for (int k = 0; k < observatory_count; k++)
+                        for (int k = 0; k < geom_count; k++)
                         {
-                            observatory = observatories[k];
+                            geom = geoms[k];
                             // Stays null when the geom is culled from the main view, which the
                             // shadow part below uses to tell whether the item was already prepared
                             // this pass.
-                            renderObservatory = null;
+                            renderItem = null;
 
                             #region Main render
 
-                            if (!observatory.Culled)
+                            if (!geom.Culled)
                             {
                                 //dont add if the geometry is visibly disabled, or alpha is zero
 
-                                if (observatory.IsDisabledOrAlphaIsZero())
+                                if (geom.IsDisabledOrAlphaIsZero())
                                     continue;
 
                                 // The same lazy creation also appears in the shadow part;
@@ -219,23 +219,23 @@ namespace BrainEngine.BrainGraphics
                                     shaderGroup.Materials.Add(renderMaterialGroup);
 
                                     //just used another pointer to point to the items list on the render material group.
-                                    renderObservatories = renderMaterialGroup.Items;
+                                    renderItems = renderMaterialGroup.Items;
                                     renderShadows = renderMaterialGroup.ShadowCasters;
                                 }
 
                                 //was it processed? 
-                                renderObservatory = observatory.RenderItem;
+                                renderItem = geom.RenderItem;
 
                                 // A geom that needs filling has its whole render buffer rebuilt;
                                 // otherwise only the highlight alpha is copied, since that may
                                 // change each frame without a refill.
-                                if (observatory.RequiresFilling == true)
-                                    observatory.FillRenderBuffer();
+                                if (geom.RequiresFilling == true)
+                                    geom.FillRenderBuffer();
                                 else
-                                    renderObservatory.HighlightColorAlpha = observatory.HighlightColorAlpha;
+                                    renderItem.HighlightColorAlpha = geom.HighlightColorAlpha;
 
                                 //we can safely add it though
-                                renderObservatories.Add(renderObservatory);
+                                renderItems.Add(renderItem);
                             }
 
                             #endregion
@@ -244,17 +244,17 @@ namespace BrainEngine.BrainGraphics
 
                             // A geom can be culled from the camera but still inside the shadow
                             // camera, so it may end up only in ShadowCasters and not in Items.
-                            if (!observatory.ShadowCameraCulled && observatory.CastShadow)
+                            if (!geom.ShadowCameraCulled && geom.CastShadow)
                             {
                                 // With shadows switched off in the engine settings, no shadow
                                 // casters are collected at all.
                                 if (useShadows)
                                 {
                                     //was it processed? 
-                                    if (renderObservatory == null)
+                                    if (renderItem == null)
                                     {
                                         //dont add if the geometry is visibly disabled, or alpha is zero
-                                        if (observatory.IsDisabledOrAlphaIsZero())
+                                        if (geom.IsDisabledOrAlphaIsZero())
                                             continue;
 
                                         // Reached when no earlier geom in this material group was
@@ -269,22 +269,22 @@ namespace BrainEngine.BrainGraphics
                                             shaderGroup.Materials.Add(renderMaterialGroup);
 
                                             //just used another pointer to point to the items list on the render material group.
-                                            renderObservatories = renderMaterialGroup.Items;
+                                            renderItems = renderMaterialGroup.Items;
                                             renderShadows = renderMaterialGroup.ShadowCasters;
                                         }
 
                                         //was it processed? 
-                                        renderObservatory = observatory.RenderItem;
+                                        renderItem = geom.RenderItem;
 
                                         // Only the shadow buffer is filled for a caster that was
                                         // not drawn in the main view; a caster already handled
                                         // above reuses the item it filled there.
-                                        if (observatory.RequiresFilling == true)
-                                            observatory.FillShadowBuffer(renderObservatory, bufferID);
+                                        if (geom.RequiresFilling == true)
+                                            geom.FillShadowBuffer(renderItem, bufferID);
                                     }
 
                                     //we can safely add it though
-                                    renderShadows.Add(renderObservatory);
+                                    renderShadows.Add(renderItem);
                                 }
                             }
 
