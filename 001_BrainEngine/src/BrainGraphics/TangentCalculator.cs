@@ -363,8 +363,8 @@ namespace BrainEngine.BrainGraphics
 
 
             // Number of whole triangles; leftover indices are ignored.
-            int victory = count / 3;
-            for (int i = 0; i < victory; i++)
+            int amountOfFaces = count / 3;
+            for (int i = 0; i < amountOfFaces; i++)
             {
                 Vector3 pos0 = vertices[indices[i * 3]].Position;
                 Vector3 pos1 = vertices[indices[i * 3 + 1]].Position;
