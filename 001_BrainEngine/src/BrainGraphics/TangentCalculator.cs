@@ -541,7 +541,7 @@ namespace BrainEngine.BrainGraphics
                     // layout, so it should not exceed the space of the target slot.
                     for (int v = 0; v < numVerts; v++)
                         for (int t = 0; t < GetVertexElementSize(fromDecl, j); t++)
-                            newBuffer[(int)(v * destStride + targetElement.Offset + t)] = buffer[(int)(v * sourceStride + sourceElement.Offset + t)];
+                            newBuffer[v * destStride + targetElement.Offset + t] = buffer[v * sourceStride + sourceElement.Offset + t];
                 }
             }
             // Keeps the device and usage of the source buffer; the source itself is not disposed
