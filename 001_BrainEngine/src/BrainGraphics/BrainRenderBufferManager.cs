@@ -48,14 +48,14 @@ namespace BrainEngine.BrainGraphics
             // matching initialisation here and in Geometry2D.
             FrameConstants[0] = new Rendering.BrainRenderFrameConstants();
             // Creamos los arboles de renderizado particulas
-            BrainEffect[] particle_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAllParticleShaders();
+            BrainEffect[] particle_shaders = GraphicDevice.ShaderManager.GetAllParticleShaders();
             for (int i = 0; i < Particle.Length; i++)
             {
                 Particle[i] = new BrainParticleRenderTree(particle_shaders, i);
             }
 
             // Creamos los arboles de renderizado 3d
-            BrainEffect[] geom3d_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAll3DShaders();
+            BrainEffect[] geom3d_shaders = GraphicDevice.ShaderManager.GetAll3DShaders();
             for (int i = 0; i < Geometry3D.Length; i++)
             {
                 Geometry3D[i] = new BrainGeometryRenderTree(geom3d_shaders, i);
@@ -65,7 +65,7 @@ namespace BrainEngine.BrainGraphics
             }
 
             // Creamos los arboles de renderizado 3d alpha
-            BrainEffect[] geom3d_alpha_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAll3DShaders();
+            BrainEffect[] geom3d_alpha_shaders = GraphicDevice.ShaderManager.GetAll3DShaders();
             for (int i = 0; i < Geometry3DAlpha.Length; i++)
             {
                 Geometry3DAlpha[i] = new BrainGeometryRenderTree(geom3d_alpha_shaders, i);
@@ -75,7 +75,7 @@ namespace BrainEngine.BrainGraphics
             }
 
             // Creamos los arboles de renderizado 3d especiales
-            BrainEffect[] geom3d_special_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAll3DShaders();
+            BrainEffect[] geom3d_special_shaders = GraphicDevice.ShaderManager.GetAll3DShaders();
             for (int i = 0; i < Geometry3DSpecial.Length; i++)
             {
                 Geometry3DSpecial[i] = new BrainGeometryRenderTree(geom3d_special_shaders, i);
@@ -85,7 +85,7 @@ namespace BrainEngine.BrainGraphics
             }
 
             // Creamos los arboles de renderizado skinned
-            BrainEffect[] skin_alpha_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAllSkinnedShaders();
+            BrainEffect[] skin_alpha_shaders = GraphicDevice.ShaderManager.GetAllSkinnedShaders();
             for (int i = 0; i < GeometrySkinnedAlpha.Length; i++)
             {
                 GeometrySkinnedAlpha[i] = new BrainGeometryRenderTree(skin_alpha_shaders, i);
@@ -94,7 +94,7 @@ namespace BrainEngine.BrainGraphics
                 GeometrySkinnedAlpha[i].AlphablendEnable = true;
             }
 
-            BrainEffect[] skin_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAllSkinnedShaders();
+            BrainEffect[] skin_shaders = GraphicDevice.ShaderManager.GetAllSkinnedShaders();
             for (int i = 0; i < GeometrySkinned.Length; i++)
             {
                 GeometrySkinned[i] = new BrainGeometryRenderTree(skin_shaders, i);
@@ -104,7 +104,7 @@ namespace BrainEngine.BrainGraphics
             }
 
             // Creamos los billboards
-            BrainEffect[] bill_shaders = (BrainEffect[])GraphicDevice.ShaderManager.GetAllBillboardEffectShaders();
+            BrainEffect[] bill_shaders = GraphicDevice.ShaderManager.GetAllBillboardEffectShaders();
             for (int i = 0; i < GeometryBillboards.Length; i++)
             {
                 GeometryBillboards[i] = new BrainGeometryRenderTree(bill_shaders, i);
