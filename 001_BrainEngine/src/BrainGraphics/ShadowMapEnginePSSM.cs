@@ -388,11 +388,9 @@ namespace BrainEngine.BrainGraphics
             for (int i = 0; i < 2; i++)
             {
                 //Store the view and proj for the split in two arrays, so we can use them later for reciving shadows
-                ref Matrix view_ref = ref view_matrix_per_rt[i];
-                view_ref = Matrix.Identity;
+                view_matrix_per_rt[i] = Matrix.Identity;
 
-                ref Matrix proj_ref = ref proj_matrix_per_rt[i];
-                proj_ref = Matrix.Identity;
+                proj_matrix_per_rt[i] = Matrix.Identity;
 
                 //get the minimum and maximum distances for this frustum split
                 float mindist = m_PSSMHelpers._pSplitDistances[i];
@@ -441,11 +439,9 @@ namespace BrainEngine.BrainGraphics
 
                 // The light matrices are stored only after the casters for this split are drawn.
                 // Receivers later project with exactly the matrices that filled this split's map.
-                ref Matrix view_ref2 = ref view_matrix_per_rt[i];
-                view_ref2 = m_PSSMHelpers._mLightView;
+                view_matrix_per_rt[i] = m_PSSMHelpers._mLightView;
 
-                ref Matrix proj_ref2 = ref proj_matrix_per_rt[i];
-                proj_ref2 = m_PSSMHelpers._mLightProj;
+                proj_matrix_per_rt[i] = m_PSSMHelpers._mLightProj;
 
 
             }
