@@ -513,7 +513,7 @@ namespace BrainEngine.BrainGraphics
            
 
 
-                m_ScreenSpaceBatch.Draw(m_GaussianBlur.BluredTexture, new Rectangle(0, 0, (int)m_ScreenSpaceShadowsRT.Width, (int)m_ScreenSpaceShadowsRT.Height), Color.White);
+                m_ScreenSpaceBatch.Draw(m_GaussianBlur.BluredTexture, new Rectangle(0, 0, m_ScreenSpaceShadowsRT.Width, m_ScreenSpaceShadowsRT.Height), Color.White);
                 m_ScreenSpaceBatch.End();
 
                 // SaveStateMode.None means the batch does not restore device states for us, so
