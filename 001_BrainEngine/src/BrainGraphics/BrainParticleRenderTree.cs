@@ -257,8 +257,7 @@ namespace BrainEngine.BrainGraphics
             SetConstants(effect);
             effect.CommitChanges();
 
-            VertexFormat.BrainParticleVertex[] vertices = BrainParticleDataTree.TemporaryParticleVertexBuffer0;
-            GraphicDevice.Direct3DDevice.DrawUserPrimitives<VertexFormat.BrainParticleVertex>(PrimitiveType.TriangleList, vertices, VertexBufferIndex, TriangleCount);
+            GraphicDevice.Direct3DDevice.DrawUserPrimitives<VertexFormat.BrainParticleVertex>(PrimitiveType.TriangleList, BrainParticleDataTree.TemporaryParticleVertexBuffer0, VertexBufferIndex, TriangleCount);
 
 
         }
