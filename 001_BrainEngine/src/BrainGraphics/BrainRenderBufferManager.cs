@@ -353,7 +353,7 @@ namespace BrainEngine.BrainGraphics
         internal BrainRenderGeometryItem(bool requires_skin_matrices)
         {
             if (requires_skin_matrices)
-                constSkinMatrices = new Matrix[74];
+                constSkinMatrices = new Matrix[EngineSettings.MaxSkinMatrices];
         }
 
         internal void UplodateWorldMatrix(EffectParameter parameter)
