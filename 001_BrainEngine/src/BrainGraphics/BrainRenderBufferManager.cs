@@ -324,10 +324,10 @@ namespace BrainEngine.BrainGraphics
         internal Matrix[] constSkinMatrices; // 74 is the max amount of matrices in Xbox
         internal int SkinMatricesUsed;
 
-        internal Vector3[] constLightPositionArray = new Vector3[4];
-        internal Vector4[] constLightColorArray = new Vector4[4];
-        internal Vector2[] constLightRangeArray = new Vector2[4];
-        internal int[] constLightIndexer = new int[4];
+        internal Vector3[] constLightPositionArray = new Vector3[EngineSettings.MaxLights];
+        internal Vector4[] constLightColorArray = new Vector4[EngineSettings.MaxLights];
+        internal Vector2[] constLightRangeArray = new Vector2[EngineSettings.MaxLights];
+        internal int[] constLightIndexer = new int[EngineSettings.MaxLights];
 
         #region Precached shader constants
         private static optSkinMatrixContainer[] optPremadeMatrixArrays;

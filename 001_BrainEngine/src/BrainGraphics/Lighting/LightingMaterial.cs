@@ -9,7 +9,7 @@ namespace BrainEngine.BrainGraphics.Lighting
     /// </summary>
     public class LightingMaterial
     {
-        BrainSceneObjectPointLight[] m_Lights = new BrainSceneObjectPointLight[4];
+        BrainSceneObjectPointLight[] m_Lights = new BrainSceneObjectPointLight[EngineSettings.MaxLights];
 
         public BrainSceneObjectPointLight[] Lights
         {
@@ -140,20 +140,20 @@ namespace BrainEngine.BrainGraphics.Lighting
             }
         }
 
-        Vector3[] pixel_position = new Vector3[4];
-        Vector4[] pixel_color_list = new Vector4[4];
-        Vector2[] pixel_range_list = new Vector2[4];
+        Vector3[] pixel_position = new Vector3[EngineSettings.MaxLights];
+        Vector4[] pixel_color_list = new Vector4[EngineSettings.MaxLights];
+        Vector2[] pixel_range_list = new Vector2[EngineSettings.MaxLights];
 
-        BrainSceneObjectPointLight[] m_LightCache = new BrainSceneObjectPointLight[4];
+        BrainSceneObjectPointLight[] m_LightCache = new BrainSceneObjectPointLight[EngineSettings.MaxLights];
 
-        int[] POLightIndexer = new int[4];
+        int[] POLightIndexer = new int[EngineSettings.MaxLights];
 
         /// <summary>
         /// Copies four entries each, so the item arrays must hold at least four.
         /// </summary>
         internal void PopulateRenderlistItem(BrainRenderGeometryItem item)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < EngineSettings.MaxLights; i++)
             {
                 item.constLightPositionArray[i] = pixel_position[i];
                 item.constLightColorArray[i] = pixel_color_list[i];
