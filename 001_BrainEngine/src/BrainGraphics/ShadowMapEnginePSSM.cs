@@ -69,9 +69,9 @@ namespace BrainEngine.BrainGraphics
 
             //Create Rendertargets
             //The shadow texture ones
-            m_ShadowTextureRT = new RenderTarget2D[2];
+            m_ShadowTextureRT = new RenderTarget2D[PSSMHelpers._iNumSplits];
             SurfaceFormat renderformat  = GetBestSurfaceFormat();
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < PSSMHelpers._iNumSplits; i++)
             {
                 m_ShadowTextureRT[i] = new RenderTarget2D(GraphicDevice.Direct3DDevice, BrainRoot.EngineSettings.ShadowMapSize,
                                                             BrainRoot.EngineSettings.ShadowMapSize, 1, renderformat);
@@ -385,7 +385,7 @@ namespace BrainEngine.BrainGraphics
             // size rather than the back buffer's. It is restored straight after the loop.
             GraphicDevice.Direct3DDevice.DepthStencilBuffer = m_DepthBuffer;
             //For every render target, setup the shadow for that split
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < PSSMHelpers._iNumSplits; i++)
             {
                 //Store the view and proj for the split in two arrays, so we can use them later for reciving shadows
                 view_matrix_per_rt[i] = Matrix.Identity;
