@@ -66,8 +66,8 @@ namespace BrainEngine.BrainGraphics
 
                 // Lowercased so the entry comparison below ignores case, e.g.
                 // "content\\shaders\\default.xnb".
-                string str_2 = "Content\\Shaders\\" + ((ShaderList)i).ToString() + ".xnb";
-                str_2 = str_2.ToLower();
+                string shader_file_name = "Content\\Shaders\\" + ((ShaderList)i).ToString() + ".xnb";
+                shader_file_name = shader_file_name.ToLower();
 
                 // Content names are passed to Load without the .xnb extension.
                 string shadername = "Content\\Shaders\\" + ((ShaderList)i).ToString();
@@ -80,7 +80,7 @@ namespace BrainEngine.BrainGraphics
                     // again and the last load is kept.
                     for (int j = 0; j < GraphicDevice.ContentPipeline.Shaders.Content.mEntries.Length; j++ )
                     {
-                        if (str_2 == GraphicDevice.ContentPipeline.Shaders.Content.mEntries[j].Name.ToLower())
+                        if (shader_file_name == GraphicDevice.ContentPipeline.Shaders.Content.mEntries[j].Name.ToLower())
                         {
                             m_Effects[i] = new BrainEffect(GraphicDevice.ContentPipeline.Load<Effect>(shadername), (ShaderList)i, shadername);
                         }
