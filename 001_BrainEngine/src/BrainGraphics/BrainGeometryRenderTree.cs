@@ -135,10 +135,9 @@ namespace BrainEngine.BrainGraphics
                             // draw uses the previous item's matrices.
                             instance.UplodateWorldMatrix(world_matrix_param);
 
-                            BrainRenderShadowPass case0 = pass;
                             // Skin matrices are only uploaded in the skinned pass; static geometry
                             // has no use for them.
-                            if (case0 == BrainRenderShadowPass.SkinnedGeometry)
+                            if (pass == BrainRenderShadowPass.SkinnedGeometry)
                             {
                                 instance.UplodateSkinMatrices(skin_matrices_param);
                             }                            
@@ -208,8 +207,7 @@ namespace BrainEngine.BrainGraphics
                             device.Indices = instance.IndexBuffer;
                             instance.UplodateWorldMatrix(world_matrix_param);
 
-                            BrainRenderShadowPass case0 = pass;
-                            if (case0 == BrainRenderShadowPass.SkinnedGeometry)
+                            if (pass == BrainRenderShadowPass.SkinnedGeometry)
                             {
                                 instance.UplodateSkinMatrices(skin_matrices_param);
                             }
