@@ -170,16 +170,16 @@ namespace BrainEngine.BrainGraphics
             BrainRenderGeometryItem instance;
             GraphicsDevice device = GraphicDevice.Direct3DDevice;
 
-            int engine_use_shader_num = 0;
-            int engine_used_mtrl_num = 0;
+            int material_count = 0;
+            int item_count = 0;
 
             for (int group_index = 0; group_index < this.Shaders.Length; group_index++)
             {
                 shader_group = this.Shaders[group_index];
 
-                engine_use_shader_num = shader_group.Materials.Count;
+                material_count = shader_group.Materials.Count;
                 
-                for (int material_index = 0; material_index < engine_use_shader_num; material_index++)
+                for (int material_index = 0; material_index < material_count; material_index++)
                 {
                     matrerial_group = shader_group.Materials[material_index];
                     // Outside the alpha pass, the white texture set above stays bound for every
@@ -192,8 +192,8 @@ namespace BrainEngine.BrainGraphics
                             diffuse_texture_param.SetValue(GraphicDevice.WhiteTexture);
                     }
 
-                    engine_used_mtrl_num = matrerial_group.Items.Count;
-                    for (int geom_index = 0; geom_index < engine_used_mtrl_num; geom_index++)
+                    item_count = matrerial_group.Items.Count;
+                    for (int geom_index = 0; geom_index < item_count; geom_index++)
                     {
                         instance = matrerial_group.Items[geom_index];
 
