@@ -77,12 +77,12 @@ namespace BrainEngine.BrainGraphics
 
 
             // color interpolation
-            float _45lastminute = m_Minutes / m_24HourMinutes;
-            _45lastminute *= m_ColorInterolators.Length;
+            float day_position = m_Minutes / m_24HourMinutes;
+            day_position *= m_ColorInterolators.Length;
 
             // Example with two colours: minute 1080 gives 0.75 * 2 = 1.5, so index0 is 1, index1
             // wraps to 0, and the fraction is 0.5.
-            int index0 = (int)_45lastminute;
+            int index0 = (int)day_position;
             int index1 = index0 + 1;
 
             // The last colour blends back into the first, so the cycle is continuous across
@@ -92,7 +92,7 @@ namespace BrainEngine.BrainGraphics
                 index1 = 0;
             }
 
-            float fraction = _45lastminute - index0;
+            float fraction = day_position - index0;
 
             float redfrac = Helper.Lerp(m_ColorInterolators[index0].R, m_ColorInterolators[index1].R, fraction);
             float grnfrac = Helper.Lerp(m_ColorInterolators[index0].G, m_ColorInterolators[index1].G, fraction);
