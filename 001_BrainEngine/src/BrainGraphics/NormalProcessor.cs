@@ -30,7 +30,7 @@ namespace BrainEngine.BrainGraphics
         /// </summary>
         public static void Calculate(ref Geometry3D[] point_array, int[] index_array)
         {
-            int derp = index_array.Length / 3;
+            int face_count = index_array.Length / 3;
             int current = 0;
             int[] num_normals_added = new int[point_array.Length];
             //zero everything out
@@ -40,7 +40,7 @@ namespace BrainEngine.BrainGraphics
                 // below.
                 point_array[i].Normal = Vector3.Zero;
             }
-            for (int i = 0; i < derp; i++)
+            for (int i = 0; i < face_count; i++)
             {
                 try
                 {
