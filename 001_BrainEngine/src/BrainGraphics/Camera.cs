@@ -140,8 +140,8 @@ namespace BrainEngine.BrainGraphics
             m_ProjectionMatrix = Matrix.CreateOrthographic(GraphicDevice.PresentParameters.BackBufferWidth, GraphicDevice.PresentParameters.BackBufferHeight, 0, 1000);
 
             Vector3 pos = new Vector3(0.5f, -0.5f, 0.5f);
-            Vector3 losk = new Vector3(0.5f, -0.5f, -0.51f);
-            m_ViewMatrix = Matrix.CreateLookAt(pos, losk, Vector3.Up);
+            Vector3 look_at = new Vector3(0.5f, -0.5f, -0.51f);
+            m_ViewMatrix = Matrix.CreateLookAt(pos, look_at, Vector3.Up);
             Matrix temp;
             Matrix.Multiply(ref m_ViewMatrix, ref m_ProjectionMatrix, out temp);
             m_Frustum.SetMatrix(ref temp);
