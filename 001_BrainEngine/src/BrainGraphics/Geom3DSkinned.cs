@@ -167,7 +167,7 @@ namespace BrainEngine.BrainGraphics
                         {
                             // Each bone takes 3 float4 constants, so 74 bones use 222 vertex
                             // shader registers; more throws.
-                            if (m_SkinMatrices.Length <= 74)
+                            if (m_SkinMatrices.Length <= EngineSettings.MaxSkinMatrices)
                             {
                                 var sms = new Vector4[m_SkinMatrices.Length * 3];
 
