@@ -59,24 +59,24 @@ namespace BrainEngine.BrainGraphics
         }
 
         /// <summary>
-        /// The cast through object compiles for any Geom. A GeomType that does not match the
-        /// runtime class throws InvalidCastException, and an unlisted GeomType throws.
+        /// A GeomType that does not match the runtime class throws InvalidCastException, and an
+        /// unlisted GeomType throws.
         /// </summary>
         public void Add(Geom geom)
         {
             switch (geom.GeomType)
             {
                 case GeomType.Billboard:
-                    Add((GeomBillboard)(object)geom);
+                    Add((GeomBillboard)geom);
                     break;
                 case GeomType.Particle:
-                    Add((BrainParticleEmitterBase)(object)geom);
+                    Add((BrainParticleEmitterBase)geom);
                     break;
                 case GeomType.Skinned:
-                    Add((Geom3DSkinned)(object)geom);
+                    Add((Geom3DSkinned)geom);
                     break;
                 case GeomType.Standard:
-                    Add((Geom3D)(object)geom);
+                    Add((Geom3D)geom);
                     break;
                 default:
                     throw new Exception("failed to add generic geom");
@@ -88,16 +88,16 @@ namespace BrainEngine.BrainGraphics
             switch (geom.GeomType)
             {
                 case GeomType.Billboard:
-                    Remove((GeomBillboard)(object)geom);
+                    Remove((GeomBillboard)geom);
                     break;
                 case GeomType.Particle:
-                    Remove((BrainParticleEmitterBase)(object)geom);
+                    Remove((BrainParticleEmitterBase)geom);
                     break;
                 case GeomType.Skinned:
-                    Remove((Geom3DSkinned)(object)geom);
+                    Remove((Geom3DSkinned)geom);
                     break;
                 case GeomType.Standard:
-                    Remove((Geom3D)(object)geom);
+                    Remove((Geom3D)geom);
                     break;
                 default:
                     throw new Exception("failed to add generic geom");
