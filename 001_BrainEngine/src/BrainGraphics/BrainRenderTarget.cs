@@ -70,7 +70,7 @@ namespace BrainEngine.BrainGraphics
         {
             // Binding null returns drawing to the back buffer. Depth is only restored when an
             // original buffer was recorded.
-            GraphicDevice.Direct3DDevice.SetRenderTarget(0, (RenderTarget2D)null);
+            GraphicDevice.Direct3DDevice.SetRenderTarget(0, null);
 
             if (m_OriginalDepthStencilRef != null)
                 GraphicDevice.Direct3DDevice.DepthStencilBuffer = m_OriginalDepthStencilRef;

@@ -41,7 +41,7 @@ namespace BrainEngine.BrainGraphics
         }
 
         public GeomBillboard(GeomBillboard clone)
-            : base((Geom)clone)
+            : base(clone)
         {
             // The copy gets its own render item, so filling the copy never writes into the
             // original's item.
