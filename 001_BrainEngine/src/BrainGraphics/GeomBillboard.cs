@@ -215,15 +215,12 @@ namespace BrainEngine.BrainGraphics
             // Builds a flat grid on the XZ plane with one unit between lines: size lines parallel
             // to X and size lines parallel to Z. For example, size 4 gives 8 lines and 16
             // vertices, with Z running -2, -1, 0, 1.
-            int half_size_x = size;
-            int half_size_z = size;
+            int lines_x = size;
+            int lines_z = size;
 
-            int vertices_x = half_size_x;
-            int vertices_z = half_size_z;
+            int line_count = lines_x + lines_z;
 
-            int vertices_total = vertices_x + vertices_z;
-
-            int num_vertices = vertices_total * 2;
+            int num_vertices = line_count * 2;
 
             int index = 0;
 
@@ -233,7 +230,7 @@ namespace BrainEngine.BrainGraphics
 
             // size / 2 is integer division before the conversion to float, so size 5 starts at -2.
             float d = -size / 2;
-            for (int i = 0; i < vertices_z; i++)
+            for (int i = 0; i < lines_z; i++)
             {
                 vertices[index].Position = new Vector3(-size / 2, 0, d);
                 vertices[index].Color = grid_color;
@@ -247,7 +244,7 @@ namespace BrainEngine.BrainGraphics
             }
 
             d = -size / 2;
-            for (int i = 0; i < vertices_x; i++)
+            for (int i = 0; i < lines_x; i++)
             {
                 vertices[index].Position = new Vector3(d, 0, -size / 2);
                 vertices[index].Color = grid_color;
@@ -262,10 +259,10 @@ namespace BrainEngine.BrainGraphics
 
             GeomBillboard geom = new GeomBillboard();
             geom.Vertices = vertices;
-            // LineList takes one primitive per line, and vertices_total equals the number of lines
+            // LineList takes one primitive per line, and line_count equals the number of lines
             // (half the vertex count).
             geom.DrawCallParams =
-                new DrawCallParams(Microsoft.Xna.Framework.Graphics.PrimitiveType.LineList, vertices_total, vertices);
+                new DrawCallParams(Microsoft.Xna.Framework.Graphics.PrimitiveType.LineList, line_count, vertices);
             geom.AssignFrameShader();
             return geom;
 
