@@ -200,11 +200,11 @@ namespace BrainEngine.BrainGraphics
             int h_size = size;
 
             int num_lines = v_size + h_size;
-            int num_indices = num_lines * 2;
+            int num_vertices = num_lines * 2;
             
             int index = 0;
             Color color = new Color(60,60,60);
-            VertexFormat.Geometry3D[] verts = new VertexFormat.Geometry3D[num_indices];
+            VertexFormat.Geometry3D[] verts = new VertexFormat.Geometry3D[num_vertices];
 
             // vertical lines in th xz
             float x = (-size / 2);
