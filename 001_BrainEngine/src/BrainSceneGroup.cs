@@ -60,10 +60,10 @@ namespace BrainEngine
             // expand them into real model instances.
             for (int i = 0; i < m_SceneObjects.Count; i++)
             {
-                BrainSceneObjectSpecial bso = m_SceneObjects[i] as BrainSceneObjectSpecial;
-                if (bso != null)
+                BrainSceneObjectSpecial special = m_SceneObjects[i] as BrainSceneObjectSpecial;
+                if (special != null)
                 {
-                    m_HelperSpecialObjects.Add(bso);
+                    m_HelperSpecialObjects.Add(special);
                 }
             }
 
@@ -151,56 +151,54 @@ namespace BrainEngine
             // not get the buffer and material pass above.
             for (int i = 0; i < this.m_HelperSpecialObjects.Count; i++)
             {
-                BrainSceneObjectSpecial aao = m_HelperSpecialObjects[i];
-                switch (aao.SpecialType)
+                BrainSceneObjectSpecial special = m_HelperSpecialObjects[i];
+                switch (special.SpecialType)
                 {
                     case BrainSceneObjectSpecialType.SnowTree1:
                         {
-                            BrainSceneObjectModel bbb = BrainGraphics.GraphicDevice.ContentPipeline.Load<BrainSceneObjectModel>(@"content\models\snowtree1");
-                            Matrix ghh = aao.Matrix;
+                            BrainSceneObjectModel model = BrainGraphics.GraphicDevice.ContentPipeline.Load<BrainSceneObjectModel>(@"content\models\snowtree1");
                             // Content loads are shared, so each placement gets its own copy before
                             // its transform is set.
-                            bbb = new BrainSceneObjectModel(bbb);
-                            bbb.DynamicObject = false;
-                            bbb.CloneTransform(ghh);
-                            m_SceneObjects.Add(bbb);
+                            model = new BrainSceneObjectModel(model);
+                            model.DynamicObject = false;
+                            model.CloneTransform(special.Matrix);
+                            m_SceneObjects.Add(model);
                         }
                         break;
                     case BrainSceneObjectSpecialType.GenericInstance:
                         // Names starting with these prefixes mark helper volumes and produce no
                         // model.
-                        if (!aao.Name.ToLower().StartsWith("losblock") && !aao.Name.ToLower().StartsWith("collision"))
+                        if (!special.Name.ToLower().StartsWith("losblock") && !special.Name.ToLower().StartsWith("collision"))
                         {
-                            int? o1 = null;
-                            int? o2 = null;
+                            int? firstQuote = null;
+                            int? secondQuote = null;
                             // The model name sits between the first two single quotes, e.g. "inst
                             // 'rock2' 3" links "rock2".
-                            for (int k = 0; k < aao.Name.Length; k++)
+                            for (int k = 0; k < special.Name.Length; k++)
                             {
-                                if (aao.Name[k] == '\'')
+                                if (special.Name[k] == '\'')
                                 {
-                                    if (o1 == null) o1 = k;
-                                    else if (o2 == null)
+                                    if (firstQuote == null) firstQuote = k;
+                                    else if (secondQuote == null)
                                     {
-                                        o2 = k;
+                                        secondQuote = k;
                                         break;
                                     }
                                 }
                             }
-                            if (o1 == null || o2 == null)
+                            if (firstQuote == null || secondQuote == null)
                             {
                                 // With fewer than two quotes no model is named, so none is linked.
                                 BrainRoot.Breakpoint();
                                 break;
                             }
-                            string name_to_link = aao.Name.Substring(o1.Value + 1, o2.Value - o1.Value - 1);
-                            BrainSceneObjectModel bbb = BrainGraphics.GraphicDevice.ContentPipeline.Load<BrainSceneObjectModel>("content\\models\\" + name_to_link);
-                            Matrix ghh = aao.Matrix;
-                            bbb = new BrainSceneObjectModel(bbb);
-                            bbb.SetCastShadow(aao.CastShadow);
-                            bbb.SetReceiveShadow(aao.ReceiveShadow);
-                            bbb.CloneTransform(ghh);
-                            m_SceneObjects.Add(bbb);
+                            string name_to_link = special.Name.Substring(firstQuote.Value + 1, secondQuote.Value - firstQuote.Value - 1);
+                            BrainSceneObjectModel model = BrainGraphics.GraphicDevice.ContentPipeline.Load<BrainSceneObjectModel>("content\\models\\" + name_to_link);
+                            model = new BrainSceneObjectModel(model);
+                            model.SetCastShadow(special.CastShadow);
+                            model.SetReceiveShadow(special.ReceiveShadow);
+                            model.CloneTransform(special.Matrix);
+                            m_SceneObjects.Add(model);
                         }
                         break;
                 }
@@ -215,9 +213,9 @@ namespace BrainEngine
         /// </summary>
         public void Read(ContentReader reader)
         {
-            bool mHasAABB = reader.ReadBoolean();
+            bool hasAABB = reader.ReadBoolean();
             Vector3 min, max;
-            if (mHasAABB == true)
+            if (hasAABB == true)
             {
                 min = Vector3.Zero; max = Vector3.Zero;
                 min.X = reader.ReadSingle(); min.Y = reader.ReadSingle(); min.Z = reader.ReadSingle();
@@ -277,11 +275,11 @@ namespace BrainEngine
                     }
                     if (token == "TOKEN_BRAINSCENEOBJECTSPECIAL_BEGIN")
                     {
-                        BrainSceneObjectSpecial bso = new BrainSceneObjectSpecial();
-                        bso.Read(reader);
+                        BrainSceneObjectSpecial special = new BrainSceneObjectSpecial();
+                        special.Read(reader);
                         // Special objects go to the helper list, not the scene list, and are
                         // expanded in OnAfterRead.
-                        m_HelperSpecialObjects.Add(bso);
+                        m_HelperSpecialObjects.Add(special);
                     }
 
                 }
