@@ -41,17 +41,17 @@ namespace BrainEngine
         public BrainSceneObjectSunLight()
         {
             // Hier die LOS Richtung des Lichts berechnen (Vector FRom ToVector)
-            Vector3 zeug= new Vector3(63, 100, 95) * 1.99f;
-            Vector3 usw = new Vector3(70, 50, 0) * 1.99f;
+            Vector3 color0 = new Vector3(63, 100, 95) * 1.99f;
+            Vector3 color1 = new Vector3(70, 50, 0) * 1.99f;
 
             m_Direction0 = new Vector3(-20, 10, 0) - Vector3.Zero;
             // Normalize needs a non-zero vector. Both constant vectors here are non-zero.
             m_Direction0.Normalize();
-            m_Color0 = new Color((byte)zeug.X, (byte)zeug.Y, (byte)zeug.Z);
+            m_Color0 = new Color((byte)color0.X, (byte)color0.Y, (byte)color0.Z);
 
             m_Direction1 = new Vector3(15, 7.2f, 0) - Vector3.Zero;
             m_Direction1.Normalize();
-            m_Color1 = new Color((byte)usw.X, (byte)usw.Y, (byte)usw.Z);
+            m_Color1 = new Color((byte)color1.X, (byte)color1.Y, (byte)color1.Z);
 
         }
         public void Dispose()
