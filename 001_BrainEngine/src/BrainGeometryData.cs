@@ -57,19 +57,19 @@ namespace BrainEngine
 
             if (m_Indices != null)
             {
-                BrainSmartUnionArray union = new BrainSmartUnionArray() { UShorts = m_Indices };
-                m_IndexBuffer = BrainGraphics.GraphicDevice.CreateIndexBuffer(this, union.Bytes.Length, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
-                m_IndexBuffer.SetData(union.Bytes);
+                BrainSmartUnionArray indexUnion = new BrainSmartUnionArray() { UShorts = m_Indices };
+                m_IndexBuffer = BrainGraphics.GraphicDevice.CreateIndexBuffer(this, indexUnion.Bytes.Length, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
+                m_IndexBuffer.SetData(indexUnion.Bytes);
                 m_Indices = null;
             }
 
             if (m_Vertices != null)
             {
-                BrainSmartUnionArray union1 = new BrainSmartUnionArray() { Geometry3D = m_Vertices };
+                BrainSmartUnionArray vertexUnion = new BrainSmartUnionArray() { Geometry3D = m_Vertices };
                 
                 m_VertexBuffer = new VertexBuffer(BrainGraphics.GraphicDevice.Direct3DDevice,
-                    union1.Bytes.Length, BufferUsage.WriteOnly);
-                m_VertexBuffer.SetData(union1.Bytes);
+                    vertexUnion.Bytes.Length, BufferUsage.WriteOnly);
+                m_VertexBuffer.SetData(vertexUnion.Bytes);
                 m_Vertices = null;
             }
         }
@@ -86,13 +86,13 @@ namespace BrainEngine
                 // Indices are 16-bit, so the byte size is count times 2.
                 m_Indices = BrainLoadingAssistant.Singleton.ReadSmartArray(indicescount * 2, reader).UShorts;
             }
-            int vertexbytessize = reader.ReadInt32();
-            if (vertexbytessize > 0)
+            int vertexcount = reader.ReadInt32();
+            if (vertexcount > 0)
             {
-                // The value read is scaled by the vertex size, so it is a vertex count despite its
-                // name.
-                BrainSmartUnionArray best = BrainLoadingAssistant.Singleton.ReadSmartArray(vertexbytessize * BrainEngine.BrainGraphics.VertexFormat.Geometry3D.Size, reader);
-                m_Vertices = best.Geometry3D;
+                // The value read is a vertex count, scaled by the vertex size to give the byte
+                // count.
+                BrainSmartUnionArray vertexUnion = BrainLoadingAssistant.Singleton.ReadSmartArray(vertexcount * BrainEngine.BrainGraphics.VertexFormat.Geometry3D.Size, reader);
+                m_Vertices = vertexUnion.Geometry3D;
                 
             }
 
