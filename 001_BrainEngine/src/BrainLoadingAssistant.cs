@@ -45,9 +45,9 @@ namespace BrainEngine
             byte[] bytes = ReadToByteBuffer(bytelength, reader);
             // Pinning keeps the byte array from moving while the pointer walks it; the array holds
             // exactly itemcount * 2 bytes, so the loop stays inside it.
-            fixed (byte* jk = bytes)
+            fixed (byte* bytes_ptr = bytes)
             {
-                byte* read_ptr = jk;
+                byte* read_ptr = bytes_ptr;
                 for (int i = 0; i < itemcount; i++)
                 {
                     newarr[i] = *((ushort*)read_ptr);
@@ -63,9 +63,9 @@ namespace BrainEngine
             int bytelength = itemcount * Geometry3D.Size;
             Geometry3D[] newarr = new Geometry3D[itemcount];
             byte[] bytes = ReadToByteBuffer(bytelength, reader);
-            fixed (byte* jk = bytes)
+            fixed (byte* bytes_ptr = bytes)
             {
-                byte* read_ptr = jk;
+                byte* read_ptr = bytes_ptr;
                 for (int i = 0; i < itemcount; i++)
                 {
                     newarr[i] = *((Geometry3D*)read_ptr);
@@ -81,9 +81,9 @@ namespace BrainEngine
             int bytelength = itemcount * M2SkinnedFormat.Size;
             M2SkinnedFormat[] newarr = new M2SkinnedFormat[itemcount];
             byte[] bytes = ReadToByteBuffer(bytelength, reader);
-            fixed (byte* jk = bytes)
+            fixed (byte* bytes_ptr = bytes)
             {
-                byte* read_ptr = jk;
+                byte* read_ptr = bytes_ptr;
                 for (int i = 0; i < itemcount; i++)
                 {
                     newarr[i] = *((M2SkinnedFormat*)read_ptr);
@@ -99,9 +99,9 @@ namespace BrainEngine
             int bytelength = itemcount * 4 * 16;
             Matrix[] newarr = new Matrix[itemcount];
             byte[] bytes = ReadToByteBuffer(bytelength, reader);
-            fixed (byte* jk = bytes)
+            fixed (byte* bytes_ptr = bytes)
             {
-                byte* read_ptr = jk;
+                byte* read_ptr = bytes_ptr;
                 for (int i = 0; i < itemcount; i++)
                 {
                     newarr[i] = *((Matrix*)read_ptr);
@@ -116,9 +116,9 @@ namespace BrainEngine
             int bytelength = itemcount * 4;
             int[] newarr = new int[itemcount];
             byte[] bytes = ReadToByteBuffer(bytelength, reader);
-            fixed (byte* jk = bytes)
+            fixed (byte* bytes_ptr = bytes)
             {
-                byte* read_ptr = jk;
+                byte* read_ptr = bytes_ptr;
                 for (int i = 0; i < itemcount; i++)
                 {
                     newarr[i] = *((int*)read_ptr);
