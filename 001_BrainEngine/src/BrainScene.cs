@@ -92,13 +92,13 @@ namespace BrainEngine
                     {
                         if (list[i].ObjectType == BrainSceneObjectType.Model)
                         {
-                            BrainSceneObjectModel model_cast = (BrainSceneObjectModel)list[i];
-                            max.X = Math.Max(model_cast.GeometryBody.AABB.Maximum.X + model_cast.WorldMatrix.Translation.X, max.X);
-                            max.Y = Math.Max(model_cast.GeometryBody.AABB.Maximum.Y + model_cast.WorldMatrix.Translation.Y, max.Y);
-                            max.Z = Math.Max(model_cast.GeometryBody.AABB.Maximum.Z + model_cast.WorldMatrix.Translation.Z, max.Z);
-                            min.X = Math.Min(model_cast.GeometryBody.AABB.Minimum.X + model_cast.WorldMatrix.Translation.X, min.X);
-                            min.Y = Math.Min(model_cast.GeometryBody.AABB.Minimum.Y + model_cast.WorldMatrix.Translation.Y, min.Y);
-                            min.Z = Math.Min(model_cast.GeometryBody.AABB.Minimum.Z + model_cast.WorldMatrix.Translation.Z, min.Z);
+                            BrainSceneObjectModel model = (BrainSceneObjectModel)list[i];
+                            max.X = Math.Max(model.GeometryBody.AABB.Maximum.X + model.WorldMatrix.Translation.X, max.X);
+                            max.Y = Math.Max(model.GeometryBody.AABB.Maximum.Y + model.WorldMatrix.Translation.Y, max.Y);
+                            max.Z = Math.Max(model.GeometryBody.AABB.Maximum.Z + model.WorldMatrix.Translation.Z, max.Z);
+                            min.X = Math.Min(model.GeometryBody.AABB.Minimum.X + model.WorldMatrix.Translation.X, min.X);
+                            min.Y = Math.Min(model.GeometryBody.AABB.Minimum.Y + model.WorldMatrix.Translation.Y, min.Y);
+                            min.Z = Math.Min(model.GeometryBody.AABB.Minimum.Z + model.WorldMatrix.Translation.Z, min.Z);
                         }
                     }
                 }
@@ -453,7 +453,7 @@ namespace BrainEngine
             }
             for (int i = 0; i < mLights.Count; i++)
             {
-                ((BrainSceneObjectPointLight)mLights[i]).SceneLightIndex = i;
+                mLights[i].SceneLightIndex = i;
             }
         }
 
@@ -462,23 +462,23 @@ namespace BrainEngine
         /// touch the model's translated box are taken, ordered by largest attenuation end first,
         /// and then the light nearest the model's position is swapped into slot 0.
         /// </summary>
-        private void UpdateModelLighting(BrainSceneObjectModel model_cast)
+        private void UpdateModelLighting(BrainSceneObjectModel model)
         {
-            int mSortedLightsHelperCurrentlyHeld = 0;
+            int candidateCount = 0;
             int d = 0;
-            Geom[] list = model_cast.Geoms;
-            LightingMaterial cast;
+            Geom[] list = model.Geoms;
+            LightingMaterial material;
 
             for (int h = 0; h < list.Length; h++)
             {
                 // Clears stale candidates left from the previous geom. The enabled flags are set
                 // only for the new entries.
                 Array.Clear(m_SortedLightsHelper, 0, m_SortedLightsHelper.Length);
-                mSortedLightsHelperCurrentlyHeld = 0;
+                candidateCount = 0;
                 if (list[h].LightingMaterial != null)
                 {
-                    cast = (LightingMaterial)list[h].LightingMaterial;
-                    BrainSceneObjectPointLight[] gl = cast.Lights;
+                    material = list[h].LightingMaterial;
+                    BrainSceneObjectPointLight[] gl = material.Lights;
                     // Slots not filled this call stay null, so fewer lights simply leave trailing
                     // nulls.
                     Array.Clear(gl, 0, gl.Length);
@@ -488,9 +488,9 @@ namespace BrainEngine
                     // Light object based for insideness check
                     BoundingBox bb;
                     
-                    bb = model_cast.GeometryBody.AABB.XNABB;                    
-                    bb.Max += model_cast.WorldMatrix.Translation;
-                    bb.Min += model_cast.WorldMatrix.Translation;
+                    bb = model.GeometryBody.AABB.XNABB;                    
+                    bb.Max += model.WorldMatrix.Translation;
+                    bb.Min += model.WorldMatrix.Translation;
 
                     // Add all colliding lights into array.
                     for (int i = 1, c = mLights.Count; i < c; i++)
@@ -499,16 +499,16 @@ namespace BrainEngine
                         ct = bb.Contains(mLights[i].BoundingSphere);
                         if (ct != ContainmentType.Disjoint)
                         {
-                            m_SortedLightsHelper[mSortedLightsHelperCurrentlyHeld].Light = mLights[i];
-                            m_SortedLightsHelper[mSortedLightsHelperCurrentlyHeld].Range = mLights[i].Attenuation.End;
-                            m_SortedLightsHelperEnabled[mSortedLightsHelperCurrentlyHeld] = true;
-                            mSortedLightsHelperCurrentlyHeld++;
-                            if (mSortedLightsHelperCurrentlyHeld >= m_SortedLightsHelper.Length) break;
+                            m_SortedLightsHelper[candidateCount].Light = mLights[i];
+                            m_SortedLightsHelper[candidateCount].Range = mLights[i].Attenuation.End;
+                            m_SortedLightsHelperEnabled[candidateCount] = true;
+                            candidateCount++;
+                            if (candidateCount >= m_SortedLightsHelper.Length) break;
                         }
                     }
 
                     // Sort array best lights first.
-                    int helperLightCount = (int)mSortedLightsHelperCurrentlyHeld;
+                    int helperLightCount = candidateCount;
                     // A selection sort that picks the largest Range each round. It stops early
                     // once gl is full, leaving leftover flags enabled, which the next geom
                     // overwrites.
@@ -516,7 +516,7 @@ namespace BrainEngine
                     {
                         int index = -1;
                         float distance = float.MinValue;
-                        for (int s = 0; s < mSortedLightsHelperCurrentlyHeld; s++)
+                        for (int s = 0; s < candidateCount; s++)
                         {
                             if (m_SortedLightsHelperEnabled[s])
                             {
@@ -539,7 +539,7 @@ namespace BrainEngine
                     // Slot 0 gets the closest light, so it is not necessarily the one with the
                     // largest range. Example: ranges 50 and 20 at distances 30 and 5 give order 20
                     // then 50.
-                    if (mSortedLightsHelperCurrentlyHeld > 0)
+                    if (candidateCount > 0)
                     {
                         int index = -1;
                         float distance = float.MaxValue;
@@ -565,7 +565,7 @@ namespace BrainEngine
                             gl[index] = l;
                         }
 
-                        cast.Lights = gl;
+                        material.Lights = gl;
                     }
                     // Runs even when no light matched, so the cache is rebuilt with an all-null
                     // array.
