@@ -295,7 +295,7 @@ namespace BrainEngine
         /// Copy constructor. The clone shares vertex and index arrays, materials, vertex positions
         /// and GPU buffers with the source. It gets its own geometry info, geoms and animator.
         /// </summary>
-        public BrainSceneObjectModel(BrainSceneObjectModel clone) : base((BrainSceneObject)clone)
+        public BrainSceneObjectModel(BrainSceneObjectModel clone) : base(clone)
         {
             m_GeometryBody                = new BrainGeometryInfo(clone.m_GeometryBody);
             mGeometryDataIndex            = clone.mGeometryDataIndex;
@@ -369,8 +369,8 @@ namespace BrainEngine
                                                   HueColor.A / 255.0f);
                     m_Geoms[i].HighlightColorAlpha = mHighlightFxColorAlpha;
                     m_Geoms[i].AssignFrameShader();
-                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove((BrainGraphics.Geom)m_Geoms[i]);
-                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add((BrainGraphics.Geom)m_Geoms[i]);
+                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove(m_Geoms[i]);
+                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add(m_Geoms[i]);
                 }
             }
         }
@@ -388,8 +388,8 @@ namespace BrainEngine
                 if (m_IsOnRenderer)
                 {
                     m_Geoms[i].AssignFrameShader();
-                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove((BrainGraphics.Geom)m_Geoms[i]);
-                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add((BrainGraphics.Geom)m_Geoms[i]);
+                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Remove(m_Geoms[i]);
+                    BrainGraphics.GraphicDevice.Renderer.DataBuffers.Add(m_Geoms[i]);
                 }
             }
         }
@@ -1011,15 +1011,15 @@ namespace BrainEngine
                 {
                     tTempIndicesCount   = reader.ReadInt32();
 
-                    BrainSmartUnionArray tVertexArray = BrainLoadingAssistant.Singleton.ReadSmartArray(sizeof(UInt16) * tTempIndicesCount, reader);
+                    BrainSmartUnionArray tIndexArray = BrainLoadingAssistant.Singleton.ReadSmartArray(sizeof(UInt16) * tTempIndicesCount, reader);
 
                     m_IndexBuffer   = BrainGraphics.GraphicDevice.CreateIndexBuffer(this, 
-                                                                                    tVertexArray.Bytes.Length,
+                                                                                    tIndexArray.Bytes.Length,
                                                                                     BufferUsage.WriteOnly, 
                                                                                     IndexElementSize.SixteenBits);
-                    m_IndexBuffer.SetData(tVertexArray.Bytes);
+                    m_IndexBuffer.SetData(tIndexArray.Bytes);
                     // The indices are kept beside the GPU buffer for picking (Intersects).
-                    m_Indices = tVertexArray.UShorts;
+                    m_Indices = tIndexArray.UShorts;
                 }
 
                 if (tTokenName == "TOKEN_VERTICES_GEOMETRY3D_BEGIN")
