@@ -197,34 +197,34 @@ namespace BrainEngine.BrainParticleSpace
         /// </summary>
         public override void Read(ContentReader reader)
         {
-            string j = null;
+            string token = null;
 
             do
             {
-                j = reader.ReadString();
+                token = reader.ReadString();
 
-                if (j == "TOKEN_GEOM_BEGIN")
+                if (token == "TOKEN_GEOM_BEGIN")
                 {
                     base.Read(reader);
                 }
 
-                if (j == "TOKEN_EMITTERPROPS_BEGIN")
+                if (token == "TOKEN_EMITTERPROPS_BEGIN")
                 {
                     mProperties.Read(reader);
                 }
 
-                if (j == "TOKEN_PARTICLESPAWNPROPS_BEGIN")
+                if (token == "TOKEN_PARTICLESPAWNPROPS_BEGIN")
                 {
                     mParticleProperties.Read(reader);
                 }
 
-                if (j == "TOKEN_BRAINMATERIAL_BEGIN")
+                if (token == "TOKEN_BRAINMATERIAL_BEGIN")
                 {
                     m_Material = new BrainMaterial();
                     m_Material.Read(reader);
                     m_Material.OnDeserialize();
                 }
-            } while (j != "TOKEN_BrainParticleEmitter_END");
+            } while (token != "TOKEN_BrainParticleEmitter_END");
 
             base.Read(reader);
         }
