@@ -326,11 +326,11 @@ namespace BrainEngine.BrainParticleSpace
             // The total rate is SpawnRate times (multiplier + 1), the same formula used for
             // continuous spawning. For example, a rate of 10 with a multiplier of 2 gives 30
             // particles in one burst.
-            int toto = mProperties.SpawnRate * mProperties.SpawnRateMultiplier + mProperties.SpawnRate;
+            int burstcount = mProperties.SpawnRate * mProperties.SpawnRateMultiplier + mProperties.SpawnRate;
 
-            if (toto > 0)
+            if (burstcount > 0)
             {
-                GrabFreeParticle(toto);
+                GrabFreeParticle(burstcount);
             }
 
             if (false == mProperties.Loop)
