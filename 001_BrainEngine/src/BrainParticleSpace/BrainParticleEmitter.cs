@@ -486,14 +486,14 @@ namespace BrainEngine.BrainParticleSpace
             WidthOrHeightOverLifeCurve hcurve = mParticleProperties.HeightCurve;
 
             WeightOverLifeCurve wecurve = mParticleProperties.WeightCurve;
-            AngleOverLifeCurve anotherCurve = mParticleProperties.MotionRandomOverLifeCurve;
+            AngleOverLifeCurve motionrandomcurve = mParticleProperties.MotionRandomOverLifeCurve;
             SpeedOverLifeCurve speedcurve = mParticleProperties.SpeedOverLifeCurve;
             SpinOverLifeCurve spincurve = mParticleProperties.SpinOverLifeCurve;
 
             bool wucurve_used = mParticleProperties.WeightCurve.IsUsed;
             bool speedcurve_used = mParticleProperties.SpeedOverLifeCurve.IsUsed;
             bool spincurve_used = mParticleProperties.SpinOverLifeCurve.IsUsed;
-            bool anotherCurveuswed = mParticleProperties.MotionRandomOverLifeCurve.IsUsed;
+            bool motionrandomcurve_used = mParticleProperties.MotionRandomOverLifeCurve.IsUsed;
 
             int count = mActiveParticles.Count;
             BrainSingleParticle p = null;
@@ -556,9 +556,9 @@ namespace BrainEngine.BrainParticleSpace
                             //--------MOTION RANDOM
                             if (p.StartMotionRandomAngle != 0f)
                             {
-                                if (anotherCurveuswed)
+                                if (motionrandomcurve_used)
                                 {
-                                    p.MotionRandomAngle = p.StartMotionRandomAngle * anotherCurve.GetValueAt(age, maxage);
+                                    p.MotionRandomAngle = p.StartMotionRandomAngle * motionrandomcurve.GetValueAt(age, maxage);
                                 }
                                 else
                                 {
