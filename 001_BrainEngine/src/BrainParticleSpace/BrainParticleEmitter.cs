@@ -504,7 +504,7 @@ namespace BrainEngine.BrainParticleSpace
             {
                 p = mActiveParticles[i];
 
-                p.Age += (float)elapsedtime;
+                p.Age += elapsedtime;
 
                 if (true == p.Dead)
                 {
@@ -609,7 +609,7 @@ namespace BrainEngine.BrainParticleSpace
                                     float anx = p.StartYawAngle + offs;
                                     float any = p.StartPitchAngle + offs;
 
-                                    Quaternion quat = Quaternion.CreateFromYawPitchRoll(MathHelper.ToRadians(anx), MathHelper.ToRadians(any), 00);
+                                    Quaternion quat = Quaternion.CreateFromYawPitchRoll(MathHelper.ToRadians(anx), MathHelper.ToRadians(any), 0f);
 
                                     Matrix mat = Matrix.CreateFromQuaternion(quat);
 
