@@ -31,19 +31,19 @@ namespace BrainEngine.BrainParticleSpace
             else
             {
                 int length = this.m_Times.Length + 1;
-                float[] m_Times = this.m_Times;
-                T[] m_Values = this.m_Values;
+                float[] times = this.m_Times;
+                T[] values = this.m_Values;
                 this.m_Times = new float[length];
                 this.m_Values = new T[length];
                 // j ends as the last key with a smaller time, or -1, so the new key goes right
                 // after it. An equal time is inserted before the existing key, making a duplicate.
                 int j = -1;
-                for (int i = 0; i < m_Times.Length; i++)
+                for (int i = 0; i < times.Length; i++)
                 {
-                    if (time > m_Times[i])
+                    if (time > times[i])
                     {
                         j = i;
-                        if (((i + 1) < m_Times.Length) && (m_Times[i + 1] > time))
+                        if (((i + 1) < times.Length) && (times[i + 1] > time))
                         {
                             break;
                         }
@@ -52,8 +52,8 @@ namespace BrainEngine.BrainParticleSpace
                 j++;
                 for (int k = 0; k < j; k++)
                 {
-                    this.m_Times[k] = m_Times[k];
-                    this.m_Values[k] = m_Values[k];
+                    this.m_Times[k] = times[k];
+                    this.m_Values[k] = values[k];
                 }
                 // Keys from j onward are shifted up one place. Example: inserting 0.5 into [0,1]
                 // gives j=1 and the result [0,0.5,1].
@@ -61,8 +61,8 @@ namespace BrainEngine.BrainParticleSpace
                 this.m_Values[j] = value;
                 for (int m = j + 1; m < this.m_Times.Length; m++)
                 {
-                    this.m_Times[m] = m_Times[m - 1];
-                    this.m_Values[m] = m_Values[m - 1];
+                    this.m_Times[m] = times[m - 1];
+                    this.m_Values[m] = values[m - 1];
                 }
             }
         }
@@ -134,18 +134,18 @@ namespace BrainEngine.BrainParticleSpace
             }
             if (index == -1)
                 return;
-            float[] m_Times = this.m_Times;
+            float[] times = this.m_Times;
             T[] values = this.m_Values;
             this.m_Times = new float[this.m_Times.Length - 1];
             this.m_Values = new T[this.m_Values.Length - 1];
             for (int j = 0; j < index; j++)
             {
-                this.m_Times[j] = m_Times[j];
+                this.m_Times[j] = times[j];
                 this.m_Values[j] = values[j];
             }
-            for (int k = index + 1; k < m_Times.Length; k++)
+            for (int k = index + 1; k < times.Length; k++)
             {
-                this.m_Times[k - 1] = m_Times[k];
+                this.m_Times[k - 1] = times[k];
                 this.m_Values[k - 1] = values[k];
             }
         }
