@@ -197,34 +197,34 @@ namespace BrainEngine.BrainParticleSpace
         /// </summary>
         public override void Read(ContentReader reader)
         {
-            string j = null;
+            string token = null;
 
             do
             {
-                j = reader.ReadString();
+                token = reader.ReadString();
 
-                if (j == "TOKEN_GEOM_BEGIN")
+                if (token == "TOKEN_GEOM_BEGIN")
                 {
                     base.Read(reader);
                 }
 
-                if (j == "TOKEN_EMITTERPROPS_BEGIN")
+                if (token == "TOKEN_EMITTERPROPS_BEGIN")
                 {
                     mProperties.Read(reader);
                 }
 
-                if (j == "TOKEN_PARTICLESPAWNPROPS_BEGIN")
+                if (token == "TOKEN_PARTICLESPAWNPROPS_BEGIN")
                 {
                     mParticleProperties.Read(reader);
                 }
 
-                if (j == "TOKEN_BRAINMATERIAL_BEGIN")
+                if (token == "TOKEN_BRAINMATERIAL_BEGIN")
                 {
                     m_Material = new BrainMaterial();
                     m_Material.Read(reader);
                     m_Material.OnDeserialize();
                 }
-            } while (j != "TOKEN_BrainParticleEmitter_END");
+            } while (token != "TOKEN_BrainParticleEmitter_END");
 
             base.Read(reader);
         }
@@ -326,11 +326,11 @@ namespace BrainEngine.BrainParticleSpace
             // The total rate is SpawnRate times (multiplier + 1), the same formula used for
             // continuous spawning. For example, a rate of 10 with a multiplier of 2 gives 30
             // particles in one burst.
-            int toto = mProperties.SpawnRate * mProperties.SpawnRateMultiplier + mProperties.SpawnRate;
+            int burstcount = mProperties.SpawnRate * mProperties.SpawnRateMultiplier + mProperties.SpawnRate;
 
-            if (toto > 0)
+            if (burstcount > 0)
             {
-                GrabFreeParticle(toto);
+                GrabFreeParticle(burstcount);
             }
 
             if (false == mProperties.Loop)
@@ -486,14 +486,14 @@ namespace BrainEngine.BrainParticleSpace
             WidthOrHeightOverLifeCurve hcurve = mParticleProperties.HeightCurve;
 
             WeightOverLifeCurve wecurve = mParticleProperties.WeightCurve;
-            AngleOverLifeCurve anotherCurve = mParticleProperties.MotionRandomOverLifeCurve;
+            AngleOverLifeCurve motionrandomcurve = mParticleProperties.MotionRandomOverLifeCurve;
             SpeedOverLifeCurve speedcurve = mParticleProperties.SpeedOverLifeCurve;
             SpinOverLifeCurve spincurve = mParticleProperties.SpinOverLifeCurve;
 
             bool wucurve_used = mParticleProperties.WeightCurve.IsUsed;
             bool speedcurve_used = mParticleProperties.SpeedOverLifeCurve.IsUsed;
             bool spincurve_used = mParticleProperties.SpinOverLifeCurve.IsUsed;
-            bool anotherCurveuswed = mParticleProperties.MotionRandomOverLifeCurve.IsUsed;
+            bool motionrandomcurve_used = mParticleProperties.MotionRandomOverLifeCurve.IsUsed;
 
             int count = mActiveParticles.Count;
             BrainSingleParticle p = null;
@@ -504,7 +504,7 @@ namespace BrainEngine.BrainParticleSpace
             {
                 p = mActiveParticles[i];
 
-                p.Age += (float)elapsedtime;
+                p.Age += elapsedtime;
 
                 if (true == p.Dead)
                 {
@@ -556,9 +556,9 @@ namespace BrainEngine.BrainParticleSpace
                             //--------MOTION RANDOM
                             if (p.StartMotionRandomAngle != 0f)
                             {
-                                if (anotherCurveuswed)
+                                if (motionrandomcurve_used)
                                 {
-                                    p.MotionRandomAngle = p.StartMotionRandomAngle * anotherCurve.GetValueAt(age, maxage);
+                                    p.MotionRandomAngle = p.StartMotionRandomAngle * motionrandomcurve.GetValueAt(age, maxage);
                                 }
                                 else
                                 {
@@ -609,7 +609,7 @@ namespace BrainEngine.BrainParticleSpace
                                     float anx = p.StartYawAngle + offs;
                                     float any = p.StartPitchAngle + offs;
 
-                                    Quaternion quat = Quaternion.CreateFromYawPitchRoll(MathHelper.ToRadians(anx), MathHelper.ToRadians(any), 00);
+                                    Quaternion quat = Quaternion.CreateFromYawPitchRoll(MathHelper.ToRadians(anx), MathHelper.ToRadians(any), 0f);
 
                                     Matrix mat = Matrix.CreateFromQuaternion(quat);
 
