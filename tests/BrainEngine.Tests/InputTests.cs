@@ -64,7 +64,7 @@ namespace BrainEngine.Tests
                 GamePad.SetState(PlayerIndex.Three, new GamePadState(new GamePadThumbSticks(new Vector2(x, y), new Vector2(x, y)), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad()));
                 pad.BeginUpdate();
                 Assert.Equal(new Vector2(deadX, deadY), pad.LeftThumbDirection());
-                Assert.Equal(new Vector2(deadX, deadY), pad.RThuightmbDirection());
+                Assert.Equal(new Vector2(deadX, deadY), pad.RightThumbDirection());
                 Assert.Equal(direction, pad.HasLeftThumbDirection());
                 Assert.Equal(direction, pad.HasRightThumbDirection());
                 Assert.Equal(x < -0.15f, pad.IsButtonPressedOnce(Buttons.LeftThumbstickLeft));

@@ -79,7 +79,7 @@ namespace BrainEngine.BrainInput
             return ((this.LeftThumbstick.X != 0f) || (this.LeftThumbstick.Y != 0f));
         }
 
-        public Vector2 RThuightmbDirection()
+        public Vector2 RightThumbDirection()
         {
             return this.RightThumbstick;
         }
