@@ -175,8 +175,7 @@ namespace BrainEngine.BrainInput
         /// </summary>
         public bool IsButtonPressed(Buttons button)
         {
-            Buttons buttons = button;
-            switch (buttons)
+            switch (button)
             {
                 case Buttons.LeftThumbstickDown:
                     return this.IsThumbstickDown(this.LeftThumbstick);
