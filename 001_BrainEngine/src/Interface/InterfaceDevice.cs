@@ -41,9 +41,9 @@ namespace BrainEngine.Interface
         /// </summary>
         public static Vector2 ConvertScreenToVirtual(float position_x, float position_y)
         {
-            float virtualVector2 = (float)position_x / (float)GraphicDevice.PresentParameters.BackBufferWidth;
-            float virtualVector1 = (float)position_y / (float)GraphicDevice.PresentParameters.BackBufferHeight;
-            return new Vector2(virtualVector2 * InterfaceDevice.VirtualWidth, virtualVector1 * InterfaceDevice.VirtualHeight);
+            float fractionX = position_x / (float)GraphicDevice.PresentParameters.BackBufferWidth;
+            float fractionY = position_y / (float)GraphicDevice.PresentParameters.BackBufferHeight;
+            return new Vector2(fractionX * InterfaceDevice.VirtualWidth, fractionY * InterfaceDevice.VirtualHeight);
         }
         private static Effect m_Shader;
 
