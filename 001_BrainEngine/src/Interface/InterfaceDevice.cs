@@ -231,20 +231,20 @@ namespace BrainEngine.Interface
         /// </summary>
         static void SetResolution()
         {
-            float virtualWidth = GraphicDevice.PresentParameters.BackBufferWidth;
-            float virtualHeight = GraphicDevice.PresentParameters.BackBufferHeight;
+            float pixelWidth = GraphicDevice.PresentParameters.BackBufferWidth;
+            float pixelHeight = GraphicDevice.PresentParameters.BackBufferHeight;
 
             m_OffsetX = 0;
             if (WidescreenMode)
             {
                 var aspectRatio = 16f / 12f;
-                virtualWidth = virtualHeight * aspectRatio;
-                m_OffsetX = (1600 - virtualWidth) / 2;
+                pixelWidth = pixelHeight * aspectRatio;
+                m_OffsetX = (1600 - pixelWidth) / 2;
             }
 
             // The scale maps virtual units to pixels, for example 1440 / 1600 = 0.9 across and
             // 1080 / 1200 = 0.9 down.
-            m_ScaleMatrix = Matrix.CreateScale((float)(virtualWidth / (float)InterfaceDevice.VirtualWidth), (float)(virtualHeight / (float)InterfaceDevice.VirtualHeight), 1);
+            m_ScaleMatrix = Matrix.CreateScale(pixelWidth / InterfaceDevice.VirtualWidth, pixelHeight / InterfaceDevice.VirtualHeight, 1);
         }
         /// <summary>
         /// The resolution is recomputed every frame so a changed back buffer or mode takes effect
