@@ -63,7 +63,7 @@ namespace BrainEngine.Interface
             for (int i = 0; i < mControls.Count; i++)
             {
                 if (mControls[i].StateVisible == ControlStateVisible.Hidden) continue;
-                ((Control)mControls[i]).Draw();
+                mControls[i].Draw();
             }
             #endregion
 

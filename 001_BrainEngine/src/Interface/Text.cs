@@ -301,7 +301,7 @@ namespace BrainEngine.Interface
             {
                 value = font.MeasureString(text);
             }
-            value = new Vector2(value.X * ((float)(scale)), value.Y * ((float)(scale)));
+            value = new Vector2(value.X * scale, value.Y * scale);
 
             value = Vector2.Transform(value, InterfaceDevice.ScaleMatrix);
             value = InterfaceDevice.ConvertScreenToVirtual(value.X, value.Y);
@@ -321,7 +321,7 @@ namespace BrainEngine.Interface
             {
                 value = font.MeasureString(m_Chars);
             }
-            value = new Vector2(value.X*((float)(m_ScaleFactor)), value.Y*((float)(m_ScaleFactor))); 
+            value = new Vector2(value.X*m_ScaleFactor, value.Y*m_ScaleFactor); 
 
             value = Vector2.Transform(value, InterfaceDevice.ScaleMatrix);
             value = InterfaceDevice.ConvertScreenToVirtual(value.X, value.Y);
