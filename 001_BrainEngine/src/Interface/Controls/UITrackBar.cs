@@ -76,19 +76,19 @@ namespace BrainEngine.Interface.Controls
                 // The mouse X is measured against the background width, but the knob is drawn over
                 // the fixed 225 px span, so the two only line up when the background is 225 px
                 // wide.
-                float ab = e.X - mBackgroundX;
-                ab = ab / mBackgroundTexture.Width;
+                float percentage = e.X - mBackgroundX;
+                percentage = percentage / mBackgroundTexture.Width;
 
-                if (ab >= 1.0f)
+                if (percentage >= 1.0f)
                 {
-                    ab = 1.0f;
+                    percentage = 1.0f;
                 }
-                if (ab <= 0f)
+                if (percentage <= 0f)
                 {
-                    ab = 0.0f;
+                    percentage = 0.0f;
                 }
 
-                this.SliderPercentage = ab;
+                this.SliderPercentage = percentage;
                 X = mBackgroundX + Helper.Lerp(-10f, 215f, SliderPercentage);
             }
 
