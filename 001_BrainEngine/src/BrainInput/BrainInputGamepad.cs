@@ -79,7 +79,7 @@ namespace BrainEngine.BrainInput
             return ((this.LeftThumbstick.X != 0f) || (this.LeftThumbstick.Y != 0f));
         }
 
-        public Vector2 RThuightmbDirection()
+        public Vector2 RightThumbDirection()
         {
             return this.RightThumbstick;
         }
@@ -175,8 +175,7 @@ namespace BrainEngine.BrainInput
         /// </summary>
         public bool IsButtonPressed(Buttons button)
         {
-            Buttons buttons = button;
-            switch (buttons)
+            switch (button)
             {
                 case Buttons.LeftThumbstickDown:
                     return this.IsThumbstickDown(this.LeftThumbstick);

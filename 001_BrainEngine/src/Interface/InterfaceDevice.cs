@@ -41,9 +41,9 @@ namespace BrainEngine.Interface
         /// </summary>
         public static Vector2 ConvertScreenToVirtual(float position_x, float position_y)
         {
-            float virtualVector2 = (float)position_x / (float)GraphicDevice.PresentParameters.BackBufferWidth;
-            float virtualVector1 = (float)position_y / (float)GraphicDevice.PresentParameters.BackBufferHeight;
-            return new Vector2(virtualVector2 * InterfaceDevice.VirtualWidth, virtualVector1 * InterfaceDevice.VirtualHeight);
+            float fractionX = position_x / (float)GraphicDevice.PresentParameters.BackBufferWidth;
+            float fractionY = position_y / (float)GraphicDevice.PresentParameters.BackBufferHeight;
+            return new Vector2(fractionX * InterfaceDevice.VirtualWidth, fractionY * InterfaceDevice.VirtualHeight);
         }
         private static Effect m_Shader;
 
@@ -231,20 +231,20 @@ namespace BrainEngine.Interface
         /// </summary>
         static void SetResolution()
         {
-            float virtualWidth = GraphicDevice.PresentParameters.BackBufferWidth;
-            float virtualHeight = GraphicDevice.PresentParameters.BackBufferHeight;
+            float pixelWidth = GraphicDevice.PresentParameters.BackBufferWidth;
+            float pixelHeight = GraphicDevice.PresentParameters.BackBufferHeight;
 
             m_OffsetX = 0;
             if (WidescreenMode)
             {
                 var aspectRatio = 16f / 12f;
-                virtualWidth = virtualHeight * aspectRatio;
-                m_OffsetX = (1600 - virtualWidth) / 2;
+                pixelWidth = pixelHeight * aspectRatio;
+                m_OffsetX = (1600 - pixelWidth) / 2;
             }
 
             // The scale maps virtual units to pixels, for example 1440 / 1600 = 0.9 across and
             // 1080 / 1200 = 0.9 down.
-            m_ScaleMatrix = Matrix.CreateScale((float)(virtualWidth / (float)InterfaceDevice.VirtualWidth), (float)(virtualHeight / (float)InterfaceDevice.VirtualHeight), 1);
+            m_ScaleMatrix = Matrix.CreateScale(pixelWidth / InterfaceDevice.VirtualWidth, pixelHeight / InterfaceDevice.VirtualHeight, 1);
         }
         /// <summary>
         /// The resolution is recomputed every frame so a changed back buffer or mode takes effect
