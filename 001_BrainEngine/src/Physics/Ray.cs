@@ -80,7 +80,7 @@ namespace BrainEngine.Physics
         /// </summary>
         public IntersectionInfo IntersectsWithAABB(AxisAlignedBoundingBox aabb)
         {
-            float LB, RT, tmin, tmax, bounds_min, bounds_max;
+            float tmin, tmax, tymin, tymax, tzmin, tzmax;
 
             Vector3 min = aabb.Minimum;
             Vector3 max = aabb.Maximum;
@@ -88,67 +88,67 @@ namespace BrainEngine.Physics
             // x near
             if (Direction.X >= 0.0f)
             {
-                LB = (min.X - Origin.X) / Direction.X;
-                RT = (max.X - Origin.X) / Direction.X;
+                tmin = (min.X - Origin.X) / Direction.X;
+                tmax = (max.X - Origin.X) / Direction.X;
             }
             else
             {
-                LB = (max.X - Origin.X) / Direction.X;
-                RT = (min.X - Origin.X) / Direction.X;
+                tmin = (max.X - Origin.X) / Direction.X;
+                tmax = (min.X - Origin.X) / Direction.X;
             }
 
             // y near
             if (Direction.Y >= 0.0f)
             {
-                tmin = (min.Y - Origin.Y) / Direction.Y;
-                tmax = (max.Y - Origin.Y) / Direction.Y;
+                tymin = (min.Y - Origin.Y) / Direction.Y;
+                tymax = (max.Y - Origin.Y) / Direction.Y;
             }
             else
             {
-                tmin = (max.Y - Origin.Y) / Direction.Y;
-                tmax = (min.Y - Origin.Y) / Direction.Y;
+                tymin = (max.Y - Origin.Y) / Direction.Y;
+                tymax = (min.Y - Origin.Y) / Direction.Y;
             }
 
             // test
-            if ((LB > tmax) || (tmin > RT))
+            if ((tmin > tymax) || (tymin > tmax))
                 return new IntersectionInfo(false);
 
             // max near
-            if (tmin > LB )
-                LB = tmin;
+            if (tymin > tmin )
+                tmin = tymin;
             
             // min far
-            if (tmax < RT)
-                RT = tmax;
+            if (tymax < tmax)
+                tmax = tymax;
 
             // z near
             if (Direction.Z >= 0.0f)
             {
-                bounds_min = (min.Z - Origin.Z) / Direction.Z;
-                bounds_max = (max.Z - Origin.Z) / Direction.Z;
+                tzmin = (min.Z - Origin.Z) / Direction.Z;
+                tzmax = (max.Z - Origin.Z) / Direction.Z;
             }
             else
             {
-                bounds_min = (max.Z - Origin.Z) / Direction.Z;
-                bounds_max = (min.Z - Origin.Z) / Direction.Z;
+                tzmin = (max.Z - Origin.Z) / Direction.Z;
+                tzmax = (min.Z - Origin.Z) / Direction.Z;
             }
 
-            if ((LB > bounds_max) || (bounds_min > RT))
+            if ((tmin > tzmax) || (tzmin > tmax))
                 return new IntersectionInfo(false);
 
             // max near
-            if (bounds_min > LB)
-                LB = bounds_min;
+            if (tzmin > tmin)
+                tmin = tzmin;
 
             // min far
-            if (bounds_max < RT)
-                RT = bounds_max;
+            if (tzmax < tmax)
+                tmax = tzmax;
 
             // The box must be left ahead of the origin: one wholly behind it is no hit.
-            float lastX = 0.0f;
-            float lastY = 100000000000000.0f;
+            float t0 = 0.0f;
+            float t1 = 100000000000000.0f;
 
-            return new IntersectionInfo(LB < lastY && RT > lastX);
+            return new IntersectionInfo(tmin < t1 && tmax > t0);
         }
 
 
