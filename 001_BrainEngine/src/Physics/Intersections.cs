@@ -281,11 +281,11 @@ namespace BrainEngine.Physics
             Vector3[] poly = new Vector3[3] { vA, vB, vC };
             Plane trianglePlane = new Plane(vA, vB, vC);
 
-            int congtig = 2;
+            int previous = 2;
 
             for (uint i = 0; i < 3; ++i)
             {
-                Vector3 edgeV1 = poly[congtig];
+                Vector3 edgeV1 = poly[previous];
                 Vector3 edgeV2 = poly[i];
 
                 Vector3 direction = Vector3.Cross(edgeV2 - edgeV1, trianglePlane.Normal);
@@ -296,7 +296,7 @@ namespace BrainEngine.Physics
 
                 // The previous vertex trails the current one, so the edges are (2,0), (0,1),
                 // (1,2).
-                congtig = (int)i;
+                previous = (int)i;
             }
 
             if ((g_win != 0) && (g_lose != 0))
