@@ -419,7 +419,7 @@ namespace BrainEngine.BrainEngine2
 
             // prefer to use bytes but colors take the values as literal byte values, ie 255 count, not 0 - 1.0 
 
-            return new Color((byte)byte.Parse(values[0]), (byte)byte.Parse(values[1]), (byte)byte.Parse(values[2]), (byte)byte.Parse(values[3]));
+            return new Color(byte.Parse(values[0]), byte.Parse(values[1]), byte.Parse(values[2]), byte.Parse(values[3]));
         }
 
         public static Vector2 GetVector2(String value)

@@ -169,7 +169,7 @@ namespace BrainEngine.BrainGeometry
         /// </summary>
         public void DoFurtherCullingDuetoIntersect(ref BrainFrustum frustum, CullPass cullpass)
         {
-            if ((int) cullpass == (int) CullPass.Scene)
+            if (cullpass == CullPass.Scene)
             {
                 for (int i = 0; i < Objects.Count; i++)
                 {
@@ -201,7 +201,7 @@ namespace BrainEngine.BrainGeometry
         /// </summary>
         public void DisableCull(CullPass cullpass)
         {
-            if((int)cullpass == (int)CullPass.Scene)
+            if(cullpass == CullPass.Scene)
             for (int i = 0; i < Objects.Count; i++)
             {
                 Objects[i].Culled = false;

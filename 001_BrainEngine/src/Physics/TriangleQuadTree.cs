@@ -28,9 +28,9 @@ namespace BrainEngine.Physics
             AABB = new AxisAlignedBoundingBox(maximum, minimum);
 
             Vector3 dimentions = Vector3.Zero;
-            dimentions.X = (float)Math.Abs(maximum.X - minimum.X);
-            dimentions.Y = (float)Math.Abs(maximum.Y - minimum.Y);
-            dimentions.Z = (float)Math.Abs(maximum.Z - minimum.Z);
+            dimentions.X = Math.Abs(maximum.X - minimum.X);
+            dimentions.Y = Math.Abs(maximum.Y - minimum.Y);
+            dimentions.Z = Math.Abs(maximum.Z - minimum.Z);
             //find the halves
             Vector3 half = dimentions / 2;
             //calculate the quadtree corners
