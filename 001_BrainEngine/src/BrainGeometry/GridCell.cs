@@ -106,11 +106,11 @@ namespace BrainEngine.BrainGeometry
         {
             // Counts every box-against-frustum test, both node tests and cell tests.
             EngineStatistics.QuadNodeCullTests++;
-            ContainmentType mb_containment = frustum.Contains(XNABB);
+            ContainmentType node_containment = frustum.Contains(XNABB);
 
             // A node outside the frustum skips its whole subtree. The objects under it keep
             // whatever flags they already had.
-            if (mb_containment == ContainmentType.Disjoint)
+            if (node_containment == ContainmentType.Disjoint)
             {
                 return;
             }
@@ -298,21 +298,21 @@ namespace BrainEngine.BrainGeometry
 
             // Iterates over a copy, because removing from mGridCells while looping over it would
             // skip entries.
-            var empty_cells = mGridCells.ToArray();
-            for (int i = 0; i < empty_cells.Length; i++)
+            var cells_copy = mGridCells.ToArray();
+            for (int i = 0; i < cells_copy.Length; i++)
             {
-                if (empty_cells[i].Objects.Count == 0)
-                    mGridCells.Remove(empty_cells[i]);
+                if (cells_copy[i].Objects.Count == 0)
+                    mGridCells.Remove(cells_copy[i]);
             }
 
             // Removed cells stay null in the array, and the divider skips them.
-            GridCell[,] mCells_Q0 = new GridCell[mCellsX, mCellsZ];
+            GridCell[,] cells = new GridCell[mCellsX, mCellsZ];
             for (int i = 0; i < mGridCells.Count; i++)
             {
-                mCells_Q0[mGridCells[i].IndexX, mGridCells[i].IndexZ] = mGridCells[i];
+                cells[mGridCells[i].IndexX, mGridCells[i].IndexZ] = mGridCells[i];
             }
 
-            mDivider = new GridCellDivider(mCells_Q0);
+            mDivider = new GridCellDivider(cells);
         }
 
         public void Cull(ref BrainFrustum frustum,CullPass cullpass)
