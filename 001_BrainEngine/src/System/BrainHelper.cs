@@ -97,13 +97,13 @@ namespace System
 		/// <returns></returns>
 		public static Color ColorFromUint(uint value)
 		{
-			// The locals' names do not match their bytes: the call below reads the value as XNA
-			// packs a colour, 0xAARRGGBB, so a Color's PackedValue gives back the same colour.
-			byte alpha = (byte)(value & 0xff);
-			byte red = (byte)((value >> 8) & 0xff);
-			byte green = (byte)((value >> 16) & 0xff);
-			byte blue = (byte)((value >> 24) & 0xff);
-			return new Color(green, red, alpha, blue);
+			// Reads the value as XNA packs a colour, 0xAARRGGBB, so a Color's PackedValue gives
+			// back the same colour.
+			byte blue = (byte)(value & 0xff);
+			byte green = (byte)((value >> 8) & 0xff);
+			byte red = (byte)((value >> 16) & 0xff);
+			byte alpha = (byte)((value >> 24) & 0xff);
+			return new Color(red, green, blue, alpha);
 		}
 		#endregion
 		#region Clamps
