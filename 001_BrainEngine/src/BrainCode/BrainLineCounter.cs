@@ -8,7 +8,7 @@ namespace BrainEngine.BrainCode
         /// Subfolders are counted before this folder's files, and the running total is kept in the
         /// static LineCount field.
         /// </summary>
-        private static void RecurseTextureDirectory(string root_dir)
+        private static void CountLinesInDirectory(string root_dir)
         {
             System.IO.DirectoryInfo directory = new System.IO.DirectoryInfo(root_dir.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
@@ -17,7 +17,7 @@ namespace BrainEngine.BrainCode
 
             // Retrieve all the sub-directories
             foreach (System.IO.DirectoryInfo sub_directory in sub_directories)
-                RecurseTextureDirectory(System.IO.Path.Combine(root_dir, sub_directory.Name) + "\\");
+                CountLinesInDirectory(System.IO.Path.Combine(root_dir, sub_directory.Name) + "\\");
 
             // Make sure there are some files, if not... return
             if (files.Length <= 0)
@@ -43,7 +43,7 @@ namespace BrainEngine.BrainCode
         public static int GetLineCount(string directory)
         {
             LineCount = 0;
-            RecurseTextureDirectory(directory);
+            CountLinesInDirectory(directory);
 
             return LineCount;
         }
