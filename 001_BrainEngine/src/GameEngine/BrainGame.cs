@@ -215,7 +215,7 @@ namespace GameEngine
                 BrainGraphics.GraphicDevice.ResetRenderingParams();
 
                 bool rebuild_rendertargets = false;
-                bool rebuild_rendertargets_using_rebuild = false;
+                bool multisample_changed = false;
 
                 // A new resolution needs render targets at the new size; compared before the
                 // preferred sizes are overwritten below.
@@ -231,7 +231,7 @@ namespace GameEngine
                 // A multisample change needs only the shadow engine rebuilt, not the LDR targets.
                 if (BrainGraphics.GraphicDevice.PresentParameters.MultiSampleType != BrainRoot.EngineSettings.MultiSampleType)
                 {
-                    rebuild_rendertargets_using_rebuild = true;
+                    multisample_changed = true;
                 }
 
                 this.DeviceManager.PreferredBackBufferHeight = BrainRoot.EngineSettings.ResolutionHeight;
@@ -278,7 +278,7 @@ namespace GameEngine
                     }
                 }
 
-                if (rebuild_rendertargets == true || rebuild_rendertargets_using_rebuild == true)
+                if (rebuild_rendertargets == true || multisample_changed == true)
                 {
                     if (BrainGraphics.GraphicDevice.Renderer.ShadowMapEngine != null)
                     {
