@@ -319,12 +319,12 @@ namespace BrainEngine.BrainAnimation
         {
             // Any call clears a queued follow-up animation.
             m_DoPlayOnceAndLoopNext = false;
-            bool can_transition = false;
+            bool start_random_frame = false;
             if (m_Animators[(int)id] == null) return null;
 
             if(loop == true)
             {
-                can_transition = true;
+                start_random_frame = true;
                 //if the animation is playing continously already, 
                 //then ignore new calls
                 if (id == m_AnimationPlayingID && m_Animators[(int)id].Looping && !m_Animators[(int)id].Paused)
@@ -350,7 +350,7 @@ namespace BrainEngine.BrainAnimation
 
 
             m_AnimationPlayingID = id;
-            m_Animators[(int)id].Play(can_transition, loop);
+            m_Animators[(int)id].Play(start_random_frame, loop);
             // Updated right away so the final matrices are valid before the next UpdateSkin.
             m_Animators[(int)id].UpdateSkin(mAnimationOnlyMatrices, m_FinalMatrices);
 
